@@ -1,0 +1,58 @@
+using System;
+using System.Collections.Generic;
+
+namespace Dravetix.DataBinding
+{
+    /// <summary>
+    /// The binding sources by name: the first part of a binding path that has no data context.
+    /// </summary>
+    public class BindingManager
+    {
+        private static BindingManager instance;
+        public static BindingManager Instance => instance ?? (instance = new BindingManager());
+
+        private readonly Dictionary<string, object> sources = new Dictionary<string, object>();
+
+        /// <summary>
+        /// Raised with the name of a source that was added or removed.
+        /// </summary>
+        public event Action<string> SourceChanged;
+
+        public void AddSource(object source, string name)
+        {
+            sources[name] = source;
+            SourceChanged?.Invoke(name);
+        }
+
+        public void RemoveSource(object source)
+        {
+            foreach (var item in new List<KeyValuePair<string, object>>(sources))
+            {
+                if (ReferenceEquals(item.Value, source))
+                {
+                    sources.Remove(item.Key);
+                    SourceChanged?.Invoke(item.Key);
+                }
+            }
+        }
+
+        public object GetSource(string name)
+        {
+            sources.TryGetValue(name, out var source);
+            return source;
+        }
+    }
+
+    public static class BindUtility
+    {
+        public static void AddSource(object source, string name)
+        {
+            BindingManager.Instance.AddSource(source, name);
+        }
+
+        public static void RemoveSource(object source)
+        {
+            BindingManager.Instance.RemoveSource(source);
+        }
+    }
+}

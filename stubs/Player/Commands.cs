@@ -1,0 +1,149 @@
+// The Player's typed commands: the stand-ins for touch and screen.
+using System;
+using System.Globalization;
+using System.IO;
+using Dravetix.DataBinding;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Player
+{
+    public class Commands
+    {
+        private readonly TextWriter output;
+
+        public Commands(TextWriter output)
+        {
+            this.output = output;
+        }
+
+        /// <summary>
+        /// Runs one command line; false once the Player is to stop.
+        /// </summary>
+        public bool Execute(string line)
+        {
+            var parts = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0)
+            {
+                return true;
+            }
+            var argument = parts.Length > 1 ? parts[1].Trim() : null;
+            switch (parts[0])
+            {
+                case "wait":
+                    if (float.TryParse(argument, NumberStyles.Float, CultureInfo.InvariantCulture, out var seconds))
+                    {
+                        PlayerLoop.Run(seconds);
+                    }
+                    else
+                    {
+                        output.WriteLine("wait: give the seconds to run");
+                    }
+                    break;
+                case "tap":
+                    Tap(argument);
+                    break;
+                case "show":
+                    Show(argument);
+                    break;
+                case "click":
+                    Click(argument);
+                    break;
+                case "screen":
+                    Screen();
+                    break;
+                case "quit":
+                    return false;
+                default:
+                    output.WriteLine($"Unknown command {parts[0]}: wait S, tap Path, show Path, click Name, screen, quit");
+                    break;
+            }
+            return !PlayerLoop.QuitRequested;
+        }
+
+        private Binding Resolve(string command, string path)
+        {
+            var binding = new Binding(path, null, null);
+            binding.Bind(null);
+            binding.Unbind();
+            if (binding.Error != null)
+            {
+                output.WriteLine($"{command} {path}: {binding.Error}");
+                return null;
+            }
+            return binding;
+        }
+
+        private void Tap(string path)
+        {
+            var binding = Resolve("tap", path);
+            if (binding == null)
+            {
+                return;
+            }
+            if (binding.Value is ICommand command)
+            {
+                command.Execute();
+            }
+            else
+            {
+                output.WriteLine($"tap {path}: no command there");
+            }
+        }
+
+        private void Show(string path)
+        {
+            var binding = Resolve("show", path);
+            if (binding != null)
+            {
+                output.WriteLine(Format(binding.Value));
+            }
+        }
+
+        private void Click(string name)
+        {
+            var target = GameObject.Find(name ?? string.Empty);
+            if (!target)
+            {
+                output.WriteLine($"click {name}: no such object");
+                return;
+            }
+            var handlers = target.GetComponents<IPointerClickHandler>();
+            if (handlers.Length == 0)
+            {
+                output.WriteLine($"click {name}: nothing there takes a click");
+            }
+            foreach (var handler in handlers)
+            {
+                handler.OnPointerClick(new PointerEventData(EventSystem.current));
+            }
+        }
+
+        private void Screen()
+        {
+            var screens = ScreenManagerEx.Instance;
+            output.WriteLine("State: " + string.Join(" > ", screens.States));
+            if (screens.Panels.Count > 0)
+            {
+                output.WriteLine("Panels: " + string.Join(", ", screens.Panels));
+            }
+            var boxes = MessageBoxManager.Instance;
+            if (boxes.CurrentOpenMSG != null)
+            {
+                var args = boxes.CurrentArgs;
+                output.WriteLine($"MessageBox: {boxes.CurrentOpenMSG}" + (args == null ? string.Empty
+                    : $" | {args.titleText} | {args.messageText} | {args.yesText}" + (args.onlyYesButton ? string.Empty : $" | {args.noText}")));
+            }
+            foreach (var text in UnityEngine.Object.FindObjectsOfType<Text>())
+            {
+                output.WriteLine($"Text {text.name}: {text.text}");
+            }
+        }
+
+        private static string Format(object value)
+        {
+            return value is IFormattable formattable ? formattable.ToString(null, CultureInfo.InvariantCulture) : value?.ToString() ?? "null";
+        }
+    }
+}

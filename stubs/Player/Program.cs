@@ -1,0 +1,35 @@
+// Stand-in for the Unity player: loads the first scene, runs the player loop on simulated time
+// and takes typed commands, one a line, in place of touches and the screen.
+using System;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Player
+{
+    public static class Program
+    {
+        /// <summary>
+        /// Game time run before the first command, while the start scenes do their work; the first
+        /// argument, if any, sets another.
+        /// </summary>
+        public const float BootSeconds = 3;
+
+        public static int Main(string[] args)
+        {
+            Scenes.Register();
+            SceneManager.LoadScene("Splash");
+            PlayerLoop.Run(args.Length > 0 ? float.Parse(args[0], System.Globalization.CultureInfo.InvariantCulture) : BootSeconds);
+            var commands = new Commands(Console.Out);
+            string line;
+            while (!PlayerLoop.QuitRequested && (line = Console.ReadLine()) != null)
+            {
+                if (!commands.Execute(line))
+                {
+                    break;
+                }
+            }
+            Console.Out.WriteLine(PlayerLoop.QuitRequested ? "Application quit" : "Player stopped");
+            return 0;
+        }
+    }
+}

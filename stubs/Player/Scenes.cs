@@ -1,0 +1,90 @@
+// The Player's scenes: for each scene name, a builder that creates the game's objects with the
+// field values the scene holds, as the engine would on loading it.
+using System;
+using System.Collections.Generic;
+using Dravetix.IdleZombie;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Player
+{
+    public static class Scenes
+    {
+        public const string MessageBoxName = "MessageBox";
+
+        public static void Register()
+        {
+            SceneManager.RegisterScene("Splash", BuildSplash);
+            SceneManager.RegisterScene("Start", BuildStart);
+        }
+
+        private static void BuildSplash()
+        {
+            Activate(Create<SplashController>("SplashController").gameObject);
+        }
+
+        private static void BuildStart()
+        {
+            var masterServer = Create<MasterServer>("MasterServer");
+            var menus = Create<ChangeMenuTaskController>("ChangeMenuTaskController", c => c.actions = new List<ChangeMenuTaskController.Action>
+            {
+                new ChangeMenuTaskController.Action { duration = 0.5f, menuStateName = "Loading" },
+                new ChangeMenuTaskController.Action { duration = 0.5f, menuStateName = "Login" },
+            });
+            var workers = new List<Component>
+            {
+                Create<VerifyGameDoc>("VerifyGameDoc", c => c.messageBoxName = MessageBoxName),
+                Create<VerifyGameVersionTask>("VerifyGameVersionTask", c => c.messageBoxName = MessageBoxName),
+                Create<DownloadConfigTask>("DownloadConfigTask"),
+                Create<CheckPatchTask>("CheckPatchTask", c =>
+                {
+                    c.bundleUri = "AssetBundles";
+                    c.messageBoxName = MessageBoxName;
+                    c.enableDebug = true;
+                }),
+                Create<DataPreloadTask>("DataPreloadTask", c =>
+                {
+                    c.messageBoxName = MessageBoxName;
+                    c.dataList = new List<DataPreloadTask.DataItem>();
+                    c.languageData = new List<DataPreloadTask.DataItem>();
+                }),
+                Create<DummyTask>("DummyTask", c =>
+                {
+                    c.stepNumber = 4;
+                    c.duration = 1;
+                }),
+                Create<ChangeMenuTask>("ChangeMenuTask_Loading", c => c.owner = menus),
+                Create<ChangeMenuTask>("ChangeMenuTask_Login", c => c.owner = menus),
+            };
+            var startup = Create<StartupController>("StartupController", c => c.configs = workers.ConvertAll(w => new StartupController.TaskConfig { worker = w.gameObject }));
+
+            Activate(masterServer.gameObject, menus.gameObject);
+            foreach (var worker in workers)
+            {
+                Activate(worker.gameObject);
+            }
+            Activate(startup.gameObject);
+        }
+
+        /// <summary>
+        /// A component on a new, still inactive object of its own, its fields set as the scene
+        /// holds them; Awake runs once the object is activated.
+        /// </summary>
+        public static T Create<T>(string name, Action<T> init = null) where T : Component
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            var component = go.AddComponent<T>();
+            init?.Invoke(component);
+            return component;
+        }
+
+        public static void Activate(params GameObject[] objects)
+        {
+            foreach (var go in objects)
+            {
+                go.SetActive(true);
+            }
+        }
+    }
+}

@@ -1,0 +1,27 @@
+// Stand-in for UnityEngine's Behaviour: a component that can be switched on and off.
+namespace UnityEngine
+{
+    public class Behaviour : Component
+    {
+        private bool m_Enabled = true;
+
+        public bool enabled
+        {
+            get { return m_Enabled; }
+            set
+            {
+                if (m_Enabled == value)
+                {
+                    return;
+                }
+                m_Enabled = value;
+                Lifecycle.RefreshComponent(this);
+            }
+        }
+
+        internal void SetEnabledSilently(bool value)
+        {
+            m_Enabled = value;
+        }
+    }
+}

@@ -1,0 +1,42 @@
+// Stand-in for UnityEngine's Vector4: four floats, as shader parameters take them.
+using System;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Vector4 : IEquatable<Vector4>
+    {
+        public float x;
+        public float y;
+        public float z;
+        public float w;
+
+        public Vector4(float x, float y, float z, float w)
+        {
+            this.x = x;
+            this.y = y;
+            this.z = z;
+            this.w = w;
+        }
+
+        public bool Equals(Vector4 other)
+        {
+            return x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w);
+        }
+
+        public override bool Equals(object other)
+        {
+            return other is Vector4 v && Equals(v);
+        }
+
+        public override int GetHashCode()
+        {
+            return HashCode.Combine(x, y, z, w);
+        }
+
+        public override string ToString()
+        {
+            return "(" + FloatText.Fixed(x, 1) + ", " + FloatText.Fixed(y, 1) + ", " + FloatText.Fixed(z, 1) + ", " + FloatText.Fixed(w, 1) + ")";
+        }
+    }
+}

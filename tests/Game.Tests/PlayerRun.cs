@@ -1,0 +1,49 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Runs the Player as its own process on a persistentDataPath of the test's, feeding it typed
+    /// commands, and gives back what it printed.
+    /// </summary>
+    public sealed class PlayerRun : IDisposable
+    {
+        public string DataPath { get; } = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+
+        public PlayerRun()
+        {
+            Directory.CreateDirectory(DataPath);
+        }
+
+        public string Run(string commands, float bootSeconds = 3)
+        {
+            var info = new ProcessStartInfo("dotnet")
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                UseShellExecute = false,
+            };
+            info.ArgumentList.Add("exec");
+            info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Player.dll"));
+            info.ArgumentList.Add(bootSeconds.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            info.Environment["UNITY_PERSISTENT_DATA_PATH"] = DataPath;
+            using (var process = Process.Start(info))
+            {
+                var error = process.StandardError.ReadToEndAsync();
+                process.StandardInput.Write(commands);
+                process.StandardInput.Close();
+                var output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return output + error.Result;
+            }
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(DataPath, true);
+        }
+    }
+}

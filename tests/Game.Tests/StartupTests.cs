@@ -1,0 +1,67 @@
+using System.IO;
+using Dravetix.LocalServer;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class StartupTests
+    {
+        [Fact]
+        public void StartRunsEachWorkerThenAllDone()
+        {
+            using (var player = new PlayerRun())
+            {
+                var output = player.Run("show Startup.Progress\n");
+                var last = -1;
+                foreach (var worker in new[] { "VerifyGameDoc", "VerifyGameVersionTask", "DownloadConfigTask", "CheckPatchTask", "DataPreloadTask", "DummyTask", "ChangeMenuTask_Loading", "ChangeMenuTask_Login" })
+                {
+                    var at = output.IndexOf("Start next task " + worker);
+                    Assert.True(at > last, worker + " in order:\n" + output);
+                    last = at;
+                }
+                Assert.True(output.IndexOf("All done") > last, output);
+                Assert.EndsWith("1\nPlayer stopped\n", output);
+            }
+        }
+
+        [Fact]
+        public void SaveOfNewerBuildStopsTheStartAndItsAnswerQuits()
+        {
+            using (var player = new PlayerRun())
+            {
+                var path = Path.Combine(player.DataPath, "Version.json");
+                SaveHelper.Save(new Version { saveVersion = "1.0.5" }, path, EncryptionService.Instance);
+                var output = player.Run("screen\ntap MessageBox.YesCommand\nshow Startup.Progress\n");
+                Assert.Contains("MessageBox: MessageBox | 版本错误", output);
+                Assert.DoesNotContain("All done", output);
+                Assert.EndsWith("Application quit\n", output);
+
+                SaveHelper.Save(new Version { saveVersion = "1.0.4" }, path, EncryptionService.Instance);
+                Assert.Contains("All done", player.Run(string.Empty));
+            }
+        }
+
+        [Fact]
+        public void PatchCheckTakesTheLocalBundles()
+        {
+            using (var player = new PlayerRun())
+            {
+                var output = player.Run(string.Empty);
+                Assert.Matches(@"Initialize Manager\. url=.*/AssetBundles/\n", output);
+                Assert.Contains("AssetBundle initialized.", output);
+            }
+        }
+
+        [Fact]
+        public void ChangeMenuTaskPushesItsTimedStatesInTurn()
+        {
+            using (var player = new PlayerRun())
+            {
+                var output = player.Run("screen\nwait 0.5\nscreen\n", 1.3f);
+                Assert.Contains("State: Loading\n", output);
+                Assert.Contains("State: Loading > Login\n", output);
+                Assert.True(output.IndexOf("State: Loading\n") < output.IndexOf("State: Loading > Login\n"));
+            }
+        }
+    }
+}
