@@ -6,7 +6,7 @@ using UnityEngine;
 public enum Language
 {
     English,
-    ChineseSimplified,
+    ZH,
 }
 
 /// <summary>

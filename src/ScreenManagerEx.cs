@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 /// <summary>
 /// A stack of named screen states (menus), with enter and exit events per state, the panels open
@@ -27,11 +28,20 @@ public class ScreenManagerEx : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// A saved copy of the screen states, kept by GlobalManager.
+    /// </summary>
+    public class StateMemento
+    {
+    }
+
     private class StateEvent
     {
         public Action onEnter;
         public Action onExit;
     }
+
+    public EventSystem eventSystem;
 
     private readonly List<string> stateStack = new List<string>();
     private readonly List<string> openPanels = new List<string>();

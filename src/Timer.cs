@@ -28,6 +28,11 @@ public struct Timer
 
     public bool IsEnd => elapsed >= duration;
 
+    /// <summary>
+    /// The share of the duration that has passed, from 0 to 1.
+    /// </summary>
+    public float NormalizedTime => duration <= 0 ? 1 : Mathf.Clamp01(elapsed / duration);
+
     public void Update()
     {
         elapsed += unscaled ? Time.unscaledDeltaTime : Time.deltaTime;

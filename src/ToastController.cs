@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Dravetix.DataBinding;
 using UnityEngine;
-using Application = Dravetix.Platform.Application;
 
 /// <summary>
 /// Keeps at most three timed messages; each expires after duration seconds of unscaled time, so

@@ -15,6 +15,14 @@ namespace Dravetix.Service
         {
             Debug.LogFormat("Analytics {0} {1}", analyticsEvent.GetType().Name, JsonSerializer.Serialize(analyticsEvent, analyticsEvent.GetType(), options));
         }
+
+        /// <summary>
+        /// A tutorial step the player has passed, sent as a newbie_guide event.
+        /// </summary>
+        public void SendGuide(string stepid)
+        {
+            SendEvent(new newbie_guide { stepid = stepid });
+        }
     }
 
     public class melravan_game_init
@@ -28,5 +36,16 @@ namespace Dravetix.Service
     public class newbie_guide
     {
         public string stepid;
+    }
+
+    public class melravan_game_play
+    {
+        public string name;
+        public string charactername;
+    }
+
+    public class melravan_game_Complete
+    {
+        public string name;
     }
 }

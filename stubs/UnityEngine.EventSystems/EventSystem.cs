@@ -1,34 +1,36 @@
-// Stand-in for UnityEngine.EventSystems: the event system object and the pointer events that the
-// Player delivers for the touches it is told of.
+// Stand-in for UnityEngine.EventSystems' EventSystem: the object that routes pointer events; here raycasts hit nothing.
+using System.Collections.Generic;
+
 namespace UnityEngine.EventSystems
 {
-    public class EventSystem : MonoBehaviour
+    /// <summary>
+    /// The Player delivers taps and drags by calling the handlers itself.
+    /// </summary>
+    public class EventSystem : UIBehaviour
     {
+        /// <summary>The event system in use: the first one enabled, unless set otherwise.</summary>
         public static EventSystem current { get; set; }
-    }
 
-    public class BaseEventData
-    {
-        public BaseEventData(EventSystem eventSystem)
+        /// <summary>Clears the list: there is nothing under any pointer to hit.</summary>
+        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
         {
-        }
-    }
-
-    public class PointerEventData : BaseEventData
-    {
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem)
-        {
+            raycastResults.Clear();
         }
 
-        public Vector2 position { get; set; }
-    }
+        protected override void OnEnable()
+        {
+            if (current == null)
+            {
+                current = this;
+            }
+        }
 
-    public interface IEventSystemHandler
-    {
-    }
-
-    public interface IPointerClickHandler : IEventSystemHandler
-    {
-        void OnPointerClick(PointerEventData eventData);
+        protected override void OnDisable()
+        {
+            if (current == this)
+            {
+                current = null;
+            }
+        }
     }
 }

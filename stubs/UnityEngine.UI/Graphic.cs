@@ -1,8 +1,10 @@
 // Stand-in for UnityEngine.UI's Graphic: the base of UI visuals; it holds a colour and a material and draws nothing.
+using UnityEngine.EventSystems;
+
 namespace UnityEngine.UI
 {
     [RequireComponent(typeof(RectTransform))]
-    public abstract class Graphic : MonoBehaviour
+    public abstract class Graphic : UIBehaviour
     {
         private static Material s_DefaultUI;
 
@@ -40,6 +42,11 @@ namespace UnityEngine.UI
         {
             get { return m_Material != null ? m_Material : defaultMaterial; }
             set { m_Material = value; }
+        }
+
+        /// <summary>Would fill the mesh the graphic is drawn with; nothing is drawn here, so nothing asks for it.</summary>
+        protected virtual void OnPopulateMesh(VertexHelper vh)
+        {
         }
     }
 }

@@ -19,6 +19,12 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Enabled, on an object active in its hierarchy.</summary>
+        public bool isActiveAndEnabled
+        {
+            get { return m_Enabled && gameObject != null && gameObject.activeInHierarchy; }
+        }
+
         internal void SetEnabledSilently(bool value)
         {
             m_Enabled = value;

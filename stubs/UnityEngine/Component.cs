@@ -64,6 +64,11 @@ namespace UnityEngine
             return m_GameObject.GetComponentInChildren<T>(includeInactive);
         }
 
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            return m_GameObject.GetComponentsInChildren<T>(includeInactive);
+        }
+
         public T GetComponentInParent<T>()
         {
             return m_GameObject.GetComponentInParent<T>();

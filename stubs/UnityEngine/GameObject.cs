@@ -68,6 +68,9 @@ namespace UnityEngine
 
         public string tag { get; set; } = "Untagged";
 
+        /// <summary>The layer (0 to 31) that layer masks pick objects by.</summary>
+        public int layer { get; set; }
+
         public bool activeSelf
         {
             get { return m_ActiveSelf; }

@@ -89,6 +89,7 @@ namespace UnityEngine
         {
             GameObject copy = new GameObject(source.name, false, source.transform.GetType());
             copy.tag = source.tag;
+            copy.layer = source.layer;
             copy.SetActiveSelfSilently(source.activeSelf);
             map[source] = copy;
             copy.transform.CopyPlacementFrom(source.transform);

@@ -33,6 +33,7 @@ namespace UnityEngine
             CoroutineRunner.RunUpdatePhase();
             InvokeScheduler.Run();
             Raise(AfterUpdate);
+            Raise(Unity.Entities.World.UpdateDefaultWorld);
             Lifecycle.RunStarts();
             Lifecycle.RunPhase("LateUpdate");
             CoroutineRunner.RunEndOfFramePhase();

@@ -20,16 +20,28 @@ namespace Dravetix.DataBinding
     /// </summary>
     public class Binding : IBinding
     {
+        [Flags]
+        public enum ControlFlags
+        {
+            None = 0,
+            /// <summary>
+            /// The target only reads from the source.
+            /// </summary>
+            GetOnly = 1,
+        }
+
         private readonly string[] parts;
         private readonly object target;
         private readonly string propertyName;
+        private readonly IValueConverter converter;
         private readonly List<INotifyPropertyChanged> followed = new List<INotifyPropertyChanged>();
         private object source;
         private bool bound;
         private bool fromManager;
 
-        public Binding(string path, object target, string propertyName)
+        public Binding(string path, object target, string propertyName, IValueConverter converter = null)
         {
+            this.converter = converter;
             Path = path;
             parts = string.IsNullOrEmpty(path) ? new string[0] : path.Split('.');
             this.target = target;
@@ -37,6 +49,10 @@ namespace Dravetix.DataBinding
         }
 
         public string Path { get; private set; }
+
+        public ControlFlags Flags { get; set; }
+
+        public bool IsBound => bound;
 
         /// <summary>
         /// The value at the end of the path, or null while the path can't be followed to its end.
@@ -70,6 +86,17 @@ namespace Dravetix.DataBinding
             }
             Unfollow();
             bound = false;
+        }
+
+        /// <summary>
+        /// Follows the path again and writes its value to the target.
+        /// </summary>
+        public void UpdateTarget()
+        {
+            if (bound)
+            {
+                Refresh();
+            }
         }
 
         private void Refresh()
@@ -107,7 +134,7 @@ namespace Dravetix.DataBinding
             Value = current;
             if (target != null && Error == null)
             {
-                SetMember(target, propertyName, current);
+                SetMember(target, propertyName, converter == null ? current : converter.Convert(current));
             }
         }
 

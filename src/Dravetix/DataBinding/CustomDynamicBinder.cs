@@ -523,7 +523,7 @@ namespace Dravetix.DataBinding
             focusBinding = new Binding(focusPath, this, nameof(FocusIndex));
             bindings = new List<IBinding>(){ binding, focusBinding };
 
-            BindingUtility.AddBinding(bindings, transform, ref dataContext);
+            BindingUtility.AddBinding(bindings, transform, out dataContext);
         }
 
         public GameObject CreateViewItem()

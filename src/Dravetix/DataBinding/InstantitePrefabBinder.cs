@@ -47,7 +47,7 @@ namespace Dravetix.DataBinding
         void CreateBinding()
         {
             binding = new Binding(path, this, nameof(Prefab));
-            BindingUtility.AddBinding(binding, transform, ref dataContext);
+            BindingUtility.AddBinding(binding, transform, out dataContext);
         }
 
         void Instantite(object value)

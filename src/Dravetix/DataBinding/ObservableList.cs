@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
@@ -9,6 +10,13 @@ namespace Dravetix.DataBinding
     public class ObservableList<T> : Collection<T>
     {
         public event NotifyCollectionChangedEventHandler CollectionChanged;
+
+        public void Sort(Comparison<T> comparison)
+        {
+            var items = (List<T>)Items;
+            items.Sort(comparison);
+            CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+        }
 
         protected override void InsertItem(int index, T item)
         {

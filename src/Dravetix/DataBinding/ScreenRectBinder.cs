@@ -82,7 +82,7 @@ namespace Dravetix.DataBinding
                 binding = new Binding(path, this, nameof(ScreenPos));
             }
 
-            BindingUtility.AddBinding(binding, transform, ref dataContext);
+            BindingUtility.AddBinding(binding, transform, out dataContext);
         }
     }
 }

@@ -6,7 +6,6 @@ using UnityEngine.AI;
 using Dravetix.LocalServer;
 using Dravetix.Data;
 using Dravetix.MergeZoo;
-using GameUtil.Link;
 using GameUtil;
 
 namespace Dravetix.IdleZombie
@@ -364,7 +363,7 @@ namespace Dravetix.IdleZombie
                 rewardCount, performer.transform.position, ref index);
             if (GameAudioManager.Instance)
             {
-                GameAudioManager.Instance.PlaySingleAudio(itemData.RewardType == CurrencyType.Gold ? AudioName.GetGold : AudioName.GetDiamonds);
+                GameAudioManager.Instance.PlaySingleAudio(itemData.RewardType == CurrencyType.Gold ? AudioName.GetGold : AudioName.GetDiamond);
             }
         }
 

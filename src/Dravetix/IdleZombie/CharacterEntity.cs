@@ -567,7 +567,7 @@ namespace Dravetix.IdleZombie
             SetPathState(PathState.None);
 
             int remain = 0;
-            MergeZoo.MergeRewardPopManager.Instance.DoRewardPop(Dravetix.Data.ItemType.GOLD,
+            MergeZoo.MergeRewardPopManager.Instance.DoRewardPop(Dravetix.Data.ItemType.Currency,
                                                         itemModel.AttributeIncome, transform.position, ref remain);
             if (GameAudioManager.Instance)
             {

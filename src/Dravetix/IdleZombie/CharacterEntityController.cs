@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Unity.GPUAnimation;
 using Unity.Mathematics;
 using UnityEngine;
-using static Dravetix.Configuration.Conf;
 using Random = UnityEngine.Random;
 
 namespace Dravetix.IdleZombie
@@ -164,7 +163,7 @@ namespace Dravetix.IdleZombie
             foreach (var x in BagManager.Instance.CharacterItemModels)
             {
                 // Survivors in a state below UnviewAssemble are not spawned.
-                if (x.Value.State < FloorState.UnviewAssemble)
+                if (x.Value.State < CharacterState.Unlocked)
                 {
                     continue;
                 }

@@ -76,7 +76,7 @@ namespace Dravetix.IdleZombie
         void CreateBinding()
         {
             binding = new Binding(path,this,"ItemID");
-            BindingUtility.AddBinding(binding, this.transform, ref dataContext);
+            BindingUtility.AddBinding(binding, this.transform, out dataContext);
         }
     }
 }

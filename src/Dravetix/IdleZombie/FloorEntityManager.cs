@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.Tilemaps;
 using Dravetix;
 using Dravetix.Data;
-using Dravetix.Localization;
 using Dravetix.LocalServer;
 
 namespace Dravetix.IdleZombie

@@ -120,7 +120,7 @@ namespace Dravetix.IdleZombie
 			inputLock = false;
 			if (result == InventoryResult.Success)
 			{
-				AnalyticsManager.Instance.SendEvent(new ohayoo_game_play { name = "airdrop", charactername = "empty"});
+				AnalyticsManager.Instance.SendEvent(new melravan_game_play { name = "airdrop", charactername = "empty"});
 				FlyEvent.Invoke(true);
 				return;
 			}

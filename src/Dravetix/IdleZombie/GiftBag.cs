@@ -13,7 +13,7 @@ namespace Dravetix.IdleZombie
         CreateGiftBag owner;
         Rigidbody rig;
         Animator animator;
-        private Vector3 newDravetix = Physics.dravetix;
+        private Vector3 newDravetix = Physics.gravity;
         private Vector3 compensate = Vector3.zero;
         bool isGounded;
         bool destroy;
@@ -53,9 +53,9 @@ namespace Dravetix.IdleZombie
             }
             newDravetix = val;
             // Unity's global dravetix still acts on the body, so this extra acceleration cancels it
-            // and applies val instead. With Physics.dravetix (0,-9.81,0) and val (0,-2,0),
+            // and applies val instead. With Physics.gravity (0,-9.81,0) and val (0,-2,0),
             // compensate is (0,7.81,0).
-            compensate = -Physics.dravetix - val;
+            compensate = -Physics.gravity - val;
         }
 
         public Vector3 GetCurrentDravetix()

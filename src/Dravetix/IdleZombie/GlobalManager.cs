@@ -1,6 +1,5 @@
 using Dravetix.Data;
 using Dravetix.Service;
-using Dravetix.Voyage.Core;
 using System;
 using UnityEngine;
 

@@ -210,7 +210,7 @@ namespace Dravetix.IdleZombie
 		{
 			int count = 0;
 			foreach (var item in BagManager.Instance.CharacterItemModels) {
-				if (item.Value.State >= (int)BagCharacterInfoState.CANInitAt) {
+				if (item.Value.State >= LocalServer.CharacterState.Unlocked) {
 					count += 1;
 				}
 			}

@@ -33,7 +33,7 @@ namespace Dravetix.IdleZombie
             {
                 // The event is sent before PopState, so it is recorded even if popping changes the
                 // active screen.
-                AnalyticsManager.Instance.SendEvent(new ohayoo_game_Complete
+                AnalyticsManager.Instance.SendEvent(new melravan_game_Complete
                 {
                     name = "4",
                 });

@@ -291,7 +291,7 @@ namespace Dravetix.IdleZombie
                 {
                     return;
                 }
-                if (model.State >= SavedCharacterState.Hired)
+                if (model.State >= CharacterState.Unlocked)
                 {
                     return;
                 }

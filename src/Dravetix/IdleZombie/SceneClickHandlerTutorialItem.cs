@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using Dravetix.Data;
+using Dravetix.Utility;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

@@ -43,7 +43,7 @@ namespace Dravetix.IdleZombie
             yield return null;
 
             // Load Meta Data
-            MetaData metadata = GlobalManager.Instance;
+            GlobalManager metadata = GlobalManager.Instance;
             yield return null;
 
             // Begin to load data

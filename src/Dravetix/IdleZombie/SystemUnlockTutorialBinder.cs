@@ -1,5 +1,4 @@
 using Dravetix.Data;
-using Dravetix.UI;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -50,7 +50,7 @@ namespace Dravetix.IdleZombie
             if (mission == null)
                 return;
             // Unlocked once the mission state reaches Success or beyond.
-            this.SetContentActive(mission.State >= Data.ActionStatus.Success);
+            this.SetContentActive(mission.State >= Data.MissionState.Completed);
         }
 
         private void SetContentActive(bool show)

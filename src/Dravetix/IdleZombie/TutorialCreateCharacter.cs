@@ -63,7 +63,7 @@ namespace Dravetix.IdleZombie
                 return;
             // Any state from Accept onward counts, so later mission states spawn the character
             // too.
-            if (mission.State < MissionLogicState.Accept)
+            if (mission.State < MissionState.Accept)
                 return;
             CreateCharacter();
         }

@@ -61,7 +61,7 @@ namespace Dravetix.IdleZombie
                 return;
             // Any state from Accept onward spawns the zombie; each such State change calls
             // CreateCharacter again.
-            if (mission.State < MissionLogicState.Accept)
+            if (mission.State < MissionState.Accept)
                 return;
             CreateCharacter();
         }

@@ -69,12 +69,12 @@ namespace Dravetix.IdleZombie
             /// </summary>
             public bool CheckCompleted()
             {
-                if (missionModel != null && missionModel.State < MissionItemModel.MissionState.Completed)
+                if (missionModel != null && missionModel.State < MissionState.Completed)
                 {
                     return false;
                 }
 
-                if (addtionMissionModel != null && addtionMissionModel.State < MissionItemModel.MissionState.Completed)
+                if (addtionMissionModel != null && addtionMissionModel.State < MissionState.Completed)
                 {
                     return false;
                 }

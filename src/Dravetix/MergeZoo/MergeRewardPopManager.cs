@@ -73,11 +73,11 @@ namespace Dravetix.MergeZoo
 			// Any type other than diamond or gold shows healthySprite.
 			var sprite = healthySprite;
 
-			if( type == ItemType.eDiamond )
+			if( type == ItemType.Diamond )
 			{
 				sprite = diamondSprite;
 			}
-			else if( type == ItemType.eGold )
+			else if( type == ItemType.Currency )
 			{
 				sprite = goldSprite;
 			}

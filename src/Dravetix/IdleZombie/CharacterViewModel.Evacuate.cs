@@ -1,0 +1,17 @@
+using Dravetix.LocalServer;
+
+namespace Dravetix.IdleZombie
+{
+    public partial class CharacterViewModel
+    {
+        /// <summary>
+        /// Called once the helicopter has flown the survivors out: the UI comes back and the
+        /// server is asked for the next level, which ReplyLoadLevelEvent loads.
+        /// </summary>
+        private void EvacuateSuccess()
+        {
+            ScreenManagerEx.Instance.SetCanvasActive(true);
+            ClientService.Instance.ServerService.LoadNextLevel();
+        }
+    }
+}

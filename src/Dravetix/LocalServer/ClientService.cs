@@ -1,0 +1,171 @@
+using System;
+using Dravetix.Data;
+using Lidgren.Network;
+
+namespace Dravetix.LocalServer
+{
+    /// <summary>
+    /// The client's side of the game server: requests go out through ServerService, replies and
+    /// pushed messages come back as these events. Each listener is called on its own: one that
+    /// throws is logged and the others still hear, as they would across a network.
+    /// </summary>
+    public class ClientService
+    {
+        private static readonly ILogger logger = new UnityLogger(typeof(ClientService));
+
+        private static ClientService instance;
+        public static ClientService Instance => instance ?? (instance = new ClientService());
+
+        private ClientService()
+        {
+            ServerService = LocalServerService.Instance;
+        }
+
+        /// <summary>
+        /// The server the requests go to; the local game server unless NetworkCore sets another.
+        /// </summary>
+        public IServerService ServerService { get; internal set; }
+
+        #region Pushes
+
+        public event Action<NetBuffer> PushPlayerDataEvent;
+        public event Action<NetBuffer> PushInventoryDataEvent;
+        public event Action<NetBuffer> PushStateDataEvent;
+
+        internal void PushPlayerData(NetBuffer buffer)
+        {
+            Push(PushPlayerDataEvent, buffer);
+        }
+
+        internal void PushInventoryData(NetBuffer buffer)
+        {
+            Push(PushInventoryDataEvent, buffer);
+        }
+
+        internal void PushStateData(NetBuffer buffer)
+        {
+            Push(PushStateDataEvent, buffer);
+        }
+
+        /// <summary>
+        /// Every listener reads the buffer from its start.
+        /// </summary>
+        private void Push(Action<NetBuffer> handlers, NetBuffer buffer)
+        {
+            if (handlers == null)
+            {
+                return;
+            }
+            foreach (Action<NetBuffer> handler in handlers.GetInvocationList())
+            {
+                buffer.Position = 0;
+                Call(handler, h => h(buffer));
+            }
+        }
+
+        #endregion
+
+        #region Replies
+
+        public event Action<InventoryResult, Vec3PosInt> ReplyCheckFloorCollectEvent;
+        public event Action<InventoryResult, string> ReplyUnlockCharacterEvent;
+        public event Action<OfflineRewardMessage> ReplyOfflineGoldEvent;
+        public event Action<OfflineRewardResult, OfflineRewardState, double> ReplyClaimOfflineGoldEvent;
+        public event Action<ViewAdResult, ViewAdReplyMessage> ReplyViewAdEvent;
+        public event Action ReplyGetViewAdCountDownEvent;
+        public event Action<string, InventoryResult, ViewAdReplyMessage> ReplyClaimAdRewardEvent;
+
+        /// <summary>
+        /// (result, round, level, how it was claimed).
+        /// </summary>
+        public event Action<InventoryResult, int, int, OfflineRewardState> ReplyClaimAirdropRewardEvent;
+        public event Action<ulong> ReplyGetTutorialFlagEvent;
+        public event Action<MissionResult, ulong> ReplySetTutorialFlagEvent;
+
+        /// <summary>
+        /// (result, level, round) of the level now played.
+        /// </summary>
+        public event Action<LevelResult, int, int> ReplyLoadLevelEvent;
+
+        internal void RaiseReplyCheckFloorCollect(InventoryResult result, Vec3PosInt pos)
+        {
+            Raise(ReplyCheckFloorCollectEvent, h => h(result, pos));
+        }
+
+        internal void RaiseReplyUnlockCharacter(InventoryResult result, string itemID)
+        {
+            Raise(ReplyUnlockCharacterEvent, h => h(result, itemID));
+        }
+
+        internal void RaiseReplyOfflineGold(OfflineRewardMessage message)
+        {
+            Raise(ReplyOfflineGoldEvent, h => h(message));
+        }
+
+        internal void RaiseReplyClaimOfflineGold(OfflineRewardResult result, OfflineRewardState state, double gold)
+        {
+            Raise(ReplyClaimOfflineGoldEvent, h => h(result, state, gold));
+        }
+
+        internal void RaiseReplyViewAd(ViewAdResult result, ViewAdReplyMessage message)
+        {
+            Raise(ReplyViewAdEvent, h => h(result, message));
+        }
+
+        internal void RaiseReplyGetViewAdCountDown()
+        {
+            Raise(ReplyGetViewAdCountDownEvent, h => h());
+        }
+
+        internal void RaiseReplyClaimAdReward(string adSceneID, InventoryResult result, ViewAdReplyMessage message)
+        {
+            Raise(ReplyClaimAdRewardEvent, h => h(adSceneID, result, message));
+        }
+
+        internal void RaiseReplyClaimAirdropReward(InventoryResult result, int round, int level, OfflineRewardState state)
+        {
+            Raise(ReplyClaimAirdropRewardEvent, h => h(result, round, level, state));
+        }
+
+        internal void RaiseReplyGetTutorialFlag(ulong flag)
+        {
+            Raise(ReplyGetTutorialFlagEvent, h => h(flag));
+        }
+
+        internal void RaiseReplySetTutorialFlag(MissionResult result, ulong flag)
+        {
+            Raise(ReplySetTutorialFlagEvent, h => h(result, flag));
+        }
+
+        internal void RaiseReplyLoadLevel(LevelResult result, int level, int round)
+        {
+            Raise(ReplyLoadLevelEvent, h => h(result, level, round));
+        }
+
+        private void Raise<T>(T handlers, Action<T> call) where T : Delegate
+        {
+            if (handlers == null)
+            {
+                return;
+            }
+            foreach (T handler in handlers.GetInvocationList())
+            {
+                Call(handler, call);
+            }
+        }
+
+        #endregion
+
+        private void Call<T>(T handler, Action<T> call) where T : Delegate
+        {
+            try
+            {
+                call(handler);
+            }
+            catch (Exception e)
+            {
+                logger.Error("{0}.{1} failed: {2}", handler.Method.DeclaringType?.Name, handler.Method.Name, e);
+            }
+        }
+    }
+}
