@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using Dravetix.IdleZombie;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 namespace Player
 {
@@ -53,6 +54,7 @@ namespace Player
                     c.stepNumber = 4;
                     c.duration = 1;
                 }),
+                Create<StartLogin>("StartLogin", c => c.messageBoxNameYesNo = MessageBoxName),
                 Create<ChangeMenuTask>("ChangeMenuTask_Loading", c => c.owner = menus),
                 Create<ChangeMenuTask>("ChangeMenuTask_Login", c => c.owner = menus),
             };
@@ -63,7 +65,22 @@ namespace Player
             {
                 Activate(worker.gameObject);
             }
-            Activate(startup.gameObject);
+            Activate(startup.gameObject, CreateTools());
+        }
+
+        /// <summary>
+        /// The debug panel: a button for each of Tools' grants.
+        /// </summary>
+        private static GameObject CreateTools()
+        {
+            var tools = Create<Tools>("Tools");
+            Create<Button>("AddWoodButton", b => b.onClick.AddListener(tools.AddWood)).transform.SetParent(tools.transform);
+            Create<Button>("AddDiamondButton", b => b.onClick.AddListener(tools.AddDiamond)).transform.SetParent(tools.transform);
+            foreach (Transform child in tools.transform)
+            {
+                child.gameObject.SetActive(true);
+            }
+            return tools.gameObject;
         }
 
         /// <summary>

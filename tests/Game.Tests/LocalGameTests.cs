@@ -1,0 +1,59 @@
+using System;
+using System.IO;
+using System.Linq;
+using Dravetix.IdleZombie;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class LocalGameTests
+    {
+        [Fact]
+        public void NewGameStartsWithTheDataOfTheTables()
+        {
+            using (var player = new PlayerRun())
+            {
+                Assert.EndsWith("All done\n[Log] Analytics melravan_game_init {\"initid\":1,\"initname\":\"InitSuccess\",\"initresult\":0,\"initerror\":\"\"}\n500\nPlayer stopped\n",
+                    player.Run("show PlayerInfo.ViewGold\n"));
+
+                Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", player.DataPath);
+                PlayerLoop.Reset();
+                Player.Scenes.Register();
+                SceneManager.LoadScene("Splash");
+                PlayerLoop.Run(3);
+                var bag = BagManager.Instance;
+                Assert.Equal(new[] { "Floor_Canteen", "Floor_Dorm", "Floor_Farm", "Floor_Landing", "Floor_Lobby", "Floor_Workshop" },
+                    bag.FloorItemModels.Values.Select(f => f.NestData.ItemID).OrderBy(id => id));
+                Assert.Equal(new[] { "Catherine", "Survivor_Lily", "Survivor_Tom" }, bag.CharacterItemModels.Keys.OrderBy(id => id));
+                PlayerLoop.Reset();
+            }
+        }
+
+        [Fact]
+        public void GoldGainedIsSavedAndStillThereAfterARestart()
+        {
+            using (var player = new PlayerRun())
+            {
+                Assert.Contains("500\n10500\n", player.Run("show PlayerInfo.ViewGold\nclick AddWoodButton\nshow PlayerInfo.ViewGold\n"));
+                Assert.Contains("All done", player.Run(string.Empty));
+                Assert.EndsWith("10500\nPlayer stopped\n", player.Run("show PlayerInfo.ViewGold\n"));
+            }
+        }
+
+        [Fact]
+        public void UnreadableSaveOpensTheErrorBoxWhoseAnswerQuits()
+        {
+            using (var player = new PlayerRun())
+            {
+                player.Run(string.Empty);
+                File.WriteAllText(Path.Combine(player.DataPath, "PlayerSave.sav"), "not a save");
+                var output = player.Run("screen\ntap MessageBox.YesCommand\n");
+                Assert.Contains("MessageBox: MessageBox | Error | The game data could not be loaded. | Quit\n", output);
+                Assert.DoesNotContain("All done", output);
+                Assert.EndsWith("Application quit\n", output);
+            }
+        }
+    }
+}
