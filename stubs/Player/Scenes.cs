@@ -2,6 +2,7 @@
 // field values the scene holds, as the engine would on loading it.
 using System;
 using System.Collections.Generic;
+using Dravetix;
 using Dravetix.IdleZombie;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -9,7 +10,7 @@ using UnityEngine.UI;
 
 namespace Player
 {
-    public static class Scenes
+    public static partial class Scenes
     {
         public const string MessageBoxName = "MessageBox";
 
@@ -17,6 +18,8 @@ namespace Player
         {
             SceneManager.RegisterScene("Splash", BuildSplash);
             SceneManager.RegisterScene("Start", BuildStart);
+            SceneManager.RegisterScene("MainMenu", BuildMainMenu);
+            RegisterLevels();
         }
 
         private static void BuildSplash()
@@ -30,7 +33,7 @@ namespace Player
             var menus = Create<ChangeMenuTaskController>("ChangeMenuTaskController", c => c.actions = new List<ChangeMenuTaskController.Action>
             {
                 new ChangeMenuTaskController.Action { duration = 0.5f, menuStateName = "Loading" },
-                new ChangeMenuTaskController.Action { duration = 0.5f, menuStateName = "Login" },
+                new ChangeMenuTaskController.Action { duration = 0.5f, menuStateName = ScreenStates.MainMenu },
             });
             var workers = new List<Component>
             {
@@ -56,16 +59,24 @@ namespace Player
                 }),
                 Create<StartLogin>("StartLogin", c => c.messageBoxNameYesNo = MessageBoxName),
                 Create<ChangeMenuTask>("ChangeMenuTask_Loading", c => c.owner = menus),
-                Create<ChangeMenuTask>("ChangeMenuTask_Login", c => c.owner = menus),
+                Create<ChangeMenuTask>("ChangeMenuTask_MainMenu", c => c.owner = menus),
+                Create<SceneLoadingTask>("SceneLoadingTask", c =>
+                {
+                    c.sceneName = "MainMenu";
+                    c.enableDebug = true;
+                }),
             };
             var startup = Create<StartupController>("StartupController", c => c.configs = workers.ConvertAll(w => new StartupController.TaskConfig { worker = w.gameObject }));
 
-            Activate(masterServer.gameObject, menus.gameObject);
+            // SceneLoadingTask starts the tutorial before the main scene loads: the manager is in the
+            // first scene and stays (DontDestroyOnLoad).
+            var tutorial = Create<TutorialManager>("TutorialManager", c => c.tutorialConfigTables = new TutorialStageTable[0]);
+            Activate(masterServer.gameObject, menus.gameObject, tutorial.gameObject);
             foreach (var worker in workers)
             {
                 Activate(worker.gameObject);
             }
-            Activate(startup.gameObject, CreateTools());
+            Activate(startup.gameObject);
         }
 
         /// <summary>

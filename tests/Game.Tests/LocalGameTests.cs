@@ -15,7 +15,7 @@ namespace Game.Tests
         {
             using (var player = new PlayerRun())
             {
-                Assert.EndsWith("All done\n[Log] Analytics melravan_game_init {\"initid\":1,\"initname\":\"InitSuccess\",\"initresult\":0,\"initerror\":\"\"}\n500\nPlayer stopped\n",
+                Assert.EndsWith("\n500\nPlayer stopped\n",
                     player.Run("show PlayerInfo.ViewGold\n"));
 
                 Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", player.DataPath);

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Dravetix.LocalServer;
 using Xunit;
 
@@ -11,16 +12,17 @@ namespace Game.Tests
         {
             using (var player = new PlayerRun())
             {
-                var output = player.Run("show Startup.Progress\n");
+                var output = player.Run("show Startup.Progress\nwait 2\n", 1.5f);
                 var last = -1;
-                foreach (var worker in new[] { "VerifyGameDoc", "VerifyGameVersionTask", "DownloadConfigTask", "CheckPatchTask", "DataPreloadTask", "DummyTask", "ChangeMenuTask_Loading", "ChangeMenuTask_Login" })
+                foreach (var worker in new[] { "VerifyGameDoc", "VerifyGameVersionTask", "DownloadConfigTask", "CheckPatchTask", "DataPreloadTask", "DummyTask", "StartLogin", "ChangeMenuTask_Loading", "ChangeMenuTask_MainMenu", "SceneLoadingTask" })
                 {
                     var at = output.IndexOf("Start next task " + worker);
                     Assert.True(at > last, worker + " in order:\n" + output);
                     last = at;
                 }
                 Assert.True(output.IndexOf("All done") > last, output);
-                Assert.EndsWith("1\nPlayer stopped\n", output);
+                var progress = output.Split('\n').First(line => !line.StartsWith("["));
+                Assert.InRange(float.Parse(progress, System.Globalization.CultureInfo.InvariantCulture), 0.5f, 0.99f);
             }
         }
 
@@ -59,8 +61,8 @@ namespace Game.Tests
             {
                 var output = player.Run("screen\nwait 0.5\nscreen\n", 1.3f);
                 Assert.Contains("State: Loading\n", output);
-                Assert.Contains("State: Loading > Login\n", output);
-                Assert.True(output.IndexOf("State: Loading\n") < output.IndexOf("State: Loading > Login\n"));
+                Assert.Contains("State: Loading > MainMenu\n", output);
+                Assert.True(output.IndexOf("State: Loading\n") < output.IndexOf("State: Loading > MainMenu\n"));
             }
         }
     }
