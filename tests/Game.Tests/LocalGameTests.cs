@@ -2,12 +2,11 @@ using System;
 using System.IO;
 using System.Linq;
 using Dravetix.IdleZombie;
-using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
 {
+    [Collection("InProcess")]
     public class LocalGameTests
     {
         [Fact]
@@ -18,16 +17,13 @@ namespace Game.Tests
                 Assert.EndsWith("\n500\nPlayer stopped\n",
                     player.Run("show PlayerInfo.ViewGold\n"));
 
-                Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", player.DataPath);
-                PlayerLoop.Reset();
-                Player.Scenes.Register();
-                SceneManager.LoadScene("Splash");
-                PlayerLoop.Run(3);
-                var bag = BagManager.Instance;
-                Assert.Equal(new[] { "Floor_Canteen", "Floor_Dorm", "Floor_Farm", "Floor_Landing", "Floor_Lobby", "Floor_Workshop" },
-                    bag.FloorItemModels.Values.Select(f => f.NestData.ItemID).OrderBy(id => id));
-                Assert.Equal(new[] { "Catherine", "Survivor_Lily", "Survivor_Tom" }, bag.CharacterItemModels.Keys.OrderBy(id => id));
-                PlayerLoop.Reset();
+                using (new InProcessGame(player.DataPath))
+                {
+                    var bag = BagManager.Instance;
+                    Assert.Equal(new[] { "Floor_Canteen", "Floor_Dorm", "Floor_Farm", "Floor_Landing", "Floor_Lobby", "Floor_Workshop" },
+                        bag.FloorItemModels.Values.Select(f => f.NestData.ItemID).OrderBy(id => id));
+                    Assert.Equal(new[] { "Catherine", "Survivor_Lily", "Survivor_Tom" }, bag.CharacterItemModels.Keys.OrderBy(id => id));
+                }
             }
         }
 
