@@ -32,6 +32,7 @@ namespace Player
                 c.sizeRange = new Vector2(5, 20);
                 c.distanceRange = new Vector2(10, 40);
                 c.focusDistance = 30;
+                c.freeDistance = true;
                 c.graphicRaycaster = new GraphicRaycaster[0];
             });
 
@@ -61,6 +62,7 @@ namespace Player
                 Create<SceneSwitchController>("SceneSwitchController").gameObject,
                 CreateTools());
             BuildHud();
+            BuildTutorial();
         }
 
         /// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Input: there is no keyboard, mouse or touch screen here, so nothing is ever pressed.
+// Stand-in for UnityEngine's Input: there is no keyboard, mouse or touch screen here, so nothing is ever pressed; fingers are on the screen only where a test puts them.
 using System;
 
 namespace UnityEngine
@@ -13,9 +13,20 @@ namespace UnityEngine
             get { return Vector3.zero; }
         }
 
+        private static Touch[] touches = new Touch[0];
+
+        /// <summary>
+        /// Stand-in extra (not in the engine): the fingers on the screen from now on, as the touch
+        /// screen would report them each frame; none lifts them all (PlayerLoop.Reset does too).
+        /// </summary>
+        public static void SetTouches(params Touch[] fingers)
+        {
+            touches = fingers ?? new Touch[0];
+        }
+
         public static int touchCount
         {
-            get { return 0; }
+            get { return touches.Length; }
         }
 
         public static bool GetMouseButtonDown(int button)
@@ -33,10 +44,13 @@ namespace UnityEngine
             return false;
         }
 
-        /// <summary>There are no touches, so every index is out of range.</summary>
         public static Touch GetTouch(int index)
         {
-            throw new ArgumentException("Index out of bounds.");
+            if (index < 0 || index >= touches.Length)
+            {
+                throw new ArgumentException("Index out of bounds.");
+            }
+            return touches[index];
         }
     }
 }

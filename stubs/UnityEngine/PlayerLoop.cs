@@ -55,7 +55,7 @@ namespace UnityEngine
 
         /// <summary>
         /// Starts again from nothing: destroys every scene object, drops coroutines, Invoke calls and
-        /// pending loads, sets time to 0, clears the quit flag and the PlayerPrefs and Resources caches.
+        /// pending loads and touches, sets time to 0, clears the quit flag and the PlayerPrefs and Resources caches.
         /// Scene builders, registered resources and prefabs stay.
         /// </summary>
         public static void Reset()
@@ -72,6 +72,7 @@ namespace UnityEngine
             Shader.ResetGlobals();
             Application.Reset();
             Screen.Reset();
+            Input.SetTouches();
             QuitRequested = false;
         }
 

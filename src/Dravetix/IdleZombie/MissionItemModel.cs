@@ -14,7 +14,7 @@ namespace Dravetix.IdleZombie
     /// Mission view model that wraps static mission data and, once known, the live mission message,
     /// and relays its changes as bindable property notifications.
     /// </summary>
-    public class MissionItemModel : BindableObject, System.IComparable, IMissionItemModel
+    public class MissionItemModel : BindableObject, System.IComparable, IMissionItemModel, IDynamicSizeViewItem
     {
         /// <summary>
         /// Declared in the same order as MissionState, because ViewState and ItemSizeIndex cast the

@@ -145,6 +145,12 @@ namespace Dravetix.IdleZombie
             vm = new MapViewModel();
             viewModelDictionary.Add(vm.ViewModel, vm);
 
+            vm = new GamePlayController();
+            viewModelDictionary.Add(vm.ViewModel, vm);
+
+            vm = new ItemUnlockDetailViewModel();
+            viewModelDictionary.Add(vm.ViewModel, vm);
+
             foreach (var item in behaviourViewModel)
             {
                 if (item is IViewModel viewmodel)

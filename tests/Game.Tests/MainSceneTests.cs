@@ -1,0 +1,201 @@
+using System;
+using System.IO;
+using System.Linq;
+using Dravetix.IdleZombie;
+using Dravetix.LocalServer;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The main scene: the building's floors, its survivors and its income, through the Player.
+    /// </summary>
+    public class MainSceneTests
+    {
+        /// <summary>
+        /// Starts a new game, then changes its save as the game would have left it.
+        /// </summary>
+        private static void EditSave(PlayerRun player, Action<JObject> edit)
+        {
+            player.Run(string.Empty);
+            var path = Path.Combine(player.DataPath, "PlayerSave.sav");
+            var save = SaveHelper.Load<JObject>(path, EncryptionService.Instance);
+            edit(save);
+            SaveHelper.Save(save, path, EncryptionService.Instance);
+        }
+
+        private static JObject Floor(JObject save, string itemID)
+        {
+            return (JObject)save["floors"].First(f => (string)f["itemID"] == itemID);
+        }
+
+        [Fact]
+        public void ClickSelectsAFloorAndShowsItsInfoAndAnotherClickMovesIt()
+        {
+            using (var player = new PlayerRun())
+            {
+                Assert.EndsWith("\nFloor_Canteen\nTrue\nFloor_Farm\nTrue\nPlayer stopped\n", player.Run(
+                    "click Floor_Canteen\nshow FloorViewModel.CurrentModel.ItemID\nshow MainMenuViewModel.ShowFloorInfo\n" +
+                    "click Floor_Farm\nshow FloorViewModel.CurrentModel.ItemID\nshow MainMenuViewModel.ShowFloorInfo\n"));
+            }
+        }
+
+        [Fact]
+        public void UpgradeTakesTheGoldASurvivorClimbsTheStairsToBuildAndTheLevelRisesAndIsSaved()
+        {
+            using (var player = new PlayerRun())
+            {
+                // The dorm is upstairs: built at once for 50 gold, the survivor climbs and works,
+                // then the next level costs 250 and is reached when the work is done.
+                var output = player.Run("click Floor_Dorm\ntap FloorViewModel.CurrentModel.UpgradeCommand\nshow PlayerInfo.ViewGold\nwait 10\n" +
+                    "show FloorViewModel.CurrentModel.CharacterModel.CurTaskType\nshow FloorViewModel.CurrentModel.CharacterModel.characterEntity.transform.position\n" +
+                    "wait 5\nshow FloorViewModel.CurrentModel.CharacterModel\ntap FloorViewModel.CurrentModel.UpgradeCommand\nwait 20\n" +
+                    "show FloorViewModel.CurrentModel.RealLevel\nshow PlayerInfo.ViewGold\n");
+                Assert.EndsWith("\n450\nBuild\n(7.6, 3.1, 0.0)\nnull\n1\n200\nPlayer stopped\n", output);
+                Assert.EndsWith("\n1\nPlayer stopped\n", player.Run("show FloorViewModel.CompletedItemModels.Count\n"));
+            }
+        }
+
+        [Fact]
+        public void UpgradeWithTooLittleGoldStartsNothing()
+        {
+            using (var player = new PlayerRun())
+            {
+                EditSave(player, save => save["gold"] = 10);
+                Assert.EndsWith("\n10\n-1\nNone\nPlayer stopped\n", player.Run("click Floor_Canteen\ntap FloorViewModel.CurrentModel.UpgradeCommand\nwait 6\n" +
+                    "show PlayerInfo.ViewGold\nshow FloorViewModel.CurrentModel.Level\nshow FloorViewModel.CurrentModel.floorEntity.UpgradeState\n"));
+            }
+        }
+
+        [Fact]
+        public void ClickOnAFinishedUpgradeSyncsTheLevelShowsThePropsAndOpensTheDescription()
+        {
+            using (var player = new PlayerRun())
+            {
+                EditSave(player, save => Floor(save, "Floor_Dorm")["realLevel"] = 1);
+                var output = player.Run("click Floor_Dorm_Props\nclick Floor_Dorm\nwait 1\nscreen\nshow FloorViewModel.ShowInfoModel.Level\nclick Floor_Dorm_Props\n");
+                Assert.Contains("click Floor_Dorm_Props: no such object\n", output);
+                Assert.Contains("MessageBox: BuildingDescMessageBox", output);
+                Assert.EndsWith("\n1\nclick Floor_Dorm_Props: nothing there takes a click\nPlayer stopped\n", output);
+            }
+        }
+
+        [Fact]
+        public void SurvivorCollectsTheIncomeOnceTheCooldownHasPassed()
+        {
+            using (var player = new PlayerRun())
+            {
+                EditSave(player, save =>
+                {
+                    save["tutorialFlag"] = (ulong)Dravetix.Data.ConditionTutorialStage.FloorFullState;
+                    Floor(save, "Floor_Farm")["level"] = 1;
+                    Floor(save, "Floor_Farm")["realLevel"] = 1;
+                });
+                var output = player.Run("wait 40\nshow PlayerInfo.ViewGold\nscreen\n");
+                Assert.Contains("\n530\n", output);
+                Assert.Contains("Text Value: +30\n", output);
+            }
+        }
+
+        [Fact]
+        public void FloorMenuShowsTheFirstStageFloorsAndItsCloseCommandPopsIt()
+        {
+            using (var player = new PlayerRun())
+            {
+                var output = player.Run("tap MainMenuViewModel.FloorMenuCommand\nscreen\nshow FloorViewModel.StageItemModels.Count\n" +
+                    "show FloorViewModel.CurItemModels.Count\ntap FloorViewModel.CloseCommand\nscreen\n");
+                Assert.Contains("State: Loading > MainMenu > FloorMenu\n", output);
+                Assert.Contains("\n2\n2\nState: Loading > MainMenu\n", output);
+            }
+        }
+
+        [Fact]
+        public void RedPointShowsWhileAFloorIsAffordableAndGoesWhenNoneIs()
+        {
+            using (var player = new PlayerRun())
+            {
+                EditSave(player, save => save["gold"] = 50);
+                Assert.EndsWith("\nBuildFloor\n0\nNone\nBuildFloor\nPlayer stopped\n", player.Run("show RedPointViewModel.PointValue\n" +
+                    "click Floor_Canteen\ntap FloorViewModel.CurrentModel.UpgradeCommand\nshow PlayerInfo.ViewGold\nshow RedPointViewModel.PointValue\n" +
+                    "click AddWoodButton\nshow RedPointViewModel.PointValue\n"));
+            }
+        }
+    }
+
+    /// <summary>
+    /// What the typed commands can't reach: the server's unlock of a survivor, and the camera's
+    /// drag and pinch.
+    /// </summary>
+    [Collection("InProcess")]
+    public class MainSceneInProcessTests
+    {
+        [Fact]
+        public void CharacterMenuListsTheSurvivorsInOrderAndAnUnlockOpensTheNewMemberBox()
+        {
+            // The bag is no engine object and outlives PlayerLoop.Reset: drop the survivors that a
+            // game run before in this process left in it, as the game's own reset does.
+            if (BagManager.Instance.InventoryMsg != null)
+            {
+                BagManager.Instance.ClearInstance();
+            }
+            using (var player = new PlayerRun())
+            using (new InProcessGame(player.DataPath, 6))
+            {
+                var commands = new Player.Commands(TextWriter.Null);
+                var survivors = ViewModelManager.Instance.GetViewModel<CharacterViewModel>();
+                commands.Execute("tap MainMenuViewModel.CharacterMenuCommand");
+                Assert.Equal(ScreenStates.CharacterMenu, ScreenManagerEx.Instance.GetPeekStateName());
+                Assert.Equal(new[] { "Survivor_Tom", "Survivor_Lily", "Catherine" }, survivors.CharacterModels.Select(c => c.NestData.ItemID));
+                commands.Execute("tap CharacterViewModel.CloseCommand");
+                Assert.Equal(ScreenStates.MainMenu, ScreenManagerEx.Instance.GetPeekStateName());
+
+                BagManager.Instance.CharacterItemModels["Catherine"].UnlockCharacter();
+                Assert.Equal(ScreenStates.NewMemberMessageBox, MessageBoxManager.Instance.CurrentOpenMSG);
+                Assert.True(survivors.CurrentModel.Unlocked);
+                Assert.Equal("Catherine", survivors.CurrentModel.NestData.ItemID);
+            }
+        }
+
+        [Fact]
+        public void CameraTurnsOnADragZoomsOnAPinchAndGlidesToAFocus()
+        {
+            using (var player = new PlayerRun())
+            using (new InProcessGame(player.DataPath, 6))
+            {
+                var controller = SceneCameraController.Instance;
+                var camera = controller.sceneCamera.transform;
+                var center = controller.focusCenter.position;
+                Assert.Equal(30, Vector3.Distance(camera.position, center), 3);
+
+                // A drag of 6 pixels to the right, as the EventSystem hands it to the object under
+                // the pointer, turns the camera by 20 degrees around the building.
+                var drag = new PointerEventData(EventSystem.current) { pointerCurrentRaycast = new RaycastResult { screenPosition = new Vector2(100, 100) } };
+                controller.GetComponent<IBeginDragHandler>().OnBeginDrag(drag);
+                drag.pointerCurrentRaycast = new RaycastResult { screenPosition = new Vector2(106, 100) };
+                controller.GetComponent<IDragHandler>().OnDrag(drag);
+                PlayerLoop.Frame();
+                controller.GetComponent<IEndDragHandler>().OnEndDrag(drag);
+                Assert.Equal(20, camera.rotation.eulerAngles.y, 2);
+                Assert.Equal(30, Vector3.Distance(camera.position, center), 3);
+
+                // Two fingers that come a pixel closer zoom out by 6 units.
+                Input.SetTouches(new Touch { position = new Vector2(100, 100), deltaPosition = new Vector2(0.5f, 0) },
+                    new Touch { position = new Vector2(200, 100), deltaPosition = new Vector2(-0.5f, 0) });
+                PlayerLoop.Frame();
+                Input.SetTouches();
+                Assert.Equal(36, Vector3.Distance(camera.position, center), 3);
+
+                controller.SetFocusTarget(new FocusTarget { duation = 1, targetAngle = new Vector3(10, 90, 0), targetDistance = 20 });
+                PlayerLoop.Run(0.5f);
+                Assert.InRange(camera.rotation.eulerAngles.y, 21, 89);
+                PlayerLoop.Run(1);
+                Assert.Equal(90, camera.rotation.eulerAngles.y, 2);
+                Assert.Equal(10, camera.rotation.eulerAngles.x, 2);
+                Assert.Equal(20, Vector3.Distance(camera.position, center), 3);
+            }
+        }
+    }
+}
