@@ -93,6 +93,8 @@ namespace Player
 
             Activate(floors.Values.Select(f => f.gameObject).ToArray());
             Activate(stair.gameObject, door.gameObject, manager.gameObject, characters.gameObject);
+            BuildLevelRewards(floors, door);
+            BuildLevelOutdoors(floors, door);
         }
 
         /// <summary>
