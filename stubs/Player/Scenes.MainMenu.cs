@@ -63,6 +63,7 @@ namespace Player
                 CreateTools());
             BuildHud();
             BuildTutorial();
+            BuildRewards(viewModels);
         }
 
         /// <summary>

@@ -7,6 +7,10 @@ namespace Player
 {
     public static partial class Scenes
     {
+        private static void BuildRewards(ViewModelManager viewModels)
+        {
+        }
+
         private static void BuildLevelRewards(Dictionary<string, FloorEntity> floors, Door door)
         {
         }
