@@ -135,12 +135,6 @@ namespace Game.Tests
         [Fact]
         public void CharacterMenuListsTheSurvivorsInOrderAndAnUnlockOpensTheNewMemberBox()
         {
-            // The bag is no engine object and outlives PlayerLoop.Reset: drop the survivors that a
-            // game run before in this process left in it, as the game's own reset does.
-            if (BagManager.Instance.InventoryMsg != null)
-            {
-                BagManager.Instance.ClearInstance();
-            }
             using (var player = new PlayerRun())
             using (new InProcessGame(player.DataPath, 6))
             {
