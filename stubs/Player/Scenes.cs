@@ -70,7 +70,7 @@ namespace Player
 
             // SceneLoadingTask starts the tutorial before the main scene loads: the manager is in the
             // first scene and stays (DontDestroyOnLoad).
-            var tutorial = Create<TutorialManager>("TutorialManager", c => c.tutorialConfigTables = new TutorialStageTable[0]);
+            var tutorial = CreateTutorialManager();
             Activate(masterServer.gameObject, menus.gameObject, tutorial.gameObject);
             foreach (var worker in workers)
             {

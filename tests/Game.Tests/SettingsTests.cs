@@ -1,4 +1,5 @@
 using System.Linq;
+using Dravetix.Data;
 using Dravetix.DataBinding;
 using Dravetix.IdleZombie;
 using Dravetix.Platform;
@@ -68,8 +69,10 @@ namespace Game.Tests
         public void HeldContinuousButtonRepeatsFasterAsItIsHeld()
         {
             using (var player = new PlayerRun())
-            using (new InProcessGame(player.DataPath))
             {
+                // Past the first tutorial stage: a held press is cancelled while a step is active.
+                TutorialTests.EditSave(player, save => save["tutorialFlag"] = (ulong)ConditionTutorialStage.FloorFullState);
+                using var game = new InProcessGame(player.DataPath);
                 var source = new CommandCounter();
                 BindUtility.AddSource(source, "Counter");
                 var button = new GameObject("Hold").AddComponent<ContinuousButton>();

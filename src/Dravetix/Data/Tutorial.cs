@@ -19,23 +19,21 @@ namespace Dravetix.Data
     }
 
     /// <summary>
-    /// The steps of the tutorial. The collect step is 7 and the base-floor step 9: callers cast
-    /// those numbers.
+    /// The steps of the tutorial's stages (Resources/Tutorial). The collect step is 7 and the
+    /// base-floor step 9: callers cast those numbers.
     /// </summary>
     public enum GuideStepType
     {
         None = 0,
         Intro = 1,
-        RotateCamera = 2,
-        SelectFloor = 3,
-        BuildFloor = 4,
-        UpgradeFloor = 5,
-        CompleteUpgrade = 6,
+        SystemUnlock = 2,
+        SurvivorMenu = 3,
+        SurvivorHint = 4,
+        KeepBuilding = 5,
+        IntroScene = 6,
         Collect = 7,
-        AddCharacter = 8,
+        AutoMatch = 8,
         BaseFloor = 9,
-        OpenMenu = 10,
-        AutoMatch = 11,
     }
 
     /// <summary>

@@ -49,7 +49,7 @@ namespace Dravetix.IdleZombie
         {
             if (mission == null)
                 return;
-            // Unlocked once the mission state reaches Success or beyond.
+            // Unlocked once the mission state reaches Completed or beyond.
             this.SetContentActive(mission.State >= Data.MissionState.Completed);
         }
 

@@ -1,0 +1,129 @@
+using System.IO;
+using System.Linq;
+using Dravetix.Data;
+using Dravetix.IdleZombie;
+using Dravetix.LocalServer;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The tutorial's stages from their tables, through the Player.
+    /// </summary>
+    public class TutorialTests
+    {
+        /// <summary>
+        /// Starts a new game, then changes its save as the game would have left it.
+        /// </summary>
+        internal static void EditSave(PlayerRun player, System.Action<JObject> edit)
+        {
+            player.Run(string.Empty);
+            var path = Path.Combine(player.DataPath, "PlayerSave.sav");
+            var save = SaveHelper.Load<JObject>(path, EncryptionService.Instance);
+            edit(save);
+            SaveHelper.Save(save, path, EncryptionService.Instance);
+        }
+
+        /// <summary>
+        /// A save whose first stage is done, as its collect leaves it: the stage's flag saved and
+        /// the collect's unlock mission complete.
+        /// </summary>
+        private static void FinishFirstStage(PlayerRun player)
+        {
+            EditSave(player, save =>
+            {
+                save["tutorialFlag"] = (ulong)ConditionTutorialStage.FloorFullState;
+                save["missions"]["1002"]["state"] = "Completed";
+            });
+        }
+
+        [Fact]
+        public void NewGameRunsTheFirstStageStepByStepOnThePlayersActionsAndSavesIt()
+        {
+            using (var player = new PlayerRun())
+            {
+                var output = player.Run("wait 2\nscreen\nwait 3\nclick TutorialHand\nclick TutorialContent\nwait 1.5\n" +
+                    "click TutorialHand\nwait 0.5\nshow FloorViewModel.CurrentModel.ItemID\n" +
+                    "tap FloorViewModel.CurrentModel.UpgradeCommand\nwait 15\ntap FloorViewModel.CurrentModel.UpgradeCommand\nwait 25\n" +
+                    "click Floor_Canteen\nwait 1\ntap MessageBox.YesCommand\nwait 11\nshow PlayerInfo.ViewGold\nclick TutorialHand\nwait 10\nshow PlayerInfo.ViewGold\n");
+                Assert.Contains("State: Loading > MainMenu\nText TutorialContentText: Zombies are everywhere. Build the canteen to feed your survivors!\n", output);
+                // The floor's step waits for the intro's answer, the collect for the player's tap
+                // once the canteen is built and its income ready.
+                Assert.Contains("click TutorialHand: no such object\n", output);
+                var steps = new[] { "Intro", "BaseFloor", "Collect" }.Select(step => output.IndexOf("newbie_guide {\"stepid\":\"" + step + "\"}")).ToArray();
+                Assert.True(steps[0] > 0 && steps[0] < steps[1] && steps[1] < steps[2], output);
+                Assert.Contains("\nFloor_Canteen\n", output);
+                Assert.Contains("\n350\n", output);
+                Assert.EndsWith("\n370\nPlayer stopped\n", output);
+
+                var save = SaveHelper.Load<JObject>(Path.Combine(player.DataPath, "PlayerSave.sav"), EncryptionService.Instance);
+                Assert.NotEqual(0UL, (ulong)save["tutorialFlag"] & (ulong)ConditionTutorialStage.FloorFullState);
+            }
+        }
+
+        [Fact]
+        public void AfterARestartTheSavedStageIsSkippedAndTheNextStarts()
+        {
+            using (var player = new PlayerRun())
+            {
+                FinishFirstStage(player);
+                var output = player.Run("wait 2\nscreen\n");
+                Assert.DoesNotContain("TutorialContentText", output);
+                // The unlock's description keeps its words together with no-break spaces.
+                Assert.Contains("MessageBox: SystemUnlockMessageBox | Survivors | " + "The survivors menu is open: see who works for you.".Replace(" ", "\u00A0") + " | Go", output);
+            }
+        }
+
+        [Fact]
+        public void UnlockAndHintPopupsOpenWithTheirStagesAndTheirAnswersMoveOn()
+        {
+            using (var player = new PlayerRun())
+            {
+                FinishFirstStage(player);
+                // The unlock's answer points at the unlocked button, whose menu brings the hint; the
+                // hint's answer brings the stage's dialogue once the main menu is back.
+                var output = player.Run("wait 2\ntap MessageBox.YesCommand\nwait 1.5\nclick TutorialHand\nwait 1\nscreen\n" +
+                    "tap MessageBox.YesCommand\ntap CharacterViewModel.CloseCommand\nwait 1\nscreen\n");
+                Assert.Contains("State: Loading > MainMenu > CharacterMenu\nMessageBox: TutorialHintMessageBox | Survivors | Survivors build the floors and collect their income.", output);
+                Assert.Contains("State: Loading > MainMenu > NewsMenu\n", output);
+            }
+        }
+    }
+
+    [Collection("InProcess")]
+    public class TutorialInProcessTests
+    {
+        [Fact]
+        public void StepWhoseItemIsMissingWaitsAndRunsOnceItRegisters()
+        {
+            using (var player = new PlayerRun())
+            {
+                // The canteen's upgrade is done but not yet taken: its props, which carry the
+                // collect step's item, show once the floor's step clicks it. The collect step waits
+                // for its item, then for its delay (the income's cooldown), showing nothing.
+                TutorialTests.EditSave(player, save => save["floors"].First(f => (string)f["itemID"] == "Floor_Canteen")["realLevel"] = 1);
+                using (new InProcessGame(player.DataPath, 5))
+                {
+                    var commands = new Player.Commands(TextWriter.Null);
+                    var tutorial = TutorialManager.Instance;
+                    commands.Execute("click TutorialContent");
+                    PlayerLoop.Run(1.5f);
+                    commands.Execute("click TutorialHand");
+                    Assert.True(tutorial.InTutorialStep(GuideStepType.Collect));
+                    Assert.False(tutorial.hand.activeSelf);
+
+                    PlayerLoop.Run(1);
+                    commands.Execute("tap MessageBox.YesCommand");
+                    PlayerLoop.Run(5);
+                    Assert.False(tutorial.hand.activeSelf);
+                    PlayerLoop.Run(6);
+                    Assert.True(tutorial.InTutorialStep(GuideStepType.Collect));
+                    Assert.True(tutorial.hand.activeSelf);
+                    Assert.True(tutorial.circleMask.activeSelf);
+                }
+            }
+        }
+    }
+}
