@@ -20,10 +20,12 @@ namespace Player
         private static void RegisterLevels()
         {
             SceneManager.RegisterScene("Level_1", () => BuildLevel(1, 1));
+            SceneManager.RegisterScene("Level_2", () => BuildLevel(2, 1));
             foreach (var name in SurvivorPrefabs)
             {
                 Resources.Register("Character/" + name, CreateSurvivor(name));
             }
+            RegisterOutdoors();
         }
 
         /// <summary>
@@ -63,6 +65,7 @@ namespace Player
             {
                 d.floorEntity = lobby;
                 d.openDuration = 2;
+                d.onStair = true;
                 d.pathPoints = new[]
                 {
                     CreatePoint("Doorway", d.transform, lobby.position + new Vector3(0, 0, -2)),
@@ -166,8 +169,7 @@ namespace Player
             entity.attackTool = CreateTool("AttackTool", model.transform);
             entity.workTool = CreateTool("Hammer", model.transform);
 
-            var helper = new GameObject("BranchNPC");
-            helper.transform.SetParent(prefab.transform, false);
+            var helper = prefab;
             var agent = helper.AddComponent<NavMeshAgent>();
             agent.enabled = false;
             var body = helper.AddComponent<Rigidbody>();

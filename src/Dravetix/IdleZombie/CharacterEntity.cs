@@ -357,14 +357,14 @@ namespace Dravetix.IdleZombie
                 return false;
             }
 
-            // During a move, stair points at the front are kept so the survivor does not leave a
-            // staircase halfway. The rest is dropped, and the current cell is put back as a ground
+            // During a move on a staircase, stair points at the front are kept so the survivor does
+            // not leave it halfway. The rest is dropped, and the current cell is put back as a ground
             // point before the new route.
             if (pathInfos.Count > 0)
             { 
                 //获取可用的路径
                 int count = 0;
-                for (int i = 0; i < pathInfos.Count; i++)
+                for (int i = 0; i < pathInfos.Count && posInfo.onStair; i++)
                 {
                     if (!pathInfos[i].onStair)
                         break;

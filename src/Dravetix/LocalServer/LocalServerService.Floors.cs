@@ -157,8 +157,8 @@ namespace Dravetix.LocalServer
             save.round = next.Round;
             save.floors = CreateFloors(save, next.Level, next.Round);
             SavePlayer();
-            PushInventory();
             PushPlayer();
+            PushInventory();
             Client.RaiseReplyLoadLevel(LevelResult.Success, save.level, save.round);
         }
 

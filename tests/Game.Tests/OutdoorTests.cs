@@ -1,0 +1,259 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Dravetix.IdleZombie;
+using Dravetix.LocalServer;
+using Newtonsoft.Json.Linq;
+using Unity.Entities;
+using Unity.GPUAnimation;
+using Unity.Transforms;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Outside the building: mushrooms, bagged zombies, the stranger to rescue and the evacuation,
+    /// through the Player, on a game whose tutorial is done.
+    /// </summary>
+    public class OutdoorTests
+    {
+        /// <summary>
+        /// Starts a new game, then sets its floors' levels (itemID, level) in the save, with the
+        /// tutorial done and no time away to pay for.
+        /// </summary>
+        internal static void EditSave(PlayerRun player, params (string itemID, int level)[] floors)
+        {
+            player.Run(string.Empty);
+            var path = Path.Combine(player.DataPath, "PlayerSave.sav");
+            var save = SaveHelper.Load<JObject>(path, EncryptionService.Instance);
+            save["tutorialFlag"] = ulong.MaxValue;
+            save["lastExitTime"] = null;
+            foreach (var (itemID, level) in floors)
+            {
+                var floor = save["floors"].First(f => (string)f["itemID"] == itemID);
+                floor["level"] = level;
+                floor["realLevel"] = level;
+                // No income falls due, so only outside rewards change the gold.
+                floor["lastCollectTime"] = new DateTime(2100, 1, 1);
+            }
+            SaveHelper.Save(save, path, EncryptionService.Instance);
+        }
+
+        [Fact]
+        public void ClickedMushroomIsFetchedBySurvivorWhoComesBackInAndIsPaid()
+        {
+            using (var player = new PlayerRun())
+            {
+                EditSave(player);
+                var output = player.Run("click Mushroom(Clone)\nwait 12\nclick Mushroom(Clone)\nwait 45\nshow PlayerInfo.ViewGold\nscreen\n");
+                Assert.Contains("click Mushroom(Clone): no such object\n", output);
+                Assert.Equal(1, CountOf(output, "Analytics melravan_game_play {\"name\":\"mush\""));
+                Assert.Contains("\n550\n", output);
+                Assert.Contains("Text Value: +50\n", output);
+            }
+        }
+
+        [Fact]
+        public void ClickedBaggedZombieIsBroughtDownBySurvivorAndPaid()
+        {
+            using (var player = new PlayerRun())
+            {
+                // Two floors built: only bagged zombies come (others wait for a third floor).
+                EditSave(player, ("Floor_Canteen", 0));
+                var output = player.Run("wait 8\nclick BagZombie/Bag\nwait 30\nshow PlayerInfo.ViewGold\nscreen\n");
+                Assert.DoesNotContain("click BagZombie/Bag:", output);
+                Assert.Equal(1, CountOf(output, "Analytics melravan_game_play {\"name\":\"kill\""));
+                Assert.Contains("\n580\n", output);
+                Assert.Contains("Text Value: +80\n", output);
+            }
+        }
+
+        [Fact]
+        public void SixthFloorBringsTheStrangerWhoIsFreedWalksInAndJoins()
+        {
+            using (var player = new PlayerRun())
+            {
+                EditSave(player, ("Floor_Landing", 0), ("Floor_Canteen", 0), ("Floor_Farm", 0), ("Floor_Workshop", 0));
+                var output = player.Run("click Catherine(Clone)/HelpTarget\nclick Floor_Dorm\ntap FloorViewModel.CurrentModel.UpgradeCommand\nwait 1\n" +
+                    "show PlayerInfo.PlayerMsg.LevelState.FloorCount\nclick Catherine(Clone)/HelpTarget\nwait 40\nscreen\nshow CharacterViewModel.CurrentModel.Unlocked\n");
+                Assert.Equal(1, CountOf(output, "click Catherine(Clone)/HelpTarget:"));
+                Assert.Contains("\n6\n", output);
+                Assert.Contains("MessageBox: NewMemberMessageBox", output);
+                Assert.Contains("Text Value: +10\n", output);
+                Assert.EndsWith("\nTrue\nPlayer stopped\n", output);
+            }
+        }
+
+        [Fact]
+        public void CompletedLevelEvacuatesByHelicopterAndLoadsTheNextLevel()
+        {
+            using (var player = new PlayerRun())
+            {
+                EditSave(player, ("Floor_Landing", 0), ("Floor_Canteen", 3), ("Floor_Farm", 3), ("Floor_Workshop", 3), ("Floor_Dorm", 3));
+                var output = player.Run("wait 3\nscreen\nwait 10\nscreen\ntap CharacterViewModel.EvacuateCommand\ntap MessageBox.YesCommand\nwait 40\nscreen\n" +
+                    "show PlayerInfo.PlayerMsg.LevelState.Level\nclick Floor_Canteen\nshow FloorViewModel.CurrentModel.Level\n");
+                Assert.Contains("State: Loading > MainMenu > NewsMenu\n", output);
+                Assert.Contains("MessageBox: EvacuateMessageBox", output);
+                Assert.Contains("Analytics melravan_game_Complete {\"name\":\"3\"}", output);
+                Assert.Contains("State: Loading > MainMenu > MapMenu\n", output);
+                Assert.EndsWith("\n2\n-1\nPlayer stopped\n", output);
+            }
+        }
+
+        private static int CountOf(string text, string part)
+        {
+            return text.Split(part).Length - 1;
+        }
+    }
+
+    /// <summary>
+    /// What the typed commands can't show: zombies roaming and chasing, turrets and the zombies'
+    /// GPU animation, and a survivor given a job on the way to the stairs.
+    /// </summary>
+    [Collection("InProcess")]
+    public class OutdoorInProcessTests
+    {
+        private static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+        }
+
+        private static ZombieController[] Zombies(bool gpu)
+        {
+            return UnityEngine.Object.FindObjectsOfType<ZombieController>().Where(z => z.useECS == gpu && z.zombieKinds == ZombieKinds.NormalZombie).ToArray();
+        }
+
+        [Fact]
+        public void ZombiesComeWithTheThirdFloorRoamAndChaseASurvivorOutside()
+        {
+            using (var player = new PlayerRun())
+            {
+                OutdoorTests.EditSave(player, ("Floor_Canteen", 0));
+                using (new InProcessGame(player.DataPath, 12))
+                {
+                    var commands = new Player.Commands(TextWriter.Null);
+                    Assert.Empty(Zombies(false));
+                    commands.Execute("click Floor_Farm");
+                    commands.Execute("tap FloorViewModel.CurrentModel.UpgradeCommand");
+                    PlayerLoop.Run(6);
+                    var zombies = Zombies(false);
+                    Assert.NotEmpty(zombies);
+                    var spawned = zombies.Select(z => z.transform.position).ToArray();
+                    PlayerLoop.Run(2);
+                    Assert.All(zombies.Zip(spawned), pair => Assert.True(Vector3.Distance(pair.First.transform.position, pair.Second) > 1));
+
+                    commands.Execute("click Mushroom(Clone)");
+                    var survivor = CharacterEntityController.Instance.characters.First(c => c.ActionQueue.Any(a => a.actionType == CharacterActionType.GetMushRoomReward));
+                    for (int i = 0; i < 1200 && survivor.pathState != PathState.Outside; i++)
+                    {
+                        PlayerLoop.Frame();
+                    }
+                    Assert.Equal(PathState.Outside, survivor.pathState);
+                    PlayerLoop.Run(0.5f);
+
+                    // A zombie two steps ahead of the survivor, facing it.
+                    var zombie = zombies.First(z => z);
+                    var ahead = survivor.transform.position + survivor.transform.forward * 2;
+                    zombie.transform.position = ahead;
+                    zombie.transform.rotation = Quaternion.LookRotation(survivor.transform.position - ahead);
+                    var gold = PlayerCharacter.Instance.Gold;
+                    PlayerLoop.Frame();
+                    PlayerLoop.Frame();
+                    Assert.True(zombie.exclamationPoint.activeSelf);
+                    Assert.InRange(Vector3.Distance(survivor.transform.position, zombie.GetComponent<UnityEngine.AI.NavMeshAgent>().destination), 0, 0.1f);
+                    // The survivor strikes it down as they meet.
+                    PlayerLoop.Run(3);
+                    Assert.False(zombie);
+                    Assert.True(PlayerCharacter.Instance.Gold >= gold + 20);
+                }
+            }
+        }
+
+        [Fact]
+        public void TurretShootsAZombieInRangeDeadAndItsGoldIsPaid()
+        {
+            using (var player = new PlayerRun())
+            {
+                OutdoorTests.EditSave(player, ("Floor_Landing", 0), ("Floor_Canteen", 1), ("Floor_Farm", 0));
+                using (new InProcessGame(player.DataPath, 10))
+                {
+                    var cannon = UnityEngine.Object.FindObjectOfType<Cannon>();
+                    Assert.Empty(Field<List<GameObject>>(cannon, "bulletList"));
+                    var zombie = Zombies(false).First();
+                    zombie.transform.position = cannon.transform.position + new Vector3(2, -3, -6);
+                    var gold = PlayerCharacter.Instance.Gold;
+                    PlayerLoop.Run(5);
+                    Assert.NotEmpty(Field<List<GameObject>>(cannon, "bulletList"));
+                    Assert.False(zombie);
+                    Assert.True(PlayerCharacter.Instance.Gold >= gold + 20);
+                    Assert.Contains(UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>(), t => t.name == "Value" && t.text == "+20");
+                }
+            }
+        }
+
+        [Fact]
+        public void GpuZombieClipAdvancesEachFrameAndChangesWithItsState()
+        {
+            using (var player = new PlayerRun())
+            {
+                OutdoorTests.EditSave(player, ("Floor_Canteen", 0), ("Floor_Farm", 0));
+                using (new InProcessGame(player.DataPath, 4))
+                {
+                    var manager = World.DefaultGameObjectInjectionWorld.EntityManager;
+                    ZombieController zombie = null;
+                    for (int i = 0; i < 1200 && zombie == null; i++)
+                    {
+                        PlayerLoop.Frame();
+                        zombie = Zombies(true).FirstOrDefault();
+                    }
+                    var entity = Field<Entity>(zombie.GetComponent<EcsAnimator>(), "entity");
+                    // Spawned idle; its first update walks it on patrol.
+                    Assert.Equal(ZombieController.ECS_Idle, manager.GetComponentData<GPUAnimationState>(entity).AnimationClipIndex);
+                    PlayerLoop.Frame();
+                    var state = manager.GetComponentData<GPUAnimationState>(entity);
+                    Assert.Equal((ZombieController.ECS_Walk, 0f), (state.AnimationClipIndex, state.Time));
+                    PlayerLoop.Frame();
+                    PlayerLoop.Frame();
+                    Assert.Equal(2 / 60f, manager.GetComponentData<GPUAnimationState>(entity).Time, 4);
+                    Assert.Equal(zombie.transform.position, (Vector3)manager.GetComponentData<Translation>(entity).Value);
+
+                    zombie.OnDamage();
+                    PlayerLoop.Frame();
+                    state = manager.GetComponentData<GPUAnimationState>(entity);
+                    Assert.Equal((ZombieController.ECS_Die, 0f), (state.AnimationClipIndex, state.Time));
+                    PlayerLoop.Run(1);
+                    Assert.Equal(1, manager.GetComponentData<GPUAnimationState>(entity).Time, 3);
+                    PlayerLoop.Run(1.1f);
+                    Assert.False(manager.Exists(entity));
+                }
+            }
+        }
+
+        [Fact]
+        public void SurvivorGivenAJobOnItsWayToTheStairsStillGetsThere()
+        {
+            using (var player = new PlayerRun())
+            {
+                OutdoorTests.EditSave(player, ("Floor_Landing", 0));
+                using (new InProcessGame(player.DataPath, 4))
+                {
+                    // A survivor about to step on the stairs, not on them yet.
+                    CharacterEntity survivor = null;
+                    for (int i = 0; i < 6000 && survivor == null; i++)
+                    {
+                        PlayerLoop.Frame();
+                        survivor = CharacterEntityController.Instance.characters.FirstOrDefault(c =>
+                            Field<List<PathPosInfo>>(c, "pathInfos").FirstOrDefault()?.onStair == true && !Field<PathPosInfo>(c, "posInfo").onStair);
+                    }
+                    Assert.NotNull(survivor);
+                    survivor.Evacuate();
+                    PlayerLoop.Run(15);
+                    Assert.False(survivor.gameObject.activeSelf);
+                }
+            }
+        }
+    }
+}
