@@ -1,4 +1,5 @@
-// Stand-in for the ads service: every video is available and plays to its end at once.
+// Stand-in for the ads service: every video is available and plays to its end at once; its end is
+// told on the next frame, as an ad network calls back once the video has closed.
 using System;
 using UnityEngine;
 
@@ -37,13 +38,19 @@ namespace Dravetix.Service
         }
 
         /// <summary>
-        /// Plays the ad of that scene; it has played to its end when this returns, and the callback
-        /// has had Success.
+        /// Plays the ad of that scene to its end at once; the callback has Success on the next
+        /// frame (after its Update), not inside this call.
         /// </summary>
         public void ShowImmediately(string adSceneID, AdsType adsType, Action<AdsResult> callback)
         {
             Debug.LogFormat("Ad {0} ({1}) played", adSceneID, adsType);
-            callback?.Invoke(AdsResult.Success);
+            Action closed = null;
+            closed = () =>
+            {
+                PlayerLoop.AfterUpdate -= closed;
+                callback?.Invoke(AdsResult.Success);
+            };
+            PlayerLoop.AfterUpdate += closed;
         }
     }
 }

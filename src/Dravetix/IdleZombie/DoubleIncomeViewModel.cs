@@ -7,8 +7,8 @@ using UnityEngine;
 namespace Dravetix.IdleZombie
 {
     /// <summary>
-    /// Shows the remaining double-income time and, while the buff is active, adds a scalar of 1 to
-    /// the ability values through Modify.
+    /// Shows the remaining double-income time and, while the buff is active, adds a buff of 1 to
+    /// the floors' output (BuildingOut) through Modify.
     /// </summary>
     public class DoubleIncomeViewModel : BindableObject, IViewModel, IDataModifier
     {
@@ -186,7 +186,7 @@ namespace Dravetix.IdleZombie
         {
             if (isDoubleIncome)
             {
-                modifyFunc(1, ModifyDataType.Scalar, AbilityOperation.Add, "Buff");
+                modifyFunc(1, ModifyDataType.BuildingOut, AbilityOperation.Add, "Buff");
             }
         }
     }

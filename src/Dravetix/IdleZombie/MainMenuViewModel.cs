@@ -88,6 +88,7 @@ namespace Dravetix.IdleZombie
             UIItemFlyManager.Instance.ItemReachTarget += RefreshView;
 
             lastShow = TimeUtility.Now();
+            UpdateMono.RegisterUpdate(ViewModel, Update, TimeSpan.Zero);
             ScreenManagerEx.Instance.RegisterStateEvent(ScreenStates.MainMenu, OnEnterMainScene, OnExitMainScene);
             ClientService.Instance.ReplyClaimAdRewardEvent += Instance_ReplyClaimAdRewardEvent;
         }
@@ -106,6 +107,7 @@ namespace Dravetix.IdleZombie
                 ScreenManagerEx.Instance.UnregisterStateEvent(ScreenStates.MainMenu, OnEnterMainScene, OnExitMainScene);
             }
 
+            UpdateMono.UnegisterUpdate(ViewModel);
             ClientService.Instance.ReplyClaimAdRewardEvent -= Instance_ReplyClaimAdRewardEvent;
         }
 
@@ -157,13 +159,13 @@ namespace Dravetix.IdleZombie
             {
                 return;
             }
-            // The prompt opens with the dummy args and showInterstitial is cleared at once, so the
-            // prompt opens only once per timer period.
+            // showInterstitial is cleared at once, so the prompt opens only once per timer period;
+            // its answer shows the interstitial.
             if (showInterstitial)
             {
                 MessageBoxManager.MessageBoxArgs msgBoxArgs = new MessageBoxManager.MessageBoxArgs();
                 msgBoxArgs.resultCallback = ShowIntersitial;
-                MessageBoxManager.Instance.Open(ScreenStates.InterstitialAdsMessageBox, ScreenStates.DummyMsgboxArgs);
+                MessageBoxManager.Instance.Open(ScreenStates.InterstitialAdsMessageBox, msgBoxArgs);
                 showInterstitial = false;
             }
             else

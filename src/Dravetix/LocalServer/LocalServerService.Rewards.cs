@@ -64,8 +64,9 @@ namespace Dravetix.LocalServer
         }
 
         /// <summary>
-        /// Claims the offline income: as it is, doubled for an ad (OfflineAdScale), or bought
-        /// with diamonds (OfflineBuyPrice, OfflineBuyScale).
+        /// Claims the offline income: as it is, doubled for the offline reward's ad
+        /// (OfflineAdScale; the ad plays first and counts as a view of it), or bought with
+        /// diamonds (OfflineBuyPrice, OfflineBuyScale).
         /// </summary>
         public void ClaimOfflineGold(OfflineRewardState rewardState)
         {
@@ -82,8 +83,28 @@ namespace Dravetix.LocalServer
                 case OfflineRewardState.NormalReward:
                     break;
                 case OfflineRewardState.AdReward:
-                    gold *= config.OfflineAdScale;
-                    break;
+                    var adData = Data.GetAdvertisementItemData(AdCategory.OfflineReward);
+                    var ad = GetAdSave(adData, TimeUtility.Now());
+                    if (adData.EnableDailyCount && ad.viewCount >= adData.DailyCount)
+                    {
+                        Client.RaiseReplyClaimOfflineGold(OfflineRewardResult.NoReward, rewardState, 0);
+                        return;
+                    }
+                    AdvertisementManager.Instance.ShowImmediately(adData.AdSceneID, adData.ItemAdsType, result =>
+                    {
+                        if (result != AdsResult.Success || pendingOfflineGold <= 0)
+                        {
+                            Client.RaiseReplyClaimOfflineGold(OfflineRewardResult.NoReward, rewardState, 0);
+                            return;
+                        }
+                        long doubled = pendingOfflineGold * config.OfflineAdScale;
+                        save.gold += doubled;
+                        pendingOfflineGold = 0;
+                        offlineStart = null;
+                        CompleteAdView(adData, ad, new ViewAdReplyMessage { Category = adData.Category });
+                        Client.RaiseReplyClaimOfflineGold(OfflineRewardResult.Success, rewardState, doubled);
+                    });
+                    return;
                 case OfflineRewardState.BuyReward:
                     if (save.diamond < config.OfflineBuyPrice)
                     {

@@ -332,7 +332,7 @@ namespace Dravetix.LocalServer
 
         /// <summary>
         /// Counts progress on every accepted mission of the KPI and completes those that reach
-        /// their target. Returns whether any mission changed.
+        /// their target, giving their rewards. Returns whether any mission changed.
         /// </summary>
         private bool AddProgress(KPIType type, long amount)
         {
@@ -349,6 +349,7 @@ namespace Dravetix.LocalServer
                 if (done)
                 {
                     mission.state = MissionState.Completed;
+                    GiveRewards(data.Rewards, new List<Reward>());
                 }
                 changed = true;
             }

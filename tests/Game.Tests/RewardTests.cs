@@ -1,0 +1,302 @@
+using System;
+using System.IO;
+using System.Reflection;
+using Dravetix.IdleZombie;
+using Dravetix.LocalServer;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The rewards: ads, offline income, double income, airdrops, missions and the main menu's
+    /// commands, through the Player.
+    /// </summary>
+    public class RewardTests
+    {
+        /// <summary>Every stage of ConditionTutorialStage: the tutorial is done.</summary>
+        private const ulong TutorialDone = 127;
+
+        /// <summary>
+        /// Starts a new game, then changes its save as the game would have left it, the tutorial
+        /// done.
+        /// </summary>
+        internal static void EditSave(PlayerRun player, Action<JObject> edit)
+        {
+            player.Run(string.Empty);
+            var save = LoadSave(player);
+            save["tutorialFlag"] = TutorialDone;
+            edit(save);
+            SaveHelper.Save(save, Path.Combine(player.DataPath, "PlayerSave.sav"), EncryptionService.Instance);
+        }
+
+        private static JObject LoadSave(PlayerRun player)
+        {
+            return SaveHelper.Load<JObject>(Path.Combine(player.DataPath, "PlayerSave.sav"), EncryptionService.Instance);
+        }
+
+        internal static void SetLevel(JObject save, string itemID, int level)
+        {
+            foreach (var floor in save["floors"])
+            {
+                if ((string)floor["itemID"] == itemID)
+                {
+                    floor["level"] = floor["realLevel"] = level;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The farm earns 30 every 12 s, half of it offline: 9000 for the 2 hours that count of
+        /// 3 hours away.
+        /// </summary>
+        private static void AwayThreeHours(JObject save)
+        {
+            SetLevel(save, "Floor_Farm", 1);
+            save["lastExitTime"] = DateTime.Now.AddHours(-3);
+        }
+
+        [Fact]
+        public void AdClaimPlaysTheAdUnderTheWaitMaskAndPaysItsReward()
+        {
+            using (var player = new PlayerRun())
+            {
+                EditSave(player, save => { });
+                var output = player.Run("tap MainMenuViewModel.DoubleIncomeCommand\ntap DoubleIncomeViewModel.AdvertisementItem.ClaimCommand\nscreen\n" +
+                    "wait 0.1\nscreen\nshow DoubleIncomeViewModel.IsDoubleIncome\nshow AdvertisementViewModel.CurrentItem.ViewCountDesc\n");
+                Assert.Contains("[Log] Ad DoubleIncome (Nothing) played\nState: Loading > MainMenu\nPanels: MaskMessageBox\nMessageBox: DoubleIncomeMessageBox", output);
+                Assert.Contains("State: Loading > MainMenu\nText GoldText", output);
+                Assert.EndsWith("\nTrue\n1/5\nPlayer stopped\n", output);
+                Assert.InRange(((DateTime)LoadSave(player)["doubleIncomeDate"] - DateTime.Now).TotalMinutes, 29, 31);
+            }
+        }
+
+        [Fact]
+        public void AdPastItsDailyCountIsRefusedWithAToast()
+        {
+            using (var player = new PlayerRun())
+            {
+                EditSave(player, save =>
+                {
+                    var ad = save["ads"]["Ad_DoubleIncome"];
+                    ad["viewCount"] = ad["totalViewCount"] = 5;
+                    ad["lastViewTime"] = DateTime.Now;
+                    ad["startTime"] = DateTime.Now.AddHours(-1);
+                });
+                var output = player.Run("tap MainMenuViewModel.DoubleIncomeCommand\ntap DoubleIncomeViewModel.AdvertisementItem.ClaimCommand\nwait 0.1\nscreen\n" +
+                    "show DoubleIncomeViewModel.IsDoubleIncome\n");
+                Assert.DoesNotContain("played", output);
+                Assert.Contains("Text Toast 0: No more ads today.\n", output);
+                Assert.EndsWith("\nFalse\nPlayer stopped\n", output);
+            }
+        }
+
+        [Fact]
+        public void OfflineIncomeBoxShowsTheGoldOfTheTimeAwayAndItsFreeClaimAddsIt()
+        {
+            using (var player = new PlayerRun())
+            {
+                EditSave(player, AwayThreeHours);
+                var output = player.Run("wait 0.1\nscreen\ntap OfflineIncomeViewModel.BuyOfflineIncome\nshow MessageBox.CurrentOpenMSG\n" +
+                    "tap OfflineIncomeViewModel.NormalOfflineIncome\nshow MessageBox.CurrentOpenMSG\nshow PlayerInfo.ViewGold\n");
+                Assert.Contains("MessageBox: OfflineIncomeMessageBox", output);
+                Assert.Contains("Text OfflineGoldText: 9000\nText OfflineTimeText: Offline for 3h 0m", output);
+                Assert.EndsWith("\nOfflineIncomeMessageBox\nnull\n9500\nPlayer stopped\n", output);
+            }
+        }
+
+        [Fact]
+        public void OfflineAdClaimPlaysItsAdCountsItAndDoublesTheGold()
+        {
+            using (var player = new PlayerRun())
+            {
+                EditSave(player, AwayThreeHours);
+                var output = player.Run("wait 0.1\ntap OfflineIncomeViewModel.AdOfflineIncome\nshow PlayerInfo.ViewGold\nwait 0.1\nshow PlayerInfo.ViewGold\n");
+                Assert.EndsWith("[Log] Ad OfflineReward (Nothing) played\n500\n18500\nPlayer stopped\n", output);
+                Assert.Equal(1, (int)LoadSave(player)["ads"]["Ad_OfflineReward"]["viewCount"]);
+            }
+        }
+
+        [Fact]
+        public void OfflineDiamondClaimTakesAHundredAndTriplesTheGold()
+        {
+            using (var player = new PlayerRun())
+            {
+                EditSave(player, save =>
+                {
+                    AwayThreeHours(save);
+                    save["diamond"] = 150;
+                });
+                Assert.EndsWith("\n27500\n50\nPlayer stopped\n", player.Run("wait 0.1\ntap OfflineIncomeViewModel.BuyOfflineIncome\n" +
+                    "show PlayerInfo.ViewGold\nshow PlayerInfo.ViewDiamond\n"));
+            }
+        }
+
+        [Fact]
+        public void DoubleIncomeAdDoublesTheFloorsIncomeAndTheBoxShowsTheTimeLeft()
+        {
+            using (var player = new PlayerRun())
+            {
+                EditSave(player, save => SetLevel(save, "Floor_Farm", 1));
+                var output = player.Run("tap MainMenuViewModel.DoubleIncomeCommand\ntap DoubleIncomeViewModel.AdvertisementItem.ClaimCommand\n" +
+                    "wait 40\nshow PlayerInfo.ViewGold\ntap MainMenuViewModel.DoubleIncomeCommand\nwait 0.1\nscreen\n");
+                Assert.Contains("\n560\n", output);
+                Assert.Contains("Text Value: +60\n", output);
+                Assert.Contains("Text DoubleIncomeTimeText: 29m 2", output);
+            }
+        }
+
+        [Fact]
+        public void DoubleIncomeEndsWhenItsTimeRunsOut()
+        {
+            using (var player = new PlayerRun())
+            {
+                EditSave(player, save =>
+                {
+                    SetLevel(save, "Floor_Farm", 1);
+                    save["doubleIncomeDate"] = DateTime.Now.AddSeconds(20);
+                });
+                Assert.EndsWith("\n60\nTrue\n30\nFalse\nPlayer stopped\n", player.Run("click Floor_Farm\nshow FloorViewModel.CurrentModel.AttributeIncome\n" +
+                    "show DoubleIncomeViewModel.IsDoubleIncome\nwait 22\nshow FloorViewModel.CurrentModel.AttributeIncome\nshow DoubleIncomeViewModel.IsDoubleIncome\n"));
+            }
+        }
+
+        [Fact]
+        public void AirdropLandsAndItsFreeClaimPaysTheRewardAndRemovesTheBag()
+        {
+            using (var player = new PlayerRun())
+            {
+                // With two floors standing a bag falls 30 s after the level loads, 10 m at 2 m/s².
+                EditSave(player, save => SetLevel(save, "Floor_Canteen", 0));
+                var output = player.Run("wait 30\nclick GiftBag(Clone)\nshow MessageBox.CurrentOpenMSG\nwait 5\nclick GiftBag(Clone)\nwait 0.1\nscreen\n" +
+                    "tap FreeGoodsViewModel.FreeGetCommand\nwait 0.1\nshow PlayerInfo.ViewGold\nclick GiftBag(Clone)\n");
+                Assert.Contains("\nnull\n", output);
+                Assert.Contains("MessageBox: FreeGoodsMessageBox", output);
+                Assert.Contains("Text AirdropRewardText: 100\nText AirdropDiamondText: 10\n", output);
+                Assert.EndsWith("\n600\nclick GiftBag(Clone): no such object\nPlayer stopped\n", output);
+            }
+        }
+
+        [Fact]
+        public void AirdropClaimedForDiamondsPaysThreeTimes()
+        {
+            using (var player = new PlayerRun())
+            {
+                EditSave(player, save => SetLevel(save, "Floor_Canteen", 0));
+                Assert.EndsWith("\n800\n40\nPlayer stopped\n", player.Run("wait 35\nclick GiftBag(Clone)\ntap FreeGoodsViewModel.CostDiamondCommand\n" +
+                    "wait 0.1\nshow PlayerInfo.ViewGold\nshow PlayerInfo.ViewDiamond\n"));
+            }
+        }
+
+        [Fact]
+        public void PlayingAdvancesTheMissionsAndAFinishedOneShowsItsRedPointAndPaysItsReward()
+        {
+            using (var player = new PlayerRun())
+            {
+                // One more collect finishes the banker's 10 (500 gold); a first build counts for
+                // the architect's 5 floors.
+                EditSave(player, save =>
+                {
+                    SetLevel(save, "Floor_Farm", 1);
+                    save["missions"]["2002"]["currentValue"] = 9;
+                });
+                var output = player.Run("screen\nclick Floor_Canteen\ntap FloorViewModel.CurrentModel.UpgradeCommand\nwait 40\nshow PlayerInfo.ViewGold\nscreen\n");
+                Assert.Equal(1, output.Split("MissionRedPointNumber").Length - 1);
+                Assert.Contains("\n980\n", output);
+                Assert.Contains("Text MissionRedPointNumber: 1\n", output);
+                var missions = LoadSave(player)["missions"];
+                Assert.Equal("Accept 1", $"{missions["2001"]["state"]} {missions["2001"]["currentValue"]}");
+                Assert.Equal("Completed 10", $"{missions["2002"]["state"]} {missions["2002"]["currentValue"]}");
+            }
+        }
+
+        [Fact]
+        public void MainMenuCommandsOpenTheirBoxesAndMenusAndClosingGoesBack()
+        {
+            using (var player = new PlayerRun())
+            {
+                EditSave(player, save => { });
+                var output = player.Run("tap MainMenuViewModel.SettingCommand\nshow MessageBox.CurrentOpenMSG\ntap GameSettingViewModel.CloseCommand\n" +
+                    "tap MainMenuViewModel.DoubleIncomeCommand\nshow MessageBox.CurrentOpenMSG\ntap DoubleIncomeViewModel.CloseCommand\nshow MessageBox.CurrentOpenMSG\n" +
+                    "tap MainMenuViewModel.BuildProgressCommand\nscreen\n");
+                Assert.Contains("\nSettingMessageBox\nDoubleIncomeMessageBox\nnull\nState: Loading > MainMenu > BuildProgressMenu\nText", output);
+            }
+        }
+
+        [Fact]
+        public void InterstitialOffersItsAdEveryFiveMinutesAndItsRewardPopsUp()
+        {
+            using (var player = new PlayerRun())
+            {
+                EditSave(player, save => { });
+                var output = player.Run("wait 295\nshow MessageBox.CurrentOpenMSG\nwait 5\nshow MessageBox.CurrentOpenMSG\ntap MessageBox.YesCommand\nwait 0.1\n" +
+                    "screen\ntap MessageBox.YesCommand\nshow PlayerInfo.ViewGold\n");
+                Assert.Contains("\nnull\nInterstitialAdsMessageBox\n[Log] Ad DefaultInterstitial (Nothing) played\n", output);
+                Assert.Contains("MessageBox: RewardMessageBox |  | 100 |  | \n", output);
+                Assert.EndsWith("\n600\nPlayer stopped\n", output);
+            }
+        }
+    }
+
+    /// <summary>
+    /// What the typed commands can't reach: a dialogue that the game's code opens, and a return
+    /// to the game after time away.
+    /// </summary>
+    [Collection("InProcess")]
+    public class RewardInProcessTests
+    {
+        [Fact]
+        public void DialogueShowsEachPartOnContinueOrItsTimerThenEndsAndCallsBack()
+        {
+            using (var player = new PlayerRun())
+            {
+                RewardTests.EditSave(player, save => { });
+                using (new InProcessGame(player.DataPath))
+                {
+                    var screen = new StringWriter();
+                    var commands = new Player.Commands(screen);
+                    var dialogue = ViewModelManager.Instance.GetViewModel<DialogueViewModel>();
+                    bool ended = false;
+                    Assert.True(dialogue.OpenNewsMenu("Evacuate_1", () => ended = true));
+                    commands.Execute("wait 1");
+                    commands.Execute("screen");
+                    Assert.Contains("State: Loading > MainMenu > NewsMenu\n", screen.ToString());
+                    Assert.Contains("Text SpeakerText: Pilot\nText DialogueText: The building is finished. The helicopter is on its way!\n", screen.ToString());
+
+                    // A continue moves on at once and starts the next part's 3 s again.
+                    commands.Execute("tap DialogueViewModel.CurrentItemModel.ContinueCommand");
+                    Assert.Equal("Tom: Get everyone to the roof.", $"{dialogue.CurrentItemModel.CurrentModel.Name}: {dialogue.CurrentItemModel.DialogueContent}");
+                    PlayerLoop.Run(2.5f);
+                    Assert.Equal("Get everyone to the roof.", dialogue.CurrentItemModel.DialogueContent);
+                    PlayerLoop.Run(1);
+                    Assert.Equal("We are leaving this town.", dialogue.CurrentItemModel.DialogueContent);
+                    Assert.False(ended);
+                    commands.Execute("tap DialogueViewModel.CurrentItemModel.ContinueCommand");
+                    Assert.True(ended);
+                    Assert.Equal(ScreenStates.MainMenu, ScreenManagerEx.Instance.GetPeekStateName());
+                }
+            }
+        }
+
+        [Fact]
+        public void ReturningAfterMoreThanFiveMinutesAwayOpensTheOfflineIncomeBox()
+        {
+            using (var player = new PlayerRun())
+            {
+                RewardTests.EditSave(player, save => RewardTests.SetLevel(save, "Floor_Farm", 1));
+                using (new InProcessGame(player.DataPath))
+                {
+                    // As the engine tells of the app going to the background and coming back.
+                    var pause = typeof(SceneSwitchController).GetMethod("OnApplicationPause", BindingFlags.NonPublic | BindingFlags.Instance);
+                    pause.Invoke(SceneSwitchController.Instance, new object[] { true });
+                    PlayerLoop.Run(301);
+                    pause.Invoke(SceneSwitchController.Instance, new object[] { false });
+                    PlayerLoop.Run(0.5f);
+                    Assert.Equal(ScreenStates.OfflineIncomeMessageBox, MessageBoxManager.Instance.CurrentOpenMSG);
+                    Assert.Equal("376", ViewModelManager.Instance.GetViewModel<OfflineIncomeViewModel>().OfflineGold);
+                }
+            }
+        }
+    }
+}
