@@ -32,7 +32,7 @@ namespace Game.Tests
         {
             using (var player = new PlayerRun())
             {
-                Assert.Contains("500\n10500\n", player.Run("show PlayerInfo.ViewGold\nclick AddWoodButton\nshow PlayerInfo.ViewGold\n"));
+                Assert.Contains("500\n10500\n", player.Run("show PlayerInfo.ViewGold\nclick AddWoodButton\nwait 0.1\nshow PlayerInfo.ViewGold\n"));
                 Assert.Contains("All done", player.Run(string.Empty));
                 Assert.EndsWith("10500\nPlayer stopped\n", player.Run("show PlayerInfo.ViewGold\n"));
             }

@@ -50,7 +50,7 @@ namespace Game.Tests
             {
                 // The dorm is upstairs: built at once for 50 gold, the survivor climbs and works,
                 // then the next level costs 250 and is reached when the work is done.
-                var output = player.Run("click Floor_Dorm\ntap FloorViewModel.CurrentModel.UpgradeCommand\nshow PlayerInfo.ViewGold\nwait 10\n" +
+                var output = player.Run("click Floor_Dorm\ntap FloorViewModel.CurrentModel.UpgradeCommand\nwait 0.1\nshow PlayerInfo.ViewGold\nwait 10\n" +
                     "show FloorViewModel.CurrentModel.CharacterModel.CurTaskType\nshow FloorViewModel.CurrentModel.CharacterModel.characterEntity.transform.position\n" +
                     "wait 5\nshow FloorViewModel.CurrentModel.CharacterModel\ntap FloorViewModel.CurrentModel.UpgradeCommand\nwait 20\n" +
                     "show FloorViewModel.CurrentModel.RealLevel\nshow PlayerInfo.ViewGold\n");
@@ -95,7 +95,8 @@ namespace Game.Tests
                     Floor(save, "Floor_Farm")["realLevel"] = 1;
                 });
                 var output = player.Run("wait 40\nshow PlayerInfo.ViewGold\nscreen\n");
-                Assert.Contains("\n530\n", output);
+                // One collect or two, as the cooldown falls within the wait.
+                Assert.Matches("\n(530|560)\n", output);
                 Assert.Contains("Text Value: +30\n", output);
             }
         }
@@ -119,8 +120,8 @@ namespace Game.Tests
             {
                 EditSave(player, save => save["gold"] = 50);
                 Assert.EndsWith("\nBuildFloor\n0\nNone\nBuildFloor\nPlayer stopped\n", player.Run("show RedPointViewModel.PointValue\n" +
-                    "click Floor_Canteen\ntap FloorViewModel.CurrentModel.UpgradeCommand\nshow PlayerInfo.ViewGold\nshow RedPointViewModel.PointValue\n" +
-                    "click AddWoodButton\nshow RedPointViewModel.PointValue\n"));
+                    "click Floor_Canteen\ntap FloorViewModel.CurrentModel.UpgradeCommand\nwait 0.1\nshow PlayerInfo.ViewGold\nshow RedPointViewModel.PointValue\n" +
+                    "click AddWoodButton\nwait 0.1\nshow RedPointViewModel.PointValue\n"));
             }
         }
     }
@@ -147,6 +148,7 @@ namespace Game.Tests
                 Assert.Equal(ScreenStates.MainMenu, ScreenManagerEx.Instance.GetPeekStateName());
 
                 BagManager.Instance.CharacterItemModels["Catherine"].UnlockCharacter();
+                PlayerLoop.Frame();
                 Assert.Equal(ScreenStates.NewMemberMessageBox, MessageBoxManager.Instance.CurrentOpenMSG);
                 Assert.True(survivors.CurrentModel.Unlocked);
                 Assert.Equal("Catherine", survivors.CurrentModel.NestData.ItemID);

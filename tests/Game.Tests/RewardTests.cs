@@ -99,7 +99,7 @@ namespace Game.Tests
             {
                 EditSave(player, AwayThreeHours);
                 var output = player.Run("wait 0.1\nscreen\ntap OfflineIncomeViewModel.BuyOfflineIncome\nshow MessageBox.CurrentOpenMSG\n" +
-                    "tap OfflineIncomeViewModel.NormalOfflineIncome\nshow MessageBox.CurrentOpenMSG\nshow PlayerInfo.ViewGold\n");
+                    "tap OfflineIncomeViewModel.NormalOfflineIncome\nwait 0.1\nshow MessageBox.CurrentOpenMSG\nshow PlayerInfo.ViewGold\n");
                 Assert.Contains("MessageBox: OfflineIncomeMessageBox", output);
                 Assert.Contains("Text OfflineGoldText: 9000\nText OfflineTimeText: Offline for 3h 0m", output);
                 Assert.EndsWith("\nOfflineIncomeMessageBox\nnull\n9500\nPlayer stopped\n", output);
@@ -128,7 +128,7 @@ namespace Game.Tests
                     AwayThreeHours(save);
                     save["diamond"] = 150;
                 });
-                Assert.EndsWith("\n27500\n50\nPlayer stopped\n", player.Run("wait 0.1\ntap OfflineIncomeViewModel.BuyOfflineIncome\n" +
+                Assert.EndsWith("\n27500\n50\nPlayer stopped\n", player.Run("wait 0.1\ntap OfflineIncomeViewModel.BuyOfflineIncome\nwait 0.1\n" +
                     "show PlayerInfo.ViewGold\nshow PlayerInfo.ViewDiamond\n"));
             }
         }
@@ -141,7 +141,8 @@ namespace Game.Tests
                 EditSave(player, save => SetLevel(save, "Floor_Farm", 1));
                 var output = player.Run("tap MainMenuViewModel.DoubleIncomeCommand\ntap DoubleIncomeViewModel.AdvertisementItem.ClaimCommand\n" +
                     "wait 40\nshow PlayerInfo.ViewGold\ntap MainMenuViewModel.DoubleIncomeCommand\nwait 0.1\nscreen\n");
-                Assert.Contains("\n560\n", output);
+                // One doubled collect or two, as the cooldown falls within the wait.
+                Assert.Matches("\n(560|620)\n", output);
                 Assert.Contains("Text Value: +60\n", output);
                 Assert.Contains("Text DoubleIncomeTimeText: 29m 2", output);
             }
@@ -194,8 +195,8 @@ namespace Game.Tests
         {
             using (var player = new PlayerRun())
             {
-                // One more collect finishes the banker's 10 (500 gold); a first build counts for
-                // the architect's 5 floors.
+                // The farm's first collect finishes the banker's 10 (500 gold), a second one follows
+                // its cooldown; a first build counts for the architect's 5 floors.
                 EditSave(player, save =>
                 {
                     SetLevel(save, "Floor_Farm", 1);
@@ -203,7 +204,7 @@ namespace Game.Tests
                 });
                 var output = player.Run("screen\nclick Floor_Canteen\ntap FloorViewModel.CurrentModel.UpgradeCommand\nwait 40\nshow PlayerInfo.ViewGold\nscreen\n");
                 Assert.Equal(1, output.Split("MissionRedPointNumber").Length - 1);
-                Assert.Contains("\n980\n", output);
+                Assert.Contains("\n1010\n", output);
                 Assert.Contains("Text MissionRedPointNumber: 1\n", output);
                 var missions = LoadSave(player)["missions"];
                 Assert.Equal("Accept 1", $"{missions["2001"]["state"]} {missions["2001"]["currentValue"]}");

@@ -584,12 +584,12 @@ namespace Dravetix.IdleZombie
         public void StartUpgrade()
         {
             floorEntity.StartUpgrade(Level);
-            RegisterAdvanceGold(true);
             if (Level < 0)
             {
                 firstBuild = true;
                 ClientService.Instance.ServerService.UpgradeFloorLevel(InstanceID,true);
             }
+            RegisterAdvanceGold(true);
             NotifyPropertyChanged("UpgradeShowState");
             NotifyPropertyChanged("BaseFloorState");
             baseItemModel.RefreshState();

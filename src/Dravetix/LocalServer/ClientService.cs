@@ -26,6 +26,28 @@ namespace Dravetix.LocalServer
         /// </summary>
         public IServerService ServerService { get; internal set; }
 
+        private readonly System.Collections.Generic.Queue<Action> arrivals = new System.Collections.Generic.Queue<Action>();
+
+        /// <summary>
+        /// What the server sends reaches the client on the next frame, in the order it was sent, as
+        /// it would across a network: a request returns before its reply arrives.
+        /// </summary>
+        private void Send(Action arrival)
+        {
+            arrivals.Enqueue(arrival);
+        }
+
+        /// <summary>
+        /// Hands on what arrived since the last frame; TimeService calls it each frame.
+        /// </summary>
+        internal void DeliverArrivals()
+        {
+            while (arrivals.Count > 0)
+            {
+                arrivals.Dequeue()();
+            }
+        }
+
         #region Pushes
 
         public event Action<NetBuffer> PushPlayerDataEvent;
@@ -34,17 +56,17 @@ namespace Dravetix.LocalServer
 
         internal void PushPlayerData(NetBuffer buffer)
         {
-            Push(PushPlayerDataEvent, buffer);
+            Send(() => Push(PushPlayerDataEvent, buffer));
         }
 
         internal void PushInventoryData(NetBuffer buffer)
         {
-            Push(PushInventoryDataEvent, buffer);
+            Send(() => Push(PushInventoryDataEvent, buffer));
         }
 
         internal void PushStateData(NetBuffer buffer)
         {
-            Push(PushStateDataEvent, buffer);
+            Send(() => Push(PushStateDataEvent, buffer));
         }
 
         /// <summary>
@@ -89,57 +111,57 @@ namespace Dravetix.LocalServer
 
         internal void RaiseReplyCheckFloorCollect(InventoryResult result, Vec3PosInt pos)
         {
-            Raise(ReplyCheckFloorCollectEvent, h => h(result, pos));
+            Send(() => Raise(ReplyCheckFloorCollectEvent, h => h(result, pos)));
         }
 
         internal void RaiseReplyUnlockCharacter(InventoryResult result, string itemID)
         {
-            Raise(ReplyUnlockCharacterEvent, h => h(result, itemID));
+            Send(() => Raise(ReplyUnlockCharacterEvent, h => h(result, itemID)));
         }
 
         internal void RaiseReplyOfflineGold(OfflineRewardMessage message)
         {
-            Raise(ReplyOfflineGoldEvent, h => h(message));
+            Send(() => Raise(ReplyOfflineGoldEvent, h => h(message)));
         }
 
         internal void RaiseReplyClaimOfflineGold(OfflineRewardResult result, OfflineRewardState state, double gold)
         {
-            Raise(ReplyClaimOfflineGoldEvent, h => h(result, state, gold));
+            Send(() => Raise(ReplyClaimOfflineGoldEvent, h => h(result, state, gold)));
         }
 
         internal void RaiseReplyViewAd(ViewAdResult result, ViewAdReplyMessage message)
         {
-            Raise(ReplyViewAdEvent, h => h(result, message));
+            Send(() => Raise(ReplyViewAdEvent, h => h(result, message)));
         }
 
         internal void RaiseReplyGetViewAdCountDown()
         {
-            Raise(ReplyGetViewAdCountDownEvent, h => h());
+            Send(() => Raise(ReplyGetViewAdCountDownEvent, h => h()));
         }
 
         internal void RaiseReplyClaimAdReward(string adSceneID, InventoryResult result, ViewAdReplyMessage message)
         {
-            Raise(ReplyClaimAdRewardEvent, h => h(adSceneID, result, message));
+            Send(() => Raise(ReplyClaimAdRewardEvent, h => h(adSceneID, result, message)));
         }
 
         internal void RaiseReplyClaimAirdropReward(InventoryResult result, int round, int level, OfflineRewardState state)
         {
-            Raise(ReplyClaimAirdropRewardEvent, h => h(result, round, level, state));
+            Send(() => Raise(ReplyClaimAirdropRewardEvent, h => h(result, round, level, state)));
         }
 
         internal void RaiseReplyGetTutorialFlag(ulong flag)
         {
-            Raise(ReplyGetTutorialFlagEvent, h => h(flag));
+            Send(() => Raise(ReplyGetTutorialFlagEvent, h => h(flag)));
         }
 
         internal void RaiseReplySetTutorialFlag(MissionResult result, ulong flag)
         {
-            Raise(ReplySetTutorialFlagEvent, h => h(result, flag));
+            Send(() => Raise(ReplySetTutorialFlagEvent, h => h(result, flag)));
         }
 
         internal void RaiseReplyLoadLevel(LevelResult result, int level, int round)
         {
-            Raise(ReplyLoadLevelEvent, h => h(result, level, round));
+            Send(() => Raise(ReplyLoadLevelEvent, h => h(result, level, round)));
         }
 
         private void Raise<T>(T handlers, Action<T> call) where T : Delegate

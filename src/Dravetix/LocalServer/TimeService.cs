@@ -54,6 +54,7 @@ namespace Dravetix.LocalServer
 
         void Update()
         {
+            ClientService.Instance.DeliverArrivals();
             secondTimer += Time.deltaTime;
             while (secondTimer >= 1f)
             {
