@@ -44,7 +44,7 @@ namespace Game.Tests
             using (var player = new PlayerRun())
             {
                 player.Run(string.Empty);
-                File.WriteAllText(Path.Combine(player.DataPath, "PlayerSave.sav"), "not a save");
+                File.WriteAllText(player.SavePath, "not a save");
                 var output = player.Run("screen\ntap MessageBox.YesCommand\n");
                 Assert.Contains("MessageBox: MessageBox | Error | The game data could not be loaded. | Quit\n", output);
                 Assert.DoesNotContain("All done", output);

@@ -15,23 +15,6 @@ namespace Game.Tests
     /// </summary>
     public class MainSceneTests
     {
-        /// <summary>
-        /// Starts a new game, then changes its save as the game would have left it.
-        /// </summary>
-        private static void EditSave(PlayerRun player, Action<JObject> edit)
-        {
-            player.Run(string.Empty);
-            var path = Path.Combine(player.DataPath, "PlayerSave.sav");
-            var save = SaveHelper.Load<JObject>(path, EncryptionService.Instance);
-            edit(save);
-            SaveHelper.Save(save, path, EncryptionService.Instance);
-        }
-
-        private static JObject Floor(JObject save, string itemID)
-        {
-            return (JObject)save["floors"].First(f => (string)f["itemID"] == itemID);
-        }
-
         [Fact]
         public void ClickSelectsAFloorAndShowsItsInfoAndAnotherClickMovesIt()
         {
@@ -64,7 +47,7 @@ namespace Game.Tests
         {
             using (var player = new PlayerRun())
             {
-                EditSave(player, save => save["gold"] = 10);
+                player.EditSave(save => save["gold"] = 10);
                 Assert.EndsWith("\n10\n-1\nNone\nPlayer stopped\n", player.Run("click Floor_Canteen\ntap FloorViewModel.CurrentModel.UpgradeCommand\nwait 6\n" +
                     "show PlayerInfo.ViewGold\nshow FloorViewModel.CurrentModel.Level\nshow FloorViewModel.CurrentModel.floorEntity.UpgradeState\n"));
             }
@@ -75,7 +58,7 @@ namespace Game.Tests
         {
             using (var player = new PlayerRun())
             {
-                EditSave(player, save => Floor(save, "Floor_Dorm")["realLevel"] = 1);
+                player.EditSave(save => PlayerRun.Floor(save, "Floor_Dorm")["realLevel"] = 1);
                 var output = player.Run("click Floor_Dorm_Props\nclick Floor_Dorm\nwait 1\nscreen\nshow FloorViewModel.ShowInfoModel.Level\nclick Floor_Dorm_Props\n");
                 Assert.Contains("click Floor_Dorm_Props: no such object\n", output);
                 Assert.Contains("MessageBox: BuildingDescMessageBox", output);
@@ -88,11 +71,11 @@ namespace Game.Tests
         {
             using (var player = new PlayerRun())
             {
-                EditSave(player, save =>
+                player.EditSave(save =>
                 {
                     save["tutorialFlag"] = (ulong)Dravetix.Data.ConditionTutorialStage.FloorFullState;
-                    Floor(save, "Floor_Farm")["level"] = 1;
-                    Floor(save, "Floor_Farm")["realLevel"] = 1;
+                    PlayerRun.Floor(save, "Floor_Farm")["level"] = 1;
+                    PlayerRun.Floor(save, "Floor_Farm")["realLevel"] = 1;
                 });
                 var output = player.Run("wait 40\nshow PlayerInfo.ViewGold\nscreen\n");
                 // One collect or two, as the cooldown falls within the wait.
@@ -118,7 +101,7 @@ namespace Game.Tests
         {
             using (var player = new PlayerRun())
             {
-                EditSave(player, save => save["gold"] = 50);
+                player.EditSave(save => save["gold"] = 50);
                 Assert.EndsWith("\nBuildFloor\n0\nNone\nBuildFloor\nPlayer stopped\n", player.Run("show RedPointViewModel.PointValue\n" +
                     "click Floor_Canteen\ntap FloorViewModel.CurrentModel.UpgradeCommand\nwait 0.1\nshow PlayerInfo.ViewGold\nshow RedPointViewModel.PointValue\n" +
                     "click AddWoodButton\nwait 0.1\nshow RedPointViewModel.PointValue\n"));

@@ -26,20 +26,19 @@ namespace Game.Tests
         /// </summary>
         internal static void EditSave(PlayerRun player, params (string itemID, int level)[] floors)
         {
-            player.Run(string.Empty);
-            var path = Path.Combine(player.DataPath, "PlayerSave.sav");
-            var save = SaveHelper.Load<JObject>(path, EncryptionService.Instance);
-            save["tutorialFlag"] = ulong.MaxValue;
-            save["lastExitTime"] = null;
-            foreach (var (itemID, level) in floors)
+            player.EditSave(save =>
             {
-                var floor = save["floors"].First(f => (string)f["itemID"] == itemID);
-                floor["level"] = level;
-                floor["realLevel"] = level;
-                // No income falls due, so only outside rewards change the gold.
-                floor["lastCollectTime"] = new DateTime(2100, 1, 1);
-            }
-            SaveHelper.Save(save, path, EncryptionService.Instance);
+                save["tutorialFlag"] = ulong.MaxValue;
+                save["lastExitTime"] = null;
+                foreach (var (itemID, level) in floors)
+                {
+                    var floor = PlayerRun.Floor(save, itemID);
+                    floor["level"] = level;
+                    floor["realLevel"] = level;
+                    // No income falls due, so only outside rewards change the gold.
+                    floor["lastCollectTime"] = new DateTime(2100, 1, 1);
+                }
+            });
         }
 
         [Fact]

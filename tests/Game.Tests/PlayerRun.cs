@@ -1,6 +1,9 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using Dravetix.LocalServer;
+using Newtonsoft.Json.Linq;
 
 namespace Game.Tests
 {
@@ -39,6 +42,29 @@ namespace Game.Tests
                 process.WaitForExit();
                 return output + error.Result;
             }
+        }
+
+        public string SavePath => Path.Combine(DataPath, "PlayerSave.sav");
+
+        public JObject LoadSave()
+        {
+            return SaveHelper.Load<JObject>(SavePath, EncryptionService.Instance);
+        }
+
+        /// <summary>
+        /// Starts a new game, then changes its save as the game would have left it.
+        /// </summary>
+        public void EditSave(Action<JObject> edit)
+        {
+            Run(string.Empty);
+            var save = LoadSave();
+            edit(save);
+            SaveHelper.Save(save, SavePath, EncryptionService.Instance);
+        }
+
+        public static JObject Floor(JObject save, string itemID)
+        {
+            return (JObject)save["floors"].First(f => (string)f["itemID"] == itemID);
         }
 
         public void Dispose()

@@ -24,27 +24,17 @@ namespace Game.Tests
         /// </summary>
         internal static void EditSave(PlayerRun player, Action<JObject> edit)
         {
-            player.Run(string.Empty);
-            var save = LoadSave(player);
-            save["tutorialFlag"] = TutorialDone;
-            edit(save);
-            SaveHelper.Save(save, Path.Combine(player.DataPath, "PlayerSave.sav"), EncryptionService.Instance);
-        }
-
-        private static JObject LoadSave(PlayerRun player)
-        {
-            return SaveHelper.Load<JObject>(Path.Combine(player.DataPath, "PlayerSave.sav"), EncryptionService.Instance);
+            player.EditSave(save =>
+            {
+                save["tutorialFlag"] = TutorialDone;
+                edit(save);
+            });
         }
 
         internal static void SetLevel(JObject save, string itemID, int level)
         {
-            foreach (var floor in save["floors"])
-            {
-                if ((string)floor["itemID"] == itemID)
-                {
-                    floor["level"] = floor["realLevel"] = level;
-                }
-            }
+            var floor = PlayerRun.Floor(save, itemID);
+            floor["level"] = floor["realLevel"] = level;
         }
 
         /// <summary>
@@ -68,7 +58,7 @@ namespace Game.Tests
                 Assert.Contains("[Log] Ad DoubleIncome (Nothing) played\nState: Loading > MainMenu\nPanels: MaskMessageBox\nMessageBox: DoubleIncomeMessageBox", output);
                 Assert.Contains("State: Loading > MainMenu\nText GoldText", output);
                 Assert.EndsWith("\nTrue\n1/5\nPlayer stopped\n", output);
-                Assert.InRange(((DateTime)LoadSave(player)["doubleIncomeDate"] - DateTime.Now).TotalMinutes, 29, 31);
+                Assert.InRange(((DateTime)player.LoadSave()["doubleIncomeDate"] - DateTime.Now).TotalMinutes, 29, 31);
             }
         }
 
@@ -114,7 +104,7 @@ namespace Game.Tests
                 EditSave(player, AwayThreeHours);
                 var output = player.Run("wait 0.1\ntap OfflineIncomeViewModel.AdOfflineIncome\nshow PlayerInfo.ViewGold\nwait 0.1\nshow PlayerInfo.ViewGold\n");
                 Assert.EndsWith("[Log] Ad OfflineReward (Nothing) played\n500\n18500\nPlayer stopped\n", output);
-                Assert.Equal(1, (int)LoadSave(player)["ads"]["Ad_OfflineReward"]["viewCount"]);
+                Assert.Equal(1, (int)player.LoadSave()["ads"]["Ad_OfflineReward"]["viewCount"]);
             }
         }
 
@@ -206,7 +196,7 @@ namespace Game.Tests
                 Assert.Equal(1, output.Split("MissionRedPointNumber").Length - 1);
                 Assert.Contains("\n1010\n", output);
                 Assert.Contains("Text MissionRedPointNumber: 1\n", output);
-                var missions = LoadSave(player)["missions"];
+                var missions = player.LoadSave()["missions"];
                 Assert.Equal("Accept 1", $"{missions["2001"]["state"]} {missions["2001"]["currentValue"]}");
                 Assert.Equal("Completed 10", $"{missions["2002"]["state"]} {missions["2002"]["currentValue"]}");
             }

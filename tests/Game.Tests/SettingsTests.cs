@@ -71,7 +71,7 @@ namespace Game.Tests
             using (var player = new PlayerRun())
             {
                 // Past the first tutorial stage: a held press is cancelled while a step is active.
-                TutorialTests.EditSave(player, save => save["tutorialFlag"] = (ulong)ConditionTutorialStage.FloorFullState);
+                player.EditSave(save => save["tutorialFlag"] = (ulong)ConditionTutorialStage.FloorFullState);
                 using var game = new InProcessGame(player.DataPath);
                 var source = new CommandCounter();
                 BindUtility.AddSource(source, "Counter");

@@ -15,24 +15,12 @@ namespace Game.Tests
     public class TutorialTests
     {
         /// <summary>
-        /// Starts a new game, then changes its save as the game would have left it.
-        /// </summary>
-        internal static void EditSave(PlayerRun player, System.Action<JObject> edit)
-        {
-            player.Run(string.Empty);
-            var path = Path.Combine(player.DataPath, "PlayerSave.sav");
-            var save = SaveHelper.Load<JObject>(path, EncryptionService.Instance);
-            edit(save);
-            SaveHelper.Save(save, path, EncryptionService.Instance);
-        }
-
-        /// <summary>
         /// A save whose first stage is done, as its collect leaves it: the stage's flag saved and
         /// the collect's unlock mission complete.
         /// </summary>
         private static void FinishFirstStage(PlayerRun player)
         {
-            EditSave(player, save =>
+            player.EditSave(save =>
             {
                 save["tutorialFlag"] = (ulong)ConditionTutorialStage.FloorFullState;
                 save["missions"]["1002"]["state"] = "Completed";
@@ -58,7 +46,7 @@ namespace Game.Tests
                 Assert.Contains("\n350\n", output);
                 Assert.EndsWith("\n370\nPlayer stopped\n", output);
 
-                var save = SaveHelper.Load<JObject>(Path.Combine(player.DataPath, "PlayerSave.sav"), EncryptionService.Instance);
+                var save = player.LoadSave();
                 Assert.NotEqual(0UL, (ulong)save["tutorialFlag"] & (ulong)ConditionTutorialStage.FloorFullState);
             }
         }
@@ -103,7 +91,7 @@ namespace Game.Tests
                 // The canteen's upgrade is done but not yet taken: its props, which carry the
                 // collect step's item, show once the floor's step clicks it. The collect step waits
                 // for its item, then for its delay (the income's cooldown), showing nothing.
-                TutorialTests.EditSave(player, save => save["floors"].First(f => (string)f["itemID"] == "Floor_Canteen")["realLevel"] = 1);
+                player.EditSave(save => PlayerRun.Floor(save, "Floor_Canteen")["realLevel"] = 1);
                 using (new InProcessGame(player.DataPath, 5))
                 {
                     var commands = new Player.Commands(TextWriter.Null);
