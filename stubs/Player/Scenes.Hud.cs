@@ -16,6 +16,7 @@ namespace Player
             hud.AddComponent<Canvas>();
             AddText(hud, "GoldText", t => t.AddComponent<LocalizeTextBinder>().path = "PlayerInfo.ViewGold");
             AddText(hud, "DiamondText", t => t.AddComponent<LocalizeTextBinder>().path = "PlayerInfo.ViewDiamond");
+            AddText(hud, "FloorDescriptionText", t => t.AddComponent<LocalizeTextBinder>().path = "FloorViewModel.CurrentModel.Description");
             AddText(hud, "CompletionText", t =>
             {
                 var binder = t.AddComponent<LocalizeTextBinder>();

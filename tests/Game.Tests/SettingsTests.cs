@@ -34,7 +34,9 @@ namespace Game.Tests
         {
             using (var player = new PlayerRun())
             {
-                var output = player.Run("tap GameSettingViewModel.NextLanguage\nwait 0.6\nscreen\ntap GameSettingViewModel.LastLanguage\nwait 0.6\nscreen\n");
+                var output = player.Run("click Floor_Canteen\ntap GameSettingViewModel.NextLanguage\nwait 0.6\nscreen\ntap GameSettingViewModel.LastLanguage\nwait 0.6\nscreen\n");
+                Assert.Contains("Text FloorDescriptionText: 可以建造的楼层。\n", output);
+                Assert.Contains("Text FloorDescriptionText: A floor to build on.\n", output);
                 Assert.Contains("Text CompletionText: 建筑 0 %\nText LoadingText: 加载中", output);
                 Assert.Contains("Text LanguageText: 简体中文\n", output);
                 Assert.Contains("Text CompletionText: Building 0 %\nText LoadingText: Loading", output);
