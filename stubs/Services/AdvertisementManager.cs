@@ -1,5 +1,4 @@
-// Stand-in for the ads service: every video is available and plays to its end at once; its end is
-// told on the next frame, as an ad network calls back once the video has closed.
+// Stand-in for the ads service: every video is available and plays to its end at once.
 using System;
 using UnityEngine;
 
@@ -38,19 +37,13 @@ namespace Dravetix.Service
         }
 
         /// <summary>
-        /// Plays the ad of that scene to its end at once; the callback has Success on the next
-        /// frame (after its Update), not inside this call.
+        /// Plays the ad of that scene to its end at once: the callback has had Success when this
+        /// returns.
         /// </summary>
         public void ShowImmediately(string adSceneID, AdsType adsType, Action<AdsResult> callback)
         {
             Debug.LogFormat("Ad {0} ({1}) played", adSceneID, adsType);
-            Action closed = null;
-            closed = () =>
-            {
-                PlayerLoop.AfterUpdate -= closed;
-                callback?.Invoke(AdsResult.Success);
-            };
-            PlayerLoop.AfterUpdate += closed;
+            callback?.Invoke(AdsResult.Success);
         }
     }
 }
