@@ -42,13 +42,10 @@ namespace Dravetix.DataBinding
         public Binding(string path, object target, string propertyName, IValueConverter converter = null)
         {
             this.converter = converter;
-            Path = path;
             parts = string.IsNullOrEmpty(path) ? new string[0] : path.Split('.');
             this.target = target;
             this.propertyName = propertyName;
         }
-
-        public string Path { get; private set; }
 
         public ControlFlags Flags { get; set; }
 
