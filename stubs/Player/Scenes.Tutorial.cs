@@ -18,7 +18,7 @@ namespace Player
     public static partial class Scenes
     {
         /// <summary>The stage tables in the order of the manager's list, each a file under Resources/Tutorial/.</summary>
-        private static readonly string[] TutorialTables = { "FirstFloor", "SurvivorMenu", "Survivors" };
+        private static readonly string[] TutorialTables = { "FirstFloor", "SurvivorMenu", "Survivors", "CharacterAdd" };
 
         private static readonly JsonSerializerSettings TutorialJson = new JsonSerializerSettings
         {
@@ -108,7 +108,7 @@ namespace Player
 
         /// <summary>
         /// The survivors stage's cut-scene: the timeline whose camera target the dialogue follows,
-        /// and the camera's fly-over at its end.
+        /// the character-add stage's scripts it shows at its end, and the camera's fly-over.
         /// </summary>
         private static GameObject CreateIntroScene()
         {
@@ -122,12 +122,45 @@ namespace Player
             var timeline = root.AddComponent<TutorialTimeline>();
             timeline.timelinePrefab = prefab;
             timeline.duration = 3;
-            timeline.disableObjects = new GameObject[0];
+            timeline.disableObjects = new[] { CreateSurvivorArrival(root.transform) };
             var binder = root.AddComponent<TutorialAnimationIntroBinder>();
             binder.step = GuideStepType.IntroScene;
             binder.stage = (ulong)ConditionTutorialStage.Tutorial_Body;
             binder.duration = 2;
             binder.cameraAnimator = root.AddComponent<Animator>();
+            return root;
+        }
+
+        /// <summary>
+        /// The character-add stage's scripts, hidden until the cut-scene's end shows them: the
+        /// stranger Catherine, created outside at once, a standing zombie by her, and the lead-in
+        /// on her spot, whose tap walks her to the door and in.
+        /// </summary>
+        private static GameObject CreateSurvivorArrival(Transform parent)
+        {
+            var stage = (ulong)ConditionTutorialStage.Tutorial_CharacterAdd;
+            var root = CreateChild("SurvivorArrival", parent, false);
+            var survivor = CreateChild("TutorialSurvivor", root.transform, true).AddComponent<TutorialCreateCharacter>();
+            survivor.transform.position = new Vector3(-1, 0, -14);
+            survivor.stage = stage;
+            survivor.step = GuideStepType.SurvivorAppear;
+            survivor.itemID = "Catherine";
+            var zombie = CreateChild("TutorialZombie", root.transform, true).AddComponent<TutorialCreateZombie>();
+            zombie.transform.position = new Vector3(2, 0, -16);
+            zombie.stage = stage;
+            zombie.step = GuideStepType.ZombieAppear;
+            zombie.prefab = CreateZombie("StandingZombie", CreateEffect("Blood", 3), false, false);
+            var leadIn = CreateChild("LeadInTutorial", root.transform, true);
+            var item = leadIn.AddComponent<SceneClickHandlerTutorialItem>();
+            item.stage = stage;
+            item.stepType = GuideStepType.LeadIn;
+            item.focusPoint = survivor.transform;
+            item.useMask = true;
+            item.size = new Vector2(300, 300);
+            item.rectRadius = 20;
+            item.curve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1));
+            item.maskFadeDuration = 0.3f;
+            leadIn.AddComponent<TutorialLeadIn>().createCharacter = survivor;
             return root;
         }
 

@@ -34,6 +34,9 @@ namespace Dravetix.Data
         Collect = 7,
         AutoMatch = 8,
         BaseFloor = 9,
+        SurvivorAppear = 10,
+        ZombieAppear = 11,
+        LeadIn = 12,
     }
 
     /// <summary>
