@@ -100,6 +100,7 @@ namespace Game.Tests
 
                 var save = player.LoadSave();
                 Assert.NotEqual(0UL, (ulong)save["tutorialFlag"] & (ulong)ConditionTutorialStage.Tutorial_CharacterAdd);
+                Assert.NotEqual(0UL, (ulong)save["tutorialFlag"] & (ulong)ConditionTutorialStage.Tutorial_Body);
             }
         }
     }
