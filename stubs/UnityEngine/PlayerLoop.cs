@@ -11,9 +11,6 @@ namespace UnityEngine
         /// <summary>Raised each frame after FixedUpdate (where the engine steps its physics and sends trigger messages).</summary>
         public static event Action AfterFixedUpdate;
 
-        /// <summary>Raised each frame after Update and its coroutines, before LateUpdate (where the engine moves agents and animations).</summary>
-        public static event Action AfterUpdate;
-
         /// <summary>
         /// Runs one frame: Start where due, FixedUpdate (unless time is stopped), Update, coroutines and
         /// Invoke calls, LateUpdate, end-of-frame coroutines, the destroys of the frame, scene loads,
@@ -32,7 +29,6 @@ namespace UnityEngine
             Lifecycle.RunPhase("Update");
             CoroutineRunner.RunUpdatePhase();
             InvokeScheduler.Run();
-            Raise(AfterUpdate);
             Raise(Unity.Entities.World.UpdateDefaultWorld);
             Lifecycle.RunStarts();
             Lifecycle.RunPhase("LateUpdate");
