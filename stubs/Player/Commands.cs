@@ -84,7 +84,7 @@ namespace Player
             }
             if (binding.Value is ICommand command)
             {
-                command.Execute();
+                Run(command.Execute);
             }
             else
             {
@@ -109,14 +109,39 @@ namespace Player
                 output.WriteLine($"click {name}: no such object");
                 return;
             }
-            var handlers = target.GetComponents<IPointerClickHandler>();
-            if (handlers.Length == 0)
+            if (Deliver<IPointerClickHandler>(target, handler => handler.OnPointerClick(new PointerEventData(EventSystem.current))) == 0)
             {
                 output.WriteLine($"click {name}: nothing there takes a click");
             }
+        }
+
+        /// <summary>
+        /// Hands an event to the object's handlers of type T, as the EventSystem does; the number
+        /// of handlers.
+        /// </summary>
+        private static int Deliver<T>(GameObject target, Action<T> send)
+        {
+            var handlers = target.GetComponents<T>();
             foreach (var handler in handlers)
             {
-                handler.OnPointerClick(new PointerEventData(EventSystem.current));
+                Run(() => send(handler));
+            }
+            return handlers.Length;
+        }
+
+        /// <summary>
+        /// Runs what a touch sets off; what it throws is logged and the Player goes on, as the
+        /// engine's loop does.
+        /// </summary>
+        private static void Run(Action action)
+        {
+            try
+            {
+                action();
+            }
+            catch (Exception exception)
+            {
+                Debug.LogException(exception);
             }
         }
 

@@ -216,6 +216,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ExceptionInATappedCommandIsLoggedAndThePlayerGoesOn()
+        {
+            using (var player = new PlayerRun())
+            {
+                // The ads' exit with no ad's box open.
+                var output = player.Run("tap AdvertisementViewModel.ExitMsgBox\nshow PlayerInfo.ViewGold\n");
+                Assert.Contains("[Exception] NullReferenceException", output);
+                Assert.EndsWith("\n500\nPlayer stopped\n", output);
+            }
+        }
+
+        [Fact]
         public void InterstitialOffersItsAdEveryFiveMinutesAndItsRewardPopsUp()
         {
             using (var player = new PlayerRun())
