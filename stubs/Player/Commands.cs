@@ -1,5 +1,6 @@
 // The Player's typed commands: the stand-ins for touch and screen.
 using System;
+using System.Collections;
 using System.Globalization;
 using System.IO;
 using Dravetix.DataBinding;
@@ -62,27 +63,55 @@ namespace Player
             return !PlayerLoop.QuitRequested;
         }
 
-        private Binding Resolve(string command, string path)
+        /// <summary>
+        /// Follows the path with the project's Binding. A number in it takes that item of the list
+        /// before it, and the rest of the path is bound to the item, as a list's item view binds it.
+        /// </summary>
+        private bool Resolve(string command, string path, out object value)
         {
-            var binding = new Binding(path, null, null);
-            binding.Bind(null);
-            binding.Unbind();
-            if (binding.Error != null)
+            value = null;
+            var parts = (path ?? string.Empty).Split('.');
+            int start = 0;
+            for (int i = 0; i <= parts.Length; i++)
             {
-                output.WriteLine($"{command} {path}: {binding.Error}");
-                return null;
+                if (i < parts.Length && !int.TryParse(parts[i], NumberStyles.None, CultureInfo.InvariantCulture, out _))
+                {
+                    continue;
+                }
+                if (start == 0 || i > start)
+                {
+                    var binding = new Binding(string.Join(".", parts, start, i - start), null, null);
+                    binding.Bind(value);
+                    binding.Unbind();
+                    if (binding.Error != null)
+                    {
+                        output.WriteLine($"{command} {path}: {binding.Error}");
+                        return false;
+                    }
+                    value = binding.Value;
+                }
+                if (i < parts.Length)
+                {
+                    var index = int.Parse(parts[i], CultureInfo.InvariantCulture);
+                    if (!(value is IList list) || index >= list.Count || list[index] == null)
+                    {
+                        output.WriteLine($"{command} {path}: no item {index} there");
+                        return false;
+                    }
+                    value = list[index];
+                    start = i + 1;
+                }
             }
-            return binding;
+            return true;
         }
 
         private void Tap(string path)
         {
-            var binding = Resolve("tap", path);
-            if (binding == null)
+            if (!Resolve("tap", path, out var value))
             {
                 return;
             }
-            if (binding.Value is ICommand command)
+            if (value is ICommand command)
             {
                 Run(command.Execute);
             }
@@ -94,10 +123,9 @@ namespace Player
 
         private void Show(string path)
         {
-            var binding = Resolve("show", path);
-            if (binding != null)
+            if (Resolve("show", path, out var value))
             {
-                output.WriteLine(Format(binding.Value));
+                output.WriteLine(Format(value));
             }
         }
 

@@ -85,14 +85,15 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void FloorMenuShowsTheFirstStageFloorsAndItsCloseCommandPopsIt()
+        public void FloorMenuShowsTheFirstStageFloorsAStageTabShowsItsOwnAndItsCloseCommandPopsIt()
         {
             using (var player = new PlayerRun())
             {
                 var output = player.Run("tap MainMenuViewModel.FloorMenuCommand\nscreen\nshow FloorViewModel.StageItemModels.Count\n" +
-                    "show FloorViewModel.CurItemModels.Count\ntap FloorViewModel.CloseCommand\nscreen\n");
+                    "show FloorViewModel.CurItemModels.Count\ntap FloorViewModel.StageItemModels.1.SelectStageCommand\nshow FloorViewModel.CurItemModels.0.ItemID\n" +
+                    "tap FloorViewModel.CloseCommand\nscreen\n");
                 Assert.Contains("State: Loading > MainMenu > FloorMenu\n", output);
-                Assert.Contains("\n2\n2\nState: Loading > MainMenu\n", output);
+                Assert.Contains("\n2\n2\nFloor_Workshop\nState: Loading > MainMenu\n", output);
             }
         }
 
