@@ -107,6 +107,12 @@ namespace Player
 
         private void Tap(string path)
         {
+            var screens = ScreenManagerEx.Instance;
+            if (!screens.InputEnabled || !screens.CanvasActive)
+            {
+                output.WriteLine($"tap {path}: " + (screens.InputEnabled ? "the canvas is hidden" : "input is off"));
+                return;
+            }
             if (!Resolve("tap", path, out var value))
             {
                 return;
@@ -131,16 +137,41 @@ namespace Player
 
         private void Click(string name)
         {
-            var target = GameObject.Find(name ?? string.Empty);
-            if (!target)
+            var target = Hit("click", name);
+            if (target == null)
             {
-                output.WriteLine($"click {name}: no such object");
                 return;
             }
             if (Deliver<IPointerClickHandler>(target, handler => handler.OnPointerClick(new PointerEventData(EventSystem.current))) == 0)
             {
                 output.WriteLine($"click {name}: nothing there takes a click");
             }
+        }
+
+        /// <summary>
+        /// The scene object of that name, as a pointer hits it; or null, and why: nothing is hit
+        /// while ScreenManagerEx holds input off, nor an object whose colliders are all switched off.
+        /// </summary>
+        private GameObject Hit(string command, string name)
+        {
+            if (!ScreenManagerEx.Instance.InputEnabled)
+            {
+                output.WriteLine($"{command} {name}: input is off");
+                return null;
+            }
+            var target = GameObject.Find(name ?? string.Empty);
+            if (!target)
+            {
+                output.WriteLine($"{command} {name}: no such object");
+                return null;
+            }
+            var colliders = target.GetComponents<Collider>();
+            if (colliders.Length > 0 && Array.TrueForAll(colliders, collider => !collider.enabled))
+            {
+                output.WriteLine($"{command} {name}: hits nothing, its collider is off");
+                return null;
+            }
+            return target;
         }
 
         /// <summary>
@@ -180,6 +211,14 @@ namespace Player
             if (screens.Panels.Count > 0)
             {
                 output.WriteLine("Panels: " + string.Join(", ", screens.Panels));
+            }
+            if (!screens.InputEnabled)
+            {
+                output.WriteLine("Input: off");
+            }
+            if (!screens.CanvasActive)
+            {
+                output.WriteLine("Canvas: hidden");
             }
             var boxes = MessageBoxManager.Instance;
             if (boxes.CurrentOpenMSG != null)

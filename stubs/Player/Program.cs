@@ -9,10 +9,11 @@ namespace Player
     public static class Program
     {
         /// <summary>
-        /// Game time run before the first command, while the start scenes do their work; the first
-        /// argument, if any, sets another.
+        /// Game time run before the first command, while the start scenes do their work (a new
+        /// game's first tutorial step holds input off until 3.5 s); the first argument, if any,
+        /// sets another.
         /// </summary>
-        public const float BootSeconds = 3;
+        public const float BootSeconds = 4;
 
         public static int Main(string[] args)
         {

@@ -20,9 +20,11 @@ namespace Game.Tests
         {
             using (var player = new PlayerRun())
             {
-                Assert.EndsWith("\nFloor_Canteen\nTrue\nFloor_Farm\nTrue\nPlayer stopped\n", player.Run(
-                    "click Floor_Canteen\nshow FloorViewModel.CurrentModel.ItemID\nshow MainMenuViewModel.ShowFloorInfo\n" +
-                    "click Floor_Farm\nshow FloorViewModel.CurrentModel.ItemID\nshow MainMenuViewModel.ShowFloorInfo\n"));
+                // The lobby can't go up: its collider is off.
+                var output = player.Run("click Floor_Lobby\nclick Floor_Canteen\nshow FloorViewModel.CurrentModel.ItemID\nshow MainMenuViewModel.ShowFloorInfo\n" +
+                    "click Floor_Farm\nshow FloorViewModel.CurrentModel.ItemID\nshow MainMenuViewModel.ShowFloorInfo\n");
+                Assert.Contains("click Floor_Lobby: hits nothing, its collider is off\n", output);
+                Assert.EndsWith("\nFloor_Canteen\nTrue\nFloor_Farm\nTrue\nPlayer stopped\n", output);
             }
         }
 

@@ -92,11 +92,14 @@ namespace Game.Tests
             using (var player = new PlayerRun())
             {
                 EditSave(player, ("Floor_Landing", 0), ("Floor_Canteen", 3), ("Floor_Farm", 3), ("Floor_Workshop", 3), ("Floor_Dorm", 3));
-                var output = player.Run("wait 3\nscreen\nwait 10\nscreen\ntap CharacterViewModel.EvacuateCommand\ntap MessageBox.YesCommand\nwait 40\nscreen\n" +
+                var output = player.Run("wait 3\nscreen\nwait 10\nscreen\ntap CharacterViewModel.EvacuateCommand\ntap MessageBox.YesCommand\nwait 1\nscreen\n" +
+                    "tap MainMenuViewModel.FloorMenuCommand\nwait 39\nscreen\n" +
                     "show PlayerInfo.PlayerMsg.LevelState.Level\nclick Floor_Canteen\nshow FloorViewModel.CurrentModel.Level\n");
                 Assert.Contains("State: Loading > MainMenu > NewsMenu\n", output);
                 Assert.Contains("MessageBox: EvacuateMessageBox", output);
                 Assert.Contains("Analytics melravan_game_Complete {\"name\":\"3\"}", output);
+                Assert.Contains("Canvas: hidden\n", output);
+                Assert.Contains("tap MainMenuViewModel.FloorMenuCommand: the canvas is hidden\n", output);
                 Assert.Contains("State: Loading > MainMenu > MapMenu\n", output);
                 Assert.EndsWith("\n2\n-1\nPlayer stopped\n", output);
             }

@@ -20,7 +20,7 @@ namespace Game.Tests
             Directory.CreateDirectory(DataPath);
         }
 
-        public string Run(string commands, float bootSeconds = 3)
+        public string Run(string commands, float bootSeconds = 4)
         {
             var info = new ProcessStartInfo("dotnet")
             {

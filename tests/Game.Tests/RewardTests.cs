@@ -54,9 +54,11 @@ namespace Game.Tests
             {
                 EditSave(player, save => { });
                 var output = player.Run("tap MainMenuViewModel.DoubleIncomeCommand\ntap DoubleIncomeViewModel.AdvertisementItem.ClaimCommand\nscreen\n" +
-                    "wait 0.1\nscreen\nshow DoubleIncomeViewModel.IsDoubleIncome\nshow AdvertisementViewModel.CurrentItem.ViewCountDesc\n");
+                    "wait 0.1\nscreen\ntap MainMenuViewModel.DoubleIncomeCommand\nshow DoubleIncomeViewModel.IsDoubleIncome\nshow AdvertisementViewModel.CurrentItem.ViewCountDesc\n");
                 Assert.Contains("[Log] Ad DoubleIncome (Nothing) played\nState: Loading > MainMenu\nPanels: MaskMessageBox\nMessageBox: DoubleIncomeMessageBox", output);
-                Assert.Contains("State: Loading > MainMenu\nText GoldText", output);
+                // Input stays off while the reward's effect plays.
+                Assert.Contains("State: Loading > MainMenu\nInput: off\nText GoldText", output);
+                Assert.Contains("tap MainMenuViewModel.DoubleIncomeCommand: input is off\n", output);
                 Assert.EndsWith("\nTrue\n1/5\nPlayer stopped\n", output);
                 Assert.InRange(((DateTime)player.LoadSave()["doubleIncomeDate"] - DateTime.Now).TotalMinutes, 29, 31);
             }
