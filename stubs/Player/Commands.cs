@@ -51,13 +51,16 @@ namespace Player
                 case "click":
                     Click(argument);
                     break;
+                case "hold":
+                    Hold(argument);
+                    break;
                 case "screen":
                     Screen();
                     break;
                 case "quit":
                     return false;
                 default:
-                    output.WriteLine($"Unknown command {parts[0]}: wait S, tap Path, show Path, click Name, screen, quit");
+                    output.WriteLine($"Unknown command {parts[0]}: wait S, tap Path, show Path, click Name, hold Name S, screen, quit");
                     break;
             }
             return !PlayerLoop.QuitRequested;
@@ -146,6 +149,51 @@ namespace Player
             {
                 output.WriteLine($"click {name}: nothing there takes a click");
             }
+        }
+
+        /// <summary>
+        /// A press on the object, S seconds of game time, then its release.
+        /// </summary>
+        private void Hold(string argument)
+        {
+            if (!Split(argument, 1, "hold: give the object's name and the seconds to hold", out var name, out var numbers))
+            {
+                return;
+            }
+            var target = Hit("hold", name);
+            if (target == null)
+            {
+                return;
+            }
+            var press = new PointerEventData(EventSystem.current);
+            if (Deliver<IPointerDownHandler>(target, handler => handler.OnPointerDown(press)) == 0)
+            {
+                output.WriteLine($"hold {name}: nothing there takes a press");
+                return;
+            }
+            PlayerLoop.Run(numbers[0]);
+            Deliver<IPointerUpHandler>(target, handler => handler.OnPointerUp(press));
+        }
+
+        /// <summary>
+        /// The argument's first word, a name, and that many numbers after it; false, and the
+        /// command's form, when they aren't given.
+        /// </summary>
+        private bool Split(string argument, int count, string form, out string name, out float[] numbers)
+        {
+            var words = (argument ?? string.Empty).Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            name = words.Length > 0 ? words[0] : null;
+            numbers = new float[count];
+            bool given = words.Length == count + 1;
+            for (int i = 0; given && i < count; i++)
+            {
+                given = float.TryParse(words[i + 1], NumberStyles.Float, CultureInfo.InvariantCulture, out numbers[i]);
+            }
+            if (!given)
+            {
+                output.WriteLine(form);
+            }
+            return given;
         }
 
         /// <summary>

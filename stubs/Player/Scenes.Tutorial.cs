@@ -84,6 +84,9 @@ namespace Player
             var root = CreateChild("SurvivorMenuUnlock", null, false, typeof(RectTransform));
             var button = CreateChild("SurvivorMenuButton", root.transform, true).AddComponent<ContinuousButton>();
             button.path = "MainMenuViewModel.CharacterMenuCommand";
+            button.holdMaxTime = 0.5f;
+            button.continuousRange = new Vector2(0.3f, 0.1f);
+            button.speedLerpTime = 1;
             var binder = root.AddComponent<SystemUnlockTutorialBinder>();
             binder.stage = (ulong)ConditionTutorialStage.row_4;
             binder.stepType = GuideStepType.SurvivorMenu;

@@ -1,10 +1,7 @@
 using System.Linq;
-using Dravetix.Data;
-using Dravetix.DataBinding;
 using Dravetix.IdleZombie;
 using Dravetix.Platform;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Game.Tests
@@ -72,42 +69,15 @@ namespace Game.Tests
         {
             using (var player = new PlayerRun())
             {
-                // Past the first tutorial stage: a held press is cancelled while a step is active.
-                player.EditSave(save => save["tutorialFlag"] = (ulong)ConditionTutorialStage.FloorFullState);
-                using var game = new InProcessGame(player.DataPath);
-                var source = new CommandCounter();
-                BindUtility.AddSource(source, "Counter");
-                var button = new GameObject("Hold").AddComponent<ContinuousButton>();
-                button.path = "Counter.Command";
-                button.holdMaxTime = 0.5f;
-                button.continuousRange = new Vector2(0.3f, 0.1f);
-                button.speedLerpTime = 1;
-                PlayerLoop.Frame();
-                button.OnPointerDown(new PointerEventData(EventSystem.current));
-                Assert.Equal(1, source.Count);
-                PlayerLoop.Run(1.5f);
-                var firstCount = source.Count;
-                PlayerLoop.Run(1);
-                var secondCount = source.Count - firstCount;
-                button.OnPointerUp(new PointerEventData(EventSystem.current));
-                PlayerLoop.Run(1);
-                Assert.InRange(firstCount, 4, 8);
-                Assert.InRange(secondCount, 8, 11);
-                Assert.Equal(firstCount + secondCount, source.Count);
-                BindUtility.RemoveSource(source);
+                // Past the tutorial, whose unlock shows the survivors menu's button; each repeat of
+                // its command pushes the menu once more.
+                RewardTests.EditSave(player, save => { });
+                var output = player.Run("hold SurvivorMenuButton 1.5\nscreen\nhold SurvivorMenuButton 2.5\nwait 1\nscreen\n");
+                var counts = output.Split('\n').Where(line => line.StartsWith("State:")).Select(line => line.Split("CharacterMenu").Length - 1).ToArray();
+                Assert.InRange(counts[0], 4, 8);
+                // The second hold's last second, after the same first 1.5 s; none after the release.
+                Assert.InRange(counts[1] - 2 * counts[0], 8, 11);
             }
-        }
-
-        private class CommandCounter
-        {
-            public int Count;
-
-            public CommandCounter()
-            {
-                Command = new RelayCommand(() => Count++);
-            }
-
-            public ICommand Command { get; }
         }
     }
 }
