@@ -12,6 +12,12 @@ namespace Player
 {
     public class Commands
     {
+        /// <summary>The frames a drag or a pinch takes, a step each.</summary>
+        private const int GestureFrames = 8;
+
+        /// <summary>The pixels between a pinch's fingers as they touch the screen.</summary>
+        private const float PinchSpread = 100;
+
         private readonly TextWriter output;
 
         public Commands(TextWriter output)
@@ -54,13 +60,19 @@ namespace Player
                 case "hold":
                     Hold(argument);
                     break;
+                case "drag":
+                    Drag(argument);
+                    break;
+                case "pinch":
+                    Pinch(argument);
+                    break;
                 case "screen":
                     Screen();
                     break;
                 case "quit":
                     return false;
                 default:
-                    output.WriteLine($"Unknown command {parts[0]}: wait S, tap Path, show Path, click Name, hold Name S, screen, quit");
+                    output.WriteLine($"Unknown command {parts[0]}: wait S, tap Path, show Path, click Name, hold Name S, drag Name DX DY, pinch F, screen, quit");
                     break;
             }
             return !PlayerLoop.QuitRequested;
@@ -173,6 +185,63 @@ namespace Player
             }
             PlayerLoop.Run(numbers[0]);
             Deliver<IPointerUpHandler>(target, handler => handler.OnPointerUp(press));
+        }
+
+        /// <summary>
+        /// A drag from the middle of the screen by DX, DY pixels, as the EventSystem hands it to
+        /// the object under the pointer: its begin, a step each frame, its end.
+        /// </summary>
+        private void Drag(string argument)
+        {
+            if (!Split(argument, 2, "drag: give the object's name and the pixels to drag across and up", out var name, out var numbers))
+            {
+                return;
+            }
+            var target = Hit("drag", name);
+            if (target == null)
+            {
+                return;
+            }
+            PointerEventData At(int step)
+            {
+                var position = new Vector2(UnityEngine.Screen.width / 2f + numbers[0] * step / GestureFrames, UnityEngine.Screen.height / 2f + numbers[1] * step / GestureFrames);
+                return new PointerEventData(EventSystem.current) { position = position, pointerCurrentRaycast = new RaycastResult { gameObject = target, screenPosition = position } };
+            }
+            if (Deliver<IBeginDragHandler>(target, handler => handler.OnBeginDrag(At(0))) == 0)
+            {
+                output.WriteLine($"drag {name}: nothing there takes a drag");
+                return;
+            }
+            for (int step = 1; step <= GestureFrames; step++)
+            {
+                var moved = At(step);
+                Deliver<IDragHandler>(target, handler => handler.OnDrag(moved));
+                PlayerLoop.Frame();
+            }
+            Deliver<IEndDragHandler>(target, handler => handler.OnEndDrag(At(GestureFrames)));
+        }
+
+        /// <summary>
+        /// Two fingers about the middle of the screen that move F pixels further apart (closer if
+        /// F is negative), a step each frame, as Input reports them; then they lift.
+        /// </summary>
+        private void Pinch(string argument)
+        {
+            if (!float.TryParse(argument, NumberStyles.Float, CultureInfo.InvariantCulture, out var pixels))
+            {
+                output.WriteLine("pinch: give the pixels the fingers move apart");
+                return;
+            }
+            float x = UnityEngine.Screen.width / 2f, y = UnityEngine.Screen.height / 2f;
+            for (int step = 1; step <= GestureFrames; step++)
+            {
+                float before = (PinchSpread + pixels * (step - 1) / GestureFrames) / 2;
+                float after = (PinchSpread + pixels * step / GestureFrames) / 2;
+                Input.SetTouches(new Touch { position = new Vector2(x - after, y), deltaPosition = new Vector2(before - after, 0) },
+                    new Touch { position = new Vector2(x + after, y), deltaPosition = new Vector2(after - before, 0) });
+                PlayerLoop.Frame();
+            }
+            Input.SetTouches();
         }
 
         /// <summary>

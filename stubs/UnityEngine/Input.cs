@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Input: there is no keyboard, mouse or touch screen here, so nothing is ever pressed; fingers are on the screen only where a test puts them.
+// Stand-in for UnityEngine's Input: there is no keyboard, mouse or touch screen here, so nothing is ever pressed; fingers are on the screen only where the Player's pinch (or a test) puts them.
 using System;
 
 namespace UnityEngine

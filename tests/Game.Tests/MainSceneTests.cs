@@ -5,7 +5,6 @@ using Dravetix.IdleZombie;
 using Dravetix.LocalServer;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Game.Tests
@@ -114,7 +113,7 @@ namespace Game.Tests
 
     /// <summary>
     /// What the typed commands can't reach: the server's unlock of a survivor, and the camera's
-    /// drag and pinch.
+    /// angle and distance.
     /// </summary>
     [Collection("InProcess")]
     public class MainSceneInProcessTests
@@ -152,22 +151,14 @@ namespace Game.Tests
                 var center = controller.focusCenter.position;
                 Assert.Equal(30, Vector3.Distance(camera.position, center), 3);
 
-                // A drag of 6 pixels to the right, as the EventSystem hands it to the object under
-                // the pointer, turns the camera by 20 degrees around the building.
-                var drag = new PointerEventData(EventSystem.current) { pointerCurrentRaycast = new RaycastResult { screenPosition = new Vector2(100, 100) } };
-                controller.GetComponent<IBeginDragHandler>().OnBeginDrag(drag);
-                drag.pointerCurrentRaycast = new RaycastResult { screenPosition = new Vector2(106, 100) };
-                controller.GetComponent<IDragHandler>().OnDrag(drag);
-                PlayerLoop.Frame();
-                controller.GetComponent<IEndDragHandler>().OnEndDrag(drag);
+                // A drag of 6 pixels to the right turns the camera by 20 degrees around the building.
+                var commands = new Player.Commands(TextWriter.Null);
+                commands.Execute("drag SceneCameraController 6 0");
                 Assert.Equal(20, camera.rotation.eulerAngles.y, 2);
                 Assert.Equal(30, Vector3.Distance(camera.position, center), 3);
 
                 // Two fingers that come a pixel closer zoom out by 6 units.
-                Input.SetTouches(new Touch { position = new Vector2(100, 100), deltaPosition = new Vector2(0.5f, 0) },
-                    new Touch { position = new Vector2(200, 100), deltaPosition = new Vector2(-0.5f, 0) });
-                PlayerLoop.Frame();
-                Input.SetTouches();
+                commands.Execute("pinch -1");
                 Assert.Equal(36, Vector3.Distance(camera.position, center), 3);
 
                 controller.SetFocusTarget(new FocusTarget { duation = 1, targetAngle = new Vector3(10, 90, 0), targetDistance = 20 });
