@@ -67,11 +67,13 @@ namespace Player
         }
 
         /// <summary>
-        /// The "+N" that pops over the building when a reward is paid: an icon and a text.
+        /// The "+N" that pops over the building when a reward is paid: an icon and a text, gone
+        /// after its effect's lifetime.
         /// </summary>
         private static GameObject CreateRewardPop()
         {
             var prefab = GameObject.CreatePrefab("RewardPop");
+            prefab.AddComponent<SpecialEffect>();
             new GameObject("Icon").transform.SetParent(prefab.transform);
             prefab.transform.GetChild(0).gameObject.AddComponent<Image>();
             new GameObject("Value").transform.SetParent(prefab.transform);

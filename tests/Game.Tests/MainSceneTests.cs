@@ -78,8 +78,9 @@ namespace Game.Tests
                     PlayerRun.Floor(save, "Floor_Farm")["level"] = 1;
                     PlayerRun.Floor(save, "Floor_Farm")["realLevel"] = 1;
                 });
-                var output = player.Run("wait 40\nshow PlayerInfo.ViewGold\nscreen\n");
-                // One collect or two, as the cooldown falls within the wait.
+                // The screen while the first collect's "+30" pops up, then the gold: one collect or
+                // two, as the cooldown falls within the wait.
+                var output = player.Run("wait 23\nscreen\nwait 17\nshow PlayerInfo.ViewGold\n");
                 Assert.Matches("\n(530|560)\n", output);
                 Assert.Contains("Text Value: +30\n", output);
             }

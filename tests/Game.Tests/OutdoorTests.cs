@@ -47,7 +47,7 @@ namespace Game.Tests
             using (var player = new PlayerRun())
             {
                 EditSave(player);
-                var output = player.Run("click Mushroom(Clone)\nwait 12\nclick Mushroom(Clone)\nwait 45\nshow PlayerInfo.ViewGold\nscreen\n");
+                var output = player.Run("click Mushroom(Clone)\nwait 12\nclick Mushroom(Clone)\nwait 34\nscreen\nwait 11\nshow PlayerInfo.ViewGold\n");
                 Assert.Contains("click Mushroom(Clone): no such object\n", output);
                 Assert.Equal(1, CountOf(output, "Analytics melravan_game_play {\"name\":\"mush\""));
                 Assert.Contains("\n550\n", output);
@@ -62,11 +62,13 @@ namespace Game.Tests
             {
                 // Two floors built: only bagged zombies come (others wait for a third floor).
                 EditSave(player, ("Floor_Canteen", 0));
-                var output = player.Run("wait 8\nclick BagZombie/Bag\nwait 30\nshow PlayerInfo.ViewGold\nscreen\n");
+                var output = player.Run("wait 8\nclick BagZombie/Bag\nwait 15\nscreen\nwait 15\nshow PlayerInfo.ViewGold\nscreen\n");
                 Assert.DoesNotContain("click BagZombie/Bag:", output);
                 Assert.Equal(1, CountOf(output, "Analytics melravan_game_play {\"name\":\"kill\""));
                 Assert.Contains("\n580\n", output);
                 Assert.Contains("Text Value: +80\n", output);
+                // The "+80" is gone from the later screen, after its effect's lifetime.
+                Assert.Equal(1, CountOf(output, "Text Value: +80\n"));
             }
         }
 
@@ -77,7 +79,8 @@ namespace Game.Tests
             {
                 EditSave(player, ("Floor_Landing", 0), ("Floor_Canteen", 0), ("Floor_Farm", 0), ("Floor_Workshop", 0));
                 var output = player.Run("click Catherine(Clone)/HelpTarget\nclick Floor_Dorm\ntap FloorViewModel.CurrentModel.UpgradeCommand\nwait 1\n" +
-                    "show PlayerInfo.PlayerMsg.LevelState.FloorCount\nclick Catherine(Clone)/HelpTarget\nwait 40\nscreen\nshow CharacterViewModel.CurrentModel.Unlocked\n");
+                    "show PlayerInfo.PlayerMsg.LevelState.FloorCount\nclick Catherine(Clone)/HelpTarget\nwait 15\nscreen\nwait 25\nscreen\n" +
+                    "show CharacterViewModel.CurrentModel.Unlocked\n");
                 Assert.Equal(1, CountOf(output, "click Catherine(Clone)/HelpTarget:"));
                 Assert.Contains("\n6\n", output);
                 Assert.Contains("MessageBox: NewMemberMessageBox", output);

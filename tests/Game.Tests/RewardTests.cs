@@ -132,8 +132,9 @@ namespace Game.Tests
             {
                 EditSave(player, save => SetLevel(save, "Floor_Farm", 1));
                 var output = player.Run("tap MainMenuViewModel.DoubleIncomeCommand\ntap DoubleIncomeViewModel.AdvertisementItem.ClaimCommand\n" +
-                    "wait 40\nshow PlayerInfo.ViewGold\ntap MainMenuViewModel.DoubleIncomeCommand\nwait 0.1\nscreen\n");
-                // One doubled collect or two, as the cooldown falls within the wait.
+                    "wait 23\nscreen\nwait 17\nshow PlayerInfo.ViewGold\ntap MainMenuViewModel.DoubleIncomeCommand\nwait 0.1\nscreen\n");
+                // The first collect's "+60" pops up; one doubled collect or two, as the cooldown
+                // falls within the wait.
                 Assert.Matches("\n(560|620)\n", output);
                 Assert.Contains("Text Value: +60\n", output);
                 Assert.Contains("Text DoubleIncomeTimeText: 29m 2", output);
