@@ -69,10 +69,14 @@ namespace Player
                 case "screen":
                     Screen();
                     break;
+                case "pause":
+                case "resume":
+                    PlayerLoop.SendApplicationMessage("OnApplicationPause", parts[0] == "pause");
+                    break;
                 case "quit":
                     return false;
                 default:
-                    output.WriteLine($"Unknown command {parts[0]}: wait S, tap Path, show Path, click Name, hold Name S, drag Name DX DY, pinch F, screen, quit");
+                    output.WriteLine($"Unknown command {parts[0]}: wait S, tap Path, show Path, click Name, hold Name S, drag Name DX DY, pinch F, screen, pause, resume, quit");
                     break;
             }
             return !PlayerLoop.QuitRequested;

@@ -29,6 +29,7 @@ namespace Player
                     break;
                 }
             }
+            PlayerLoop.SendApplicationMessage("OnApplicationQuit");
             Console.Out.WriteLine(PlayerLoop.QuitRequested ? "Application quit" : "Player stopped");
             return 0;
         }

@@ -178,6 +178,18 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Sends a message to every running (active and enabled) component, in creation order.</summary>
+        internal static void SendToRunning(string message, object[] args)
+        {
+            foreach (Component component in liveComponents.ToArray())
+            {
+                if (component.enableSent && !component.isDestroyed)
+                {
+                    Send(component, message, args);
+                }
+            }
+        }
+
         /// <summary>Calls the method of that name if the object has one; what it throws is logged.</summary>
         internal static object Send(Object target, string message, params object[] args)
         {

@@ -72,6 +72,15 @@ namespace UnityEngine
             QuitRequested = false;
         }
 
+        /// <summary>
+        /// Sends every running script a message the engine sends when the application pauses,
+        /// resumes or quits: OnApplicationPause(bool), OnApplicationQuit.
+        /// </summary>
+        public static void SendApplicationMessage(string message, params object[] args)
+        {
+            Lifecycle.SendToRunning(message, args);
+        }
+
         internal static void RequestQuit()
         {
             QuitRequested = true;

@@ -1,8 +1,6 @@
 using System;
 using System.IO;
-using System.Reflection;
 using Dravetix.IdleZombie;
-using Dravetix.LocalServer;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -95,6 +93,29 @@ namespace Game.Tests
                 Assert.Contains("MessageBox: OfflineIncomeMessageBox", output);
                 Assert.Contains("Text OfflineGoldText: 9000\nText OfflineTimeText: Offline for 3h 0m", output);
                 Assert.EndsWith("\nOfflineIncomeMessageBox\nnull\n9500\nPlayer stopped\n", output);
+            }
+        }
+
+        [Fact]
+        public void ReturningAfterMoreThanFiveMinutesAwayOpensTheOfflineIncomeBox()
+        {
+            using (var player = new PlayerRun())
+            {
+                EditSave(player, save => SetLevel(save, "Floor_Farm", 1));
+                // The app goes to the background and comes back.
+                Assert.EndsWith("\nOfflineIncomeMessageBox\n376\nPlayer stopped\n", player.Run("pause\nwait 301\nresume\nwait 0.5\n" +
+                    "show MessageBox.CurrentOpenMSG\nshow OfflineIncomeViewModel.OfflineGold\n"));
+            }
+        }
+
+        [Fact]
+        public void QuitSavesTheGameSoTheTimeAwayCountsFromTheQuit()
+        {
+            using (var player = new PlayerRun())
+            {
+                // Game time runs ahead of the clock: the quit comes 5 minutes of play after the start.
+                player.Run("wait 300\nquit\n");
+                Assert.InRange(((DateTime)player.LoadSave()["lastExitTime"] - DateTime.Now).TotalMinutes, 4, 6);
             }
         }
 
@@ -246,8 +267,7 @@ namespace Game.Tests
     }
 
     /// <summary>
-    /// What the typed commands can't reach: a dialogue that the game's code opens, and a return
-    /// to the game after time away.
+    /// What the typed commands can't reach: a dialogue that the game's code opens.
     /// </summary>
     [Collection("InProcess")]
     public class RewardInProcessTests
@@ -281,26 +301,6 @@ namespace Game.Tests
                     commands.Execute("tap DialogueViewModel.CurrentItemModel.ContinueCommand");
                     Assert.True(ended);
                     Assert.Equal(ScreenStates.MainMenu, ScreenManagerEx.Instance.GetPeekStateName());
-                }
-            }
-        }
-
-        [Fact]
-        public void ReturningAfterMoreThanFiveMinutesAwayOpensTheOfflineIncomeBox()
-        {
-            using (var player = new PlayerRun())
-            {
-                RewardTests.EditSave(player, save => RewardTests.SetLevel(save, "Floor_Farm", 1));
-                using (new InProcessGame(player.DataPath))
-                {
-                    // As the engine tells of the app going to the background and coming back.
-                    var pause = typeof(SceneSwitchController).GetMethod("OnApplicationPause", BindingFlags.NonPublic | BindingFlags.Instance);
-                    pause.Invoke(SceneSwitchController.Instance, new object[] { true });
-                    PlayerLoop.Run(301);
-                    pause.Invoke(SceneSwitchController.Instance, new object[] { false });
-                    PlayerLoop.Run(0.5f);
-                    Assert.Equal(ScreenStates.OfflineIncomeMessageBox, MessageBoxManager.Instance.CurrentOpenMSG);
-                    Assert.Equal("376", ViewModelManager.Instance.GetViewModel<OfflineIncomeViewModel>().OfflineGold);
                 }
             }
         }
