@@ -78,9 +78,9 @@ namespace Game.Tests
                     PlayerRun.Floor(save, "Floor_Farm")["level"] = 1;
                     PlayerRun.Floor(save, "Floor_Farm")["realLevel"] = 1;
                 });
-                // The screen while the first collect's "+30" pops up, then the gold: one collect or
-                // two, as the cooldown falls within the wait.
-                var output = player.Run("wait 23\nscreen\nwait 17\nshow PlayerInfo.ViewGold\n");
+                // The screen every 2 s, within each "+30"'s lifetime, then the gold: one collect or
+                // two, as the cooldown falls within the 40 s.
+                var output = player.Run(string.Concat(Enumerable.Repeat("wait 2\nscreen\n", 20)) + "show PlayerInfo.ViewGold\n");
                 Assert.Matches("\n(530|560)\n", output);
                 Assert.Contains("Text Value: +30\n", output);
             }

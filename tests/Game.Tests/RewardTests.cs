@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Dravetix.IdleZombie;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -153,9 +154,9 @@ namespace Game.Tests
             {
                 EditSave(player, save => SetLevel(save, "Floor_Farm", 1));
                 var output = player.Run("tap MainMenuViewModel.DoubleIncomeCommand\ntap DoubleIncomeViewModel.AdvertisementItem.ClaimCommand\n" +
-                    "wait 23\nscreen\nwait 17\nshow PlayerInfo.ViewGold\ntap MainMenuViewModel.DoubleIncomeCommand\nwait 0.1\nscreen\n");
-                // The first collect's "+60" pops up; one doubled collect or two, as the cooldown
-                // falls within the wait.
+                    string.Concat(Enumerable.Repeat("wait 2\nscreen\n", 20)) + "show PlayerInfo.ViewGold\ntap MainMenuViewModel.DoubleIncomeCommand\nwait 0.1\nscreen\n");
+                // The screen every 2 s, within each "+60"'s lifetime; one doubled collect or two, as
+                // the cooldown falls within the 40 s.
                 Assert.Matches("\n(560|620)\n", output);
                 Assert.Contains("Text Value: +60\n", output);
                 Assert.Contains("Text DoubleIncomeTimeText: 29m 2", output);
@@ -172,8 +173,11 @@ namespace Game.Tests
                     SetLevel(save, "Floor_Farm", 1);
                     save["doubleIncomeDate"] = DateTime.Now.AddSeconds(20);
                 });
-                Assert.EndsWith("\n60\nTrue\n30\nFalse\nPlayer stopped\n", player.Run("click Floor_Farm\nshow FloorViewModel.CurrentModel.AttributeIncome\n" +
-                    "show DoubleIncomeViewModel.IsDoubleIncome\nwait 22\nshow FloorViewModel.CurrentModel.AttributeIncome\nshow DoubleIncomeViewModel.IsDoubleIncome\n"));
+                var output = player.Run("click Floor_Farm\nshow FloorViewModel.CurrentModel.AttributeIncome\n" +
+                    "show DoubleIncomeViewModel.IsDoubleIncome\nwait 22\nshow FloorViewModel.CurrentModel.AttributeIncome\nshow DoubleIncomeViewModel.IsDoubleIncome\n");
+                // The wait may log a survivor's collect that the server refuses.
+                Assert.Contains("\n60\nTrue\n", output);
+                Assert.EndsWith("\n30\nFalse\nPlayer stopped\n", output);
             }
         }
 
