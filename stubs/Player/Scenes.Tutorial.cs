@@ -169,10 +169,18 @@ namespace Player
 
         /// <summary>
         /// The level's tutorial items: the canteen to build, and its collect once the canteen's
-        /// props show at level 1.
+        /// props show at level 1. And the character-add stage's scripts while the survivors' stage
+        /// is complete and that one is not: its cut-scene, which shows them at its end, is skipped
+        /// once its stage is saved, as after a restart past the survivors' hint.
         /// </summary>
         private static void AddLevelTutorial(Scene scene, LoadSceneMode mode)
         {
+            var tutorial = TutorialManager.Instance;
+            if (mode == LoadSceneMode.Additive && tutorial.CheckConditionStageStateComplete(ConditionTutorialStage.Tutorial_Body)
+                && !tutorial.CheckConditionStageStateComplete(ConditionTutorialStage.Tutorial_CharacterAdd))
+            {
+                UnityEngine.Object.FindObjectOfType<TutorialTimeline>().disableObjects[0].SetActive(true);
+            }
             var canteen = GameObject.Find("Floor_Canteen")?.GetComponent<FloorEntity>();
             var props = canteen?.GetComponent<BuildingActiveBinder>();
             if (props == null)

@@ -103,6 +103,25 @@ namespace Game.Tests
                 Assert.NotEqual(0UL, (ulong)save["tutorialFlag"] & (ulong)ConditionTutorialStage.Tutorial_Body);
             }
         }
+
+        [Fact]
+        public void AfterARestartPastTheSurvivorsHintTheStrangerStillComesAndHerStageIsSaved()
+        {
+            using (var player = new PlayerRun())
+            {
+                player.EditSave(save =>
+                {
+                    save["tutorialFlag"] = (ulong)(ConditionTutorialStage.FloorFullState | ConditionTutorialStage.row_4);
+                    save["missions"]["1002"]["state"] = "Completed";
+                });
+                // The hint saves the survivors' stage, so its cut-scene, which brings her, is skipped
+                // after the restart.
+                player.Run("wait 2\ntap MainMenuViewModel.CharacterMenuCommand\nwait 1\n");
+                var output = player.Run("wait 2\nclick TutorialContent\nwait 2\nclick TutorialContent\nwait 2\nclick TutorialHand\nwait 20\n");
+                Assert.DoesNotContain("newbie_guide {\"stepid\":\"IntroScene\"}", output);
+                Assert.NotEqual(0UL, (ulong)player.LoadSave()["tutorialFlag"] & (ulong)ConditionTutorialStage.Tutorial_CharacterAdd);
+            }
+        }
     }
 
     [Collection("InProcess")]
