@@ -30,7 +30,8 @@ namespace Player
 
         /// <summary>
         /// The building of a level: a floor for each cell of its data, the stair from the lobby to
-        /// the landing above it, the lobby's door, and the survivors' controller.
+        /// the landing above it, the lobby's door, the survivors' controller, and the camera's
+        /// distance for the floors built.
         /// </summary>
         private static void BuildLevel(int level, int round)
         {
@@ -74,6 +75,13 @@ namespace Player
                 d.outOpenIndex = 0;
                 d.inOpenIndex = 1;
             });
+            // The doorway's trigger opens the leaf while a survivor is in it.
+            var doorway = door.pathPoints[0].gameObject;
+            doorway.AddComponent<DoorController>().animator = leaf.GetComponent<Animator>();
+            var area = doorway.AddComponent<SphereCollider>();
+            area.isTrigger = true;
+            area.center = new Vector3(0, 1, 0);
+            area.radius = 1;
 
             var building = new BuildingFloorConfig { level = level, round = round, floorConfigs = configs };
             var table = ScriptableObject.CreateInstance<BuildingTable>();
@@ -94,8 +102,28 @@ namespace Player
             });
             var characters = Create<CharacterEntityController>("CharacterEntityController", c => c.testCharacters = new GameObject[0]);
 
+            // The camera pulls back from the third floor on, and again from the fifth.
+            var distance = Create<CameraDistanceController>("CameraDistanceController", c =>
+            {
+                c.cameraController = SceneCameraController.Instance;
+                c.levelCameraConfigs = new[]
+                {
+                    new CameraDistanceController.LevelCameraConfig
+                    {
+                        level = level,
+                        round = round,
+                        configs = new[]
+                        {
+                            new CameraDistanceController.FloorNum2CameraDis { baseFloorNum = 0, distance = 30 },
+                            new CameraDistanceController.FloorNum2CameraDis { baseFloorNum = 3, distance = 34 },
+                            new CameraDistanceController.FloorNum2CameraDis { baseFloorNum = 5, distance = 38 },
+                        },
+                    },
+                };
+            });
+
             Activate(floors.Values.Select(f => f.gameObject).ToArray());
-            Activate(stair.gameObject, door.gameObject, manager.gameObject, characters.gameObject);
+            Activate(stair.gameObject, door.gameObject, manager.gameObject, characters.gameObject, distance.gameObject);
             BuildLevelRewards(floors, door);
             BuildLevelOutdoors(floors, door);
         }

@@ -132,7 +132,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ZombiesComeWithTheThirdFloorRoamAndChaseASurvivorOutside()
+        public void ThirdFloorPullsTheCameraBackAndBringsZombiesThatRoamAndChaseASurvivorOutTheDoor()
         {
             using (var player = new PlayerRun())
             {
@@ -140,10 +140,13 @@ namespace Game.Tests
                 using (new InProcessGame(player.DataPath, 12))
                 {
                     var commands = new Player.Commands(TextWriter.Null);
+                    var camera = SceneCameraController.Instance;
+                    Assert.Equal(30, Vector3.Distance(camera.sceneCamera.transform.position, camera.focusCenter.position), 3);
                     Assert.Empty(Zombies(false));
                     commands.Execute("click Floor_Farm");
                     commands.Execute("tap FloorViewModel.CurrentModel.UpgradeCommand");
                     PlayerLoop.Run(6);
+                    Assert.Equal(34, Vector3.Distance(camera.sceneCamera.transform.position, camera.focusCenter.position), 3);
                     var zombies = Zombies(false);
                     Assert.NotEmpty(zombies);
                     var spawned = zombies.Select(z => z.transform.position).ToArray();
@@ -152,12 +155,18 @@ namespace Game.Tests
 
                     commands.Execute("click Mushroom(Clone)");
                     var survivor = CharacterEntityController.Instance.characters.First(c => c.ActionQueue.Any(a => a.actionType == CharacterActionType.GetMushRoomReward));
+                    // The door opens while the survivor is in its doorway.
+                    var door = GameObject.Find("LobbyDoor").GetComponent<Animator>();
+                    bool opened = false;
                     for (int i = 0; i < 1200 && survivor.pathState != PathState.Outside; i++)
                     {
                         PlayerLoop.Frame();
+                        opened |= door.GetBool("Door");
                     }
                     Assert.Equal(PathState.Outside, survivor.pathState);
                     PlayerLoop.Run(0.5f);
+                    Assert.True(opened);
+                    Assert.False(door.GetBool("Door"));
 
                     // A zombie two steps ahead of the survivor, facing it.
                     var zombie = zombies.First(z => z);
