@@ -10,16 +10,17 @@ namespace Player
     {
         /// <summary>
         /// Game time run before the first command, while the start scenes do their work (a new
-        /// game's first tutorial step holds input off until 3.5 s); the first argument, if any,
-        /// sets another.
+        /// game's first tutorial step holds input off until 3.5 s); an argument, if any, sets
+        /// another. The argument --online starts with the online login, GameLogin.
         /// </summary>
         public const float BootSeconds = 4;
 
         public static int Main(string[] args)
         {
-            Scenes.Register();
+            var seconds = Array.Find(args, arg => arg != "--online");
+            Scenes.Register(Array.IndexOf(args, "--online") >= 0);
             SceneManager.LoadScene("Splash");
-            PlayerLoop.Run(args.Length > 0 ? float.Parse(args[0], System.Globalization.CultureInfo.InvariantCulture) : BootSeconds);
+            PlayerLoop.Run(seconds != null ? float.Parse(seconds, System.Globalization.CultureInfo.InvariantCulture) : BootSeconds);
             var commands = new Commands(Console.Out);
             string line;
             while (!PlayerLoop.QuitRequested && (line = Console.ReadLine()) != null)

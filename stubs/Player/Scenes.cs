@@ -14,10 +14,13 @@ namespace Player
     {
         public const string MessageBoxName = "MessageBox";
 
-        public static void Register()
+        /// <summary>
+        /// The scenes' builders; online, the start logs in with GameLogin in place of StartLogin.
+        /// </summary>
+        public static void Register(bool online = false)
         {
             SceneManager.RegisterScene("Splash", BuildSplash);
-            SceneManager.RegisterScene("Start", BuildStart);
+            SceneManager.RegisterScene("Start", () => BuildStart(online));
             SceneManager.RegisterScene("MainMenu", BuildMainMenu);
             RegisterLevels();
         }
@@ -27,7 +30,7 @@ namespace Player
             Activate(Create<SplashController>("SplashController").gameObject);
         }
 
-        private static void BuildStart()
+        private static void BuildStart(bool online)
         {
             var masterServer = Create<MasterServer>("MasterServer");
             var menus = Create<ChangeMenuTaskController>("ChangeMenuTaskController", c => c.actions = new List<ChangeMenuTaskController.Action>
@@ -57,7 +60,8 @@ namespace Player
                     c.stepNumber = 4;
                     c.duration = 1;
                 }),
-                Create<StartLogin>("StartLogin", c => c.messageBoxNameYesNo = MessageBoxName),
+                online ? Create<GameLogin>("GameLogin", c => c.messageBoxName = MessageBoxName)
+                    : (Component)Create<StartLogin>("StartLogin", c => c.messageBoxNameYesNo = MessageBoxName),
                 Create<ChangeMenuTask>("ChangeMenuTask_Loading", c => c.owner = menus),
                 Create<ChangeMenuTask>("ChangeMenuTask_MainMenu", c => c.owner = menus),
                 Create<SceneLoadingTask>("SceneLoadingTask", c =>

@@ -20,7 +20,7 @@ namespace Game.Tests
             Directory.CreateDirectory(DataPath);
         }
 
-        public string Run(string commands, float bootSeconds = 4)
+        public string Run(string commands, float bootSeconds = 4, params string[] options)
         {
             var info = new ProcessStartInfo("dotnet")
             {
@@ -32,6 +32,10 @@ namespace Game.Tests
             info.ArgumentList.Add("exec");
             info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Player.dll"));
             info.ArgumentList.Add(bootSeconds.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            foreach (var option in options)
+            {
+                info.ArgumentList.Add(option);
+            }
             info.Environment["UNITY_PERSISTENT_DATA_PATH"] = DataPath;
             using (var process = Process.Start(info))
             {

@@ -27,6 +27,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void OnlineLoginGoesOfflineWithTheGameServerSwitchedOffAndTheGameStarts()
+        {
+            using (var player = new PlayerRun())
+            {
+                var output = player.Run("show PlayerInfo.ViewGold\n", 4, "--online");
+                Assert.Contains("Start next task GameLogin", output);
+                Assert.EndsWith("\n500\nPlayer stopped\n", output);
+            }
+        }
+
+        [Fact]
         public void SaveOfNewerBuildStopsTheStartAndItsAnswerQuits()
         {
             using (var player = new PlayerRun())
