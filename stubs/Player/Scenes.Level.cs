@@ -15,7 +15,7 @@ namespace Player
     public static partial class Scenes
     {
         /// <summary>The prefab names of Characters.json, each a survivor under Resources/Character/.</summary>
-        private static readonly string[] SurvivorPrefabs = { "Survivor_Tom", "Survivor_Lily", "Catherine" };
+        private static readonly string[] SurvivorPrefabs = { "Survivor_Tom", "Survivor_Lily", "Catherine", "Survivor_Anna" };
 
         private static void RegisterLevels()
         {

@@ -16,8 +16,8 @@ namespace Player
 
         /// <summary>
         /// What the survivor prefabs need outside: a trigger with which they strike the zombies
-        /// they touch; and Catherine, the stranger to rescue, walks in on her own once freed and
-        /// is clicked to be helped while she is locked.
+        /// they touch; and the strangers, Catherine to rescue and Anna whom the tutorial leads in,
+        /// walk in on their own once freed and are clicked to be helped while they are locked.
         /// </summary>
         private static void RegisterOutdoors()
         {
@@ -31,25 +31,28 @@ namespace Player
                 trigger.radius = 0.4f;
             }
 
-            var stranger = Resources.Load<GameObject>("Character/Catherine");
-            var entity = stranger.GetComponent<CharacterEntity>();
-            var branch = stranger.GetComponent<BranchNPC>();
-            var killCollider = stranger.GetComponent<SphereCollider>();
-            var help = new GameObject("HelpTarget");
-            help.transform.SetParent(stranger.transform, false);
-            var click = help.AddComponent<NPCOnclickEvent>();
-            click.branchMission = BranchMission.Save;
-            click.owner = entity;
-            click.killCollider = killCollider;
-            var npc = stranger.AddComponent<NPCController>();
-            npc.enabled = false;
-            npc.createDistance = 9;
-            npc.autoMove = branch.autoMove;
-            npc.animator = entity.animator;
-            npc.characterEntity = entity;
-            npc.FootEffects = branch.footEffects;
-            npc.killCollider = killCollider;
-            npc.onClickCollider = help;
+            foreach (var name in new[] { "Catherine", "Survivor_Anna" })
+            {
+                var stranger = Resources.Load<GameObject>("Character/" + name);
+                var entity = stranger.GetComponent<CharacterEntity>();
+                var branch = stranger.GetComponent<BranchNPC>();
+                var killCollider = stranger.GetComponent<SphereCollider>();
+                var help = new GameObject("HelpTarget");
+                help.transform.SetParent(stranger.transform, false);
+                var click = help.AddComponent<NPCOnclickEvent>();
+                click.branchMission = BranchMission.Save;
+                click.owner = entity;
+                click.killCollider = killCollider;
+                var npc = stranger.AddComponent<NPCController>();
+                npc.enabled = false;
+                npc.createDistance = 9;
+                npc.autoMove = branch.autoMove;
+                npc.animator = entity.animator;
+                npc.characterEntity = entity;
+                npc.FootEffects = branch.footEffects;
+                npc.killCollider = killCollider;
+                npc.onClickCollider = help;
+            }
         }
 
         private static void BuildLevelOutdoors(Dictionary<string, FloorEntity> floors, Door door)

@@ -133,7 +133,7 @@ namespace Player
 
         /// <summary>
         /// The character-add stage's scripts, hidden until the cut-scene's end shows them: the
-        /// stranger Catherine, created outside at once, a standing zombie by her, and the lead-in
+        /// stranger Anna, created outside at once, a standing zombie by her, and the lead-in
         /// on her spot, whose tap walks her to the door and in.
         /// </summary>
         private static GameObject CreateSurvivorArrival(Transform parent)
@@ -144,7 +144,7 @@ namespace Player
             survivor.transform.position = new Vector3(-1, 0, -14);
             survivor.stage = stage;
             survivor.step = GuideStepType.SurvivorAppear;
-            survivor.itemID = "Catherine";
+            survivor.itemID = "Survivor_Anna";
             var zombie = CreateChild("TutorialZombie", root.transform, true).AddComponent<TutorialCreateZombie>();
             zombie.transform.position = new Vector3(2, 0, -16);
             zombie.stage = stage;

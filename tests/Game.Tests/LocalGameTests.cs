@@ -22,7 +22,7 @@ namespace Game.Tests
                     var bag = BagManager.Instance;
                     Assert.Equal(new[] { "Floor_Canteen", "Floor_Dorm", "Floor_Farm", "Floor_Landing", "Floor_Lobby", "Floor_Workshop" },
                         bag.FloorItemModels.Values.Select(f => f.NestData.ItemID).OrderBy(id => id));
-                    Assert.Equal(new[] { "Catherine", "Survivor_Lily", "Survivor_Tom" }, bag.CharacterItemModels.Keys.OrderBy(id => id));
+                    Assert.Equal(new[] { "Catherine", "Survivor_Anna", "Survivor_Lily", "Survivor_Tom" }, bag.CharacterItemModels.Keys.OrderBy(id => id));
                 }
             }
         }

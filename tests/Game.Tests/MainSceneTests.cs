@@ -81,6 +81,8 @@ namespace Game.Tests
                 // One collect or two, as the cooldown falls within the wait.
                 Assert.Matches("\n(530|560)\n", output);
                 Assert.Contains("Text Value: +30\n", output);
+                // Each survivor is sent, only the first to finish collects.
+                Assert.DoesNotContain("has no income to collect", output);
             }
         }
 
@@ -126,7 +128,7 @@ namespace Game.Tests
                 var survivors = ViewModelManager.Instance.GetViewModel<CharacterViewModel>();
                 commands.Execute("tap MainMenuViewModel.CharacterMenuCommand");
                 Assert.Equal(ScreenStates.CharacterMenu, ScreenManagerEx.Instance.GetPeekStateName());
-                Assert.Equal(new[] { "Survivor_Tom", "Survivor_Lily", "Catherine" }, survivors.CharacterModels.Select(c => c.NestData.ItemID));
+                Assert.Equal(new[] { "Survivor_Tom", "Survivor_Lily", "Catherine", "Survivor_Anna" }, survivors.CharacterModels.Select(c => c.NestData.ItemID));
                 commands.Execute("tap CharacterViewModel.CloseCommand");
                 Assert.Equal(ScreenStates.MainMenu, ScreenManagerEx.Instance.GetPeekStateName());
 

@@ -75,14 +75,23 @@ namespace Game.Tests
         {
             using (var player = new PlayerRun())
             {
-                EditSave(player, ("Floor_Landing", 0), ("Floor_Canteen", 0), ("Floor_Farm", 0), ("Floor_Workshop", 0));
-                var output = player.Run("click Catherine(Clone)/HelpTarget\nclick Floor_Dorm\ntap FloorViewModel.CurrentModel.UpgradeCommand\nwait 1\n" +
-                    "show PlayerInfo.PlayerMsg.LevelState.FloorCount\nclick Catherine(Clone)/HelpTarget\nwait 40\nscreen\nshow CharacterViewModel.CurrentModel.Unlocked\n");
+                // A new game played through the tutorial, whose stranger joins; then three floors
+                // built, and the sixth brings Catherine.
+                var tutorial = "wait 5\nclick TutorialContent\nwait 1.5\nclick TutorialHand\nwait 0.5\ntap FloorViewModel.CurrentModel.UpgradeCommand\n" +
+                    "wait 15\ntap FloorViewModel.CurrentModel.UpgradeCommand\nwait 25\nclick Floor_Canteen\nwait 1\ntap MessageBox.YesCommand\nwait 11\n" +
+                    "click TutorialHand\nwait 12\ntap MessageBox.YesCommand\nwait 1.5\nclick TutorialHand\nwait 1\ntap MessageBox.YesCommand\n" +
+                    "tap CharacterViewModel.CloseCommand\nwait 15\nclick TutorialContent\nwait 2\nclick TutorialContent\nwait 2\nclick TutorialHand\nwait 20\n";
+                var floors = string.Concat(new[] { "Floor_Landing", "Floor_Farm", "Floor_Workshop" }.Select(floor =>
+                    $"click {floor}\ntap FloorViewModel.CurrentModel.UpgradeCommand\nwait 1\n"));
+                var output = player.Run(tutorial + "tap MessageBox.YesCommand\n" + floors + "click Catherine(Clone)/HelpTarget\nclick Floor_Dorm\n" +
+                    "tap FloorViewModel.CurrentModel.UpgradeCommand\nwait 1\nshow PlayerInfo.PlayerMsg.LevelState.FloorCount\nclick Catherine(Clone)/HelpTarget\n" +
+                    "wait 40\nscreen\nshow CharacterViewModel.CurrentModel.NestData.ItemID\nshow CharacterViewModel.CurrentModel.Unlocked\n");
+                Assert.Contains("newbie_guide {\"stepid\":\"LeadIn\"}", output);
                 Assert.Equal(1, CountOf(output, "click Catherine(Clone)/HelpTarget:"));
                 Assert.Contains("\n6\n", output);
                 Assert.Contains("MessageBox: NewMemberMessageBox", output);
                 Assert.Contains("Text Value: +10\n", output);
-                Assert.EndsWith("\nTrue\nPlayer stopped\n", output);
+                Assert.EndsWith("\nCatherine\nTrue\nPlayer stopped\n", output);
             }
         }
 
@@ -91,7 +100,16 @@ namespace Game.Tests
         {
             using (var player = new PlayerRun())
             {
-                EditSave(player, ("Floor_Landing", 0), ("Floor_Canteen", 3), ("Floor_Farm", 3), ("Floor_Workshop", 3), ("Floor_Dorm", 3));
+                // Income falls due, so the survivors are on their way to collect when the evacuation starts.
+                RewardTests.EditSave(player, save =>
+                {
+                    RewardTests.SetLevel(save, "Floor_Landing", 0);
+                    foreach (var itemID in new[] { "Floor_Canteen", "Floor_Farm", "Floor_Workshop", "Floor_Dorm" })
+                    {
+                        RewardTests.SetLevel(save, itemID, 3);
+                        PlayerRun.Floor(save, itemID)["lastCollectTime"] = DateTime.Now.AddHours(-1);
+                    }
+                });
                 var output = player.Run("wait 3\nscreen\nwait 10\nscreen\ntap CharacterViewModel.EvacuateCommand\ntap MessageBox.YesCommand\nwait 40\nscreen\n" +
                     "show PlayerInfo.PlayerMsg.LevelState.Level\nclick Floor_Canteen\nshow FloorViewModel.CurrentModel.Level\n");
                 Assert.Contains("State: Loading > MainMenu > NewsMenu\n", output);

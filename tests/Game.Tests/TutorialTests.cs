@@ -90,11 +90,12 @@ namespace Game.Tests
                     save["missions"]["1002"]["state"] = "Completed";
                 });
                 // The survivors' hint and dialogue lead to the cut-scene, whose end shows the stage's
-                // scripts; its two texts are answered, then the tap on the stranger leads her in.
+                // scripts; its two texts are answered, on the panel and on the overlay, then the tap
+                // on the stranger leads her in.
                 var output = player.Run("wait 2\ntap MainMenuViewModel.CharacterMenuCommand\nwait 1\ntap MessageBox.YesCommand\n" +
-                    "tap CharacterViewModel.CloseCommand\nwait 8\nclick Catherine(Clone)/Model\nclick StandingZombie(Clone)\n" +
-                    "wait 7\nclick TutorialContent\nwait 2\nclick TutorialContent\nwait 2\nclick TutorialHand\nwait 20\n");
-                Assert.Contains("click Catherine(Clone)/Model: nothing there takes a click\nclick StandingZombie(Clone): nothing there takes a click\n", output);
+                    "tap CharacterViewModel.CloseCommand\nwait 8\nclick Survivor_Anna(Clone)/Model\nclick StandingZombie(Clone)\n" +
+                    "wait 7\nclick TutorialContent\nwait 2\nclick TutorialManager\nwait 2\nclick TutorialHand\nwait 20\n");
+                Assert.Contains("click Survivor_Anna(Clone)/Model: nothing there takes a click\nclick StandingZombie(Clone): nothing there takes a click\n", output);
                 var steps = new[] { "IntroScene", "SurvivorAppear", "ZombieAppear", "LeadIn" }.Select(step => output.IndexOf("newbie_guide {\"stepid\":\"" + step + "\"}")).ToArray();
                 Assert.True(steps[0] > 0 && steps[0] < steps[1] && steps[1] < steps[2] && steps[2] < steps[3], output);
 

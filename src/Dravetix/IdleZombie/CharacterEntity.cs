@@ -225,6 +225,10 @@ namespace Dravetix.IdleZombie
                                 DoAction(curAction);
                             }
                         }
+                        else
+                        {
+                            SetPathState(PathState.None);
+                        }
                     }
                     return;
                 }
@@ -536,7 +540,7 @@ namespace Dravetix.IdleZombie
 
         private void ClearCurAction()
         {
-            if (actionQueue.Count > 0)
+            if (actionQueue.Count > 0 && actionQueue.Peek() == curAction)
             {
                 actionQueue.Dequeue();
             }
@@ -558,20 +562,30 @@ namespace Dravetix.IdleZombie
 
         private void CollectComplete(FloorItemModel itemModel)
         {
-            // The server is told about the collection before the local entity is completed and the
-            // reward pop-up is shown.
-            ClientService.Instance.ServerService.CollectFloor(itemModel.InstanceID);
+            // Only the first survivor to finish finds the floor still to collect. The server is
+            // told about the collection before the local entity is completed and the reward
+            // pop-up is shown.
+            bool collect = itemModel.NestMessage.CanCollect;
+            if (collect)
+            {
+                ClientService.Instance.ServerService.CollectFloor(itemModel.InstanceID);
+                // A survivor finishing in the same frame, before the server's answer, finds it taken.
+                itemModel.NestMessage.CanCollect = false;
+            }
             itemModel.floorEntity.Complete();
             SetBool(CollectAnim, false);
 
             SetPathState(PathState.None);
 
-            int remain = 0;
-            MergeZoo.MergeRewardPopManager.Instance.DoRewardPop(Dravetix.Data.ItemType.Currency,
-                                                        itemModel.AttributeIncome, transform.position, ref remain);
-            if (GameAudioManager.Instance)
+            if (collect)
             {
-                GameAudioManager.Instance.PlaySingleAudio(AudioName.GetGold);
+                int remain = 0;
+                MergeZoo.MergeRewardPopManager.Instance.DoRewardPop(Dravetix.Data.ItemType.Currency,
+                                                            itemModel.AttributeIncome, transform.position, ref remain);
+                if (GameAudioManager.Instance)
+                {
+                    GameAudioManager.Instance.PlaySingleAudio(AudioName.GetGold);
+                }
             }
 
             // The tutorial callback runs once, on the first collection by any survivor, and is

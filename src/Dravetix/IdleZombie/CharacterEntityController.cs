@@ -162,7 +162,7 @@ namespace Dravetix.IdleZombie
         {
             foreach (var x in BagManager.Instance.CharacterItemModels)
             {
-                // Survivors in a state below UnviewAssemble are not spawned.
+                // Survivors in a state below Unlocked are not spawned.
                 if (x.Value.State < CharacterState.Unlocked)
                 {
                     continue;

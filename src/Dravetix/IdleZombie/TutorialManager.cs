@@ -1303,9 +1303,9 @@ namespace Dravetix.IdleZombie
 
             if ((currentConfig.introStep & StepAction.Intro) != 0)
             {
-                // Note that this is the reverse of OnClick: a tap on the overlay only clears the
-                // intro during the first contentActiveTime seconds.
-                if (Time.unscaledTime - activeContentTime > contentActiveTime)
+                // As in OnClick: a tap on the overlay within contentActiveTime after the panel
+                // opens is ignored, so the opening tap cannot clear the intro.
+                if (Time.unscaledTime - activeContentTime < contentActiveTime)
                 {
                     return;
                 }
