@@ -194,10 +194,9 @@ public class MortarBullet : MonoBehaviour
 
     void Move()
     {
-        // Runs from Update but steps by fixedDeltaTime, so flight speed depends on frame rate.
-        counter += Time.fixedDeltaTime;
+        counter += Time.deltaTime;
 
-        speed += Time.fixedDeltaTime * speedUpOverTime;
+        speed += Time.deltaTime * speedUpOverTime;
 
         if (target != null)
         {

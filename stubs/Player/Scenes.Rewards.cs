@@ -117,7 +117,7 @@ namespace Player
             prefab.AddComponent<Rigidbody>();
             prefab.AddComponent<Animator>();
             prefab.AddComponent<BoxCollider>().size = Vector3.one;
-            prefab.AddComponent<GiftBag>().dravetix = 2;
+            prefab.AddComponent<GiftBag>().dravetix = -2;
             return prefab;
         }
 

@@ -212,6 +212,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void MortarShellCoversItsSpeedEachSecondOfFrames()
+        {
+            using (var player = new PlayerRun())
+            {
+                OutdoorTests.EditSave(player, ("Floor_Landing", 0), ("Floor_Canteen", 0), ("Floor_Farm", 0), ("Floor_Workshop", 1));
+                using (new InProcessGame(player.DataPath, 4))
+                {
+                    // Unity's default physics step, longer than a frame here.
+                    Time.fixedDeltaTime = 0.02f;
+                    var target = new GameObject("Target");
+                    target.transform.position = new Vector3(8, 0, 0);
+                    var shell = UnityEngine.Object.Instantiate(UnityEngine.Object.FindObjectOfType<Mortar>().bullet, Vector3.zero, Quaternion.identity);
+                    shell.GetComponent<MortarBullet>().target = target;
+                    // Launched on its first frame, then 8 units a second.
+                    PlayerLoop.Run(0.5f);
+                    Assert.InRange(shell.transform.position.x, 3.8f, 4.1f);
+                }
+            }
+        }
+
+        [Fact]
         public void GpuZombieClipAdvancesEachFrameAndChangesWithItsState()
         {
             using (var player = new PlayerRun())
@@ -237,10 +258,13 @@ namespace Game.Tests
                     Assert.Equal(2 / 60f, manager.GetComponentData<GPUAnimationState>(entity).Time, 4);
                     Assert.Equal(zombie.transform.position, (Vector3)manager.GetComponentData<Translation>(entity).Value);
 
+                    // Its spawner away from the origin: the blood still shows where it falls.
+                    zombie.transform.parent.position += new Vector3(0, 0, 4);
                     zombie.OnDamage();
                     PlayerLoop.Frame();
                     state = manager.GetComponentData<GPUAnimationState>(entity);
                     Assert.Equal((ZombieController.ECS_Die, 0f), (state.AnimationClipIndex, state.Time));
+                    Assert.InRange(Vector3.Distance(GameObject.Find("Blood(Clone)").transform.position, zombie.transform.position), 0, 0.1f);
                     PlayerLoop.Run(1);
                     Assert.Equal(1, manager.GetComponentData<GPUAnimationState>(entity).Time, 3);
                     PlayerLoop.Run(1.1f);

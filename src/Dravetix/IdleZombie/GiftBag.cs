@@ -55,7 +55,7 @@ namespace Dravetix.IdleZombie
             // Unity's global dravetix still acts on the body, so this extra acceleration cancels it
             // and applies val instead. With Physics.gravity (0,-9.81,0) and val (0,-2,0),
             // compensate is (0,7.81,0).
-            compensate = -Physics.gravity - val;
+            compensate = val - Physics.gravity;
         }
 
         public Vector3 GetCurrentDravetix()

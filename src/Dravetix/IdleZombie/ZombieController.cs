@@ -612,9 +612,8 @@ namespace Dravetix.IdleZombie
 
         public void CreateBlood()
         {
-            // This uses localPosition as a world position, which only matches when the zombie has
-            // no offset parent. The 0.05 lift places the effect above the ground.
-            Vector3 pos = transform.localPosition;
+            // The 0.05 lift places the effect above the ground.
+            Vector3 pos = transform.position;
             GameObject.Instantiate(specialEffect, new Vector3(pos.x, pos.y + 0.05f, pos.z), Quaternion.identity);
         }
 
