@@ -41,7 +41,7 @@ namespace Game.Tests
         /// The farm earns 30 every 12 s, half of it offline: 9000 for the 2 hours that count of
         /// 3 hours away.
         /// </summary>
-        private static void AwayThreeHours(JObject save)
+        internal static void AwayThreeHours(JObject save)
         {
             SetLevel(save, "Floor_Farm", 1);
             save["lastExitTime"] = DateTime.Now.AddHours(-3);
@@ -128,11 +128,14 @@ namespace Game.Tests
         {
             using (var player = new PlayerRun())
             {
-                EditSave(player, save => SetLevel(save, "Floor_Farm", 1));
-                var output = player.Run("tap MainMenuViewModel.DoubleIncomeCommand\ntap DoubleIncomeViewModel.AdvertisementItem.ClaimCommand\n" +
-                    "wait 40\nshow PlayerInfo.ViewGold\ntap MainMenuViewModel.DoubleIncomeCommand\nwait 0.1\nscreen\n");
-                // One doubled collect or two, as the cooldown falls within the wait.
-                Assert.Matches("\n(560|620)\n", output);
+                // Claimed over the offline income's box, which stays.
+                EditSave(player, AwayThreeHours);
+                var output = player.Run("wait 0.1\ntap MainMenuViewModel.DoubleIncomeCommand\ntap DoubleIncomeViewModel.AdvertisementItem.ClaimCommand\n" +
+                    "wait 0.1\nshow MessageBox.CurrentOpenMSG\ntap OfflineIncomeViewModel.NormalOfflineIncome\n" +
+                    "wait 39.8\nshow PlayerInfo.ViewGold\ntap MainMenuViewModel.DoubleIncomeCommand\nwait 0.1\nscreen\n");
+                Assert.Contains("\nOfflineIncomeMessageBox\n", output);
+                // The offline gold, then one doubled collect or two, as the cooldown falls within the wait.
+                Assert.Matches("\n(9560|9620)\n", output);
                 Assert.Contains("Text Value: +60\n", output);
                 Assert.Contains("Text DoubleIncomeTimeText: 29m 2", output);
             }
@@ -266,6 +269,23 @@ namespace Game.Tests
                     commands.Execute("tap DialogueViewModel.CurrentItemModel.ContinueCommand");
                     Assert.True(ended);
                     Assert.Equal(ScreenStates.MainMenu, ScreenManagerEx.Instance.GetPeekStateName());
+                }
+            }
+        }
+
+        [Fact]
+        public void ClosedOfflineIncomeBoxLeavesNoAdPollRunning()
+        {
+            using (var player = new PlayerRun())
+            {
+                RewardTests.EditSave(player, RewardTests.AwayThreeHours);
+                using (new InProcessGame(player.DataPath, 3.1f))
+                {
+                    var offline = ViewModelManager.Instance.GetViewModel<OfflineIncomeViewModel>();
+                    Assert.Equal(ScreenStates.OfflineIncomeMessageBox, MessageBoxManager.Instance.CurrentOpenMSG);
+                    new Player.Commands(TextWriter.Null).Execute("tap OfflineIncomeViewModel.NormalOfflineIncome");
+                    PlayerLoop.Run(11);
+                    Assert.Null(typeof(OfflineIncomeViewModel).GetField("adCheck", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(offline));
                 }
             }
         }

@@ -219,8 +219,6 @@ namespace Dravetix.IdleZombie
         {
             // Polls ad availability every 5 seconds while the box is open; OnExitOfflineMenu stops
             // it.
-            adCheck = TimeService.Instance.CreateScheduledAction(OnCheckAdState, 5);
-            TimeService.Instance.StartTask(adCheck);
             OnCheckAdState();
         }
 
