@@ -202,6 +202,8 @@ namespace Game.Tests
                 var missions = player.LoadSave()["missions"];
                 Assert.Equal("Accept 1", $"{missions["2001"]["state"]} {missions["2001"]["currentValue"]}");
                 Assert.Equal("Completed 10", $"{missions["2002"]["state"]} {missions["2002"]["currentValue"]}");
+                // Still shown after a restart.
+                Assert.Contains("Text MissionRedPointNumber: 1\n", player.Run("screen\n"));
             }
         }
 

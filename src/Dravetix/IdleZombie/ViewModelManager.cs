@@ -182,6 +182,11 @@ namespace Dravetix.IdleZombie
                 viewModelContainer.Add(item.Value.GetType(), item.Value);
 
             }
+            // The missions' first state came before the view models: their red points show now.
+            foreach (var mission in GameStateManager.Instance.AchievementMissionDictionary.Values)
+            {
+                mission.RefreshRedPointState();
+            }
         }
 
         private void Release()
