@@ -58,34 +58,44 @@ namespace Player
         /// </summary>
         private static void BuildSurvivorList(GameObject hud)
         {
-            var list = new GameObject("SurvivorList", typeof(RectTransform));
-            list.transform.SetParent(hud.transform);
+            var binder = CreateList(hud, "SurvivorList", "CharacterViewModel.CharacterModels", "SurvivorItem", "Name", 150);
+            var prev = new GameObject("SurvivorPrevButton").AddComponent<Button>();
+            prev.transform.SetParent(binder.transform);
+            var next = new GameObject("SurvivorNextButton").AddComponent<Button>();
+            next.transform.SetParent(binder.transform);
+            binder.prevBtn = prev;
+            binder.nextBtn = next;
+        }
+
+        /// <summary>
+        /// A list of texts 100 high in a viewport of that height, bound to the list at path: an
+        /// item's text shows its itemPath.
+        /// </summary>
+        private static CustomDynamicBinder CreateList(GameObject parent, string name, string path, string itemName, string itemPath, float height)
+        {
+            var list = new GameObject(name, typeof(RectTransform));
+            list.transform.SetParent(parent.transform);
             var viewport = new GameObject("Viewport", typeof(RectTransform)).GetComponent<RectTransform>();
             viewport.SetParent(list.transform);
-            viewport.sizeDelta = new Vector2(300, 150);
+            viewport.sizeDelta = new Vector2(300, height);
             var content = new GameObject("Content", typeof(RectTransform)).GetComponent<RectTransform>();
             content.SetParent(viewport);
             var scrollRect = list.AddComponent<ScrollRect>();
             scrollRect.viewport = viewport;
             scrollRect.content = content;
 
-            var item = GameObject.CreatePrefab("SurvivorItem");
+            var item = GameObject.CreatePrefab(itemName);
             item.AddComponent<RectTransform>();
             item.AddComponent<DataContext>();
             item.AddComponent<Text>();
-            item.AddComponent<LocalizeTextBinder>().path = "Name";
+            item.AddComponent<LocalizeTextBinder>().path = itemPath;
 
-            var prev = new GameObject("SurvivorPrevButton").AddComponent<Button>();
-            prev.transform.SetParent(list.transform);
-            var next = new GameObject("SurvivorNextButton").AddComponent<Button>();
-            next.transform.SetParent(list.transform);
             var binder = list.AddComponent<CustomDynamicBinder>();
-            binder.path = "CharacterViewModel.CharacterModels";
+            binder.path = path;
             binder.focusPath = string.Empty;
             binder.itemPrefab = item;
             binder.itemSize = 100;
-            binder.prevBtn = prev;
-            binder.nextBtn = next;
+            return binder;
         }
 
         /// <summary>

@@ -53,13 +53,11 @@ namespace Player
         }
 
         /// <summary>
-        /// The toasts' texts, one for each toast shown.
+        /// The toasts' texts, one for each toast shown (three at most).
         /// </summary>
         private static void BuildToastList(GameObject parent)
         {
-            var list = new GameObject("ToastList");
-            list.transform.SetParent(parent.transform);
-            list.AddComponent<ToastTexts>();
+            CreateList(parent, "ToastList", "ToastController.ItemList", "Toast", "ItemText", 300);
         }
 
         /// <summary>
@@ -119,24 +117,6 @@ namespace Player
             prefab.AddComponent<BoxCollider>().size = Vector3.one;
             prefab.AddComponent<GiftBag>().dravetix = -2;
             return prefab;
-        }
-
-        /// <summary>
-        /// Stand-in for the toasts' view: a Text "Toast i" for each toast of ToastController's list.
-        /// </summary>
-        private class ToastTexts : MonoBehaviour
-        {
-            private void LateUpdate()
-            {
-                var items = ToastController.Instance ? ToastController.Instance.ItemList : null;
-                int count = items?.Count ?? 0;
-                for (int i = 0; i < Mathf.Max(count, transform.childCount); i++)
-                {
-                    var text = i < transform.childCount ? transform.GetChild(i).GetComponent<Text>() : AddText(gameObject, "Toast " + i, null);
-                    text.gameObject.SetActive(i < count);
-                    text.text = i < count ? items[i].ItemText : null;
-                }
-            }
         }
 
         /// <summary>

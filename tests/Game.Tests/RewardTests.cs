@@ -75,10 +75,12 @@ namespace Game.Tests
                     ad["startTime"] = DateTime.Now.AddHours(-1);
                 });
                 var output = player.Run("tap MainMenuViewModel.DoubleIncomeCommand\ntap DoubleIncomeViewModel.AdvertisementItem.ClaimCommand\nwait 0.1\nscreen\n" +
-                    "show DoubleIncomeViewModel.IsDoubleIncome\n");
+                    "show DoubleIncomeViewModel.IsDoubleIncome\nwait 2\nscreen\n");
                 Assert.DoesNotContain("played", output);
                 Assert.Contains("Text Toast 0: No more ads today.\n", output);
-                Assert.EndsWith("\nFalse\nPlayer stopped\n", output);
+                Assert.Contains("\nFalse\n", output);
+                // Gone once its time is up.
+                Assert.DoesNotContain("Toast", output.Substring(output.LastIndexOf("State:")));
             }
         }
 

@@ -17,6 +17,11 @@ namespace Dravetix.DataBinding
         /// The indexes of the items that need a view now, such as the visible ones.
         /// </summary>
         List<int> GetDynamicList();
+
+        /// <summary>
+        /// Lays the views out again, as the list's size or items have changed.
+        /// </summary>
+        void RefreshView();
     }
 
     /// <summary>
@@ -42,7 +47,27 @@ namespace Dravetix.DataBinding
             this.factory = factory;
         }
 
-        public IList ItemsSource { get; private set; }
+        private IList itemsSource;
+
+        /// <summary>
+        /// The bound list; while it is an observable one, its changes update the views at once.
+        /// </summary>
+        public IList ItemsSource
+        {
+            get { return itemsSource; }
+            private set
+            {
+                if (itemsSource is INotifyCollectionChanged old)
+                {
+                    old.CollectionChanged -= OnCollectionChanged;
+                }
+                itemsSource = value;
+                if (itemsSource is INotifyCollectionChanged list)
+                {
+                    list.CollectionChanged += OnCollectionChanged;
+                }
+            }
+        }
 
         public bool IsBound => bound && ItemsSource != null;
 
@@ -62,6 +87,12 @@ namespace Dravetix.DataBinding
             listBinding.Unbind();
             ItemsSource = null;
             UpdateItems();
+        }
+
+        private void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs args)
+        {
+            UpdateItems();
+            factory.RefreshView();
         }
 
         /// <summary>

@@ -29,4 +29,12 @@ namespace Dravetix.DataBinding
     }
 
     public delegate void NotifyCollectionChangedEventHandler(object sender, NotifyCollectionChangedEventArgs args);
+
+    /// <summary>
+    /// A collection that tells of its changes.
+    /// </summary>
+    public interface INotifyCollectionChanged
+    {
+        event NotifyCollectionChangedEventHandler CollectionChanged;
+    }
 }

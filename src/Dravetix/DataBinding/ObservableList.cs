@@ -7,7 +7,7 @@ namespace Dravetix.DataBinding
     /// <summary>
     /// A list that tells its list bindings when items are added, removed or replaced.
     /// </summary>
-    public class ObservableList<T> : Collection<T>
+    public class ObservableList<T> : Collection<T>, INotifyCollectionChanged
     {
         public event NotifyCollectionChangedEventHandler CollectionChanged;
 
