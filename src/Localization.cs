@@ -20,8 +20,7 @@ public class Localization
         public const string CurrentLanguage = "CurrentLanguage";
     }
 
-    private static Localization instance;
-    public static Localization Instance => instance ?? (instance = new Localization());
+    public static Localization Instance { get { return Nested.instance; } }
 
     private Dictionary<string, string> table = new Dictionary<string, string>();
     private Language language;
@@ -74,5 +73,10 @@ public class Localization
     public string Get(int id)
     {
         return Get(id.ToString());
+    }
+
+    class Nested
+    {
+        internal static readonly Localization instance = new Localization();
     }
 }

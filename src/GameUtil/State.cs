@@ -18,8 +18,8 @@ namespace GameUtil
         public string Name => GetType().Name;
 
         /// <summary>
-        /// The state's path from the top of the machine, "Parent/Child"; a state overrides it to
-        /// be the sub-state of another. By default it is a top state.
+        /// The state's path from the top of the machine; the machine's states are flat, so it is
+        /// the name.
         /// </summary>
         public virtual string HierachicalName => Name;
 

@@ -18,7 +18,7 @@ namespace Game.Tests
     /// Runs the Player's scenes in the test's own process, for what the typed commands can't
     /// reach. The engine and the game's singletons are static, so these tests run one at a time,
     /// and each starts as a new run of the program would: the game's static fields as they were
-    /// before the first game, its three data managers emptied.
+    /// before the first game, its singletons new.
     /// </summary>
     public sealed class InProcessGame : IDisposable
     {
@@ -37,12 +37,22 @@ namespace Game.Tests
             }
             else
             {
-                PlayerCharacter.Instance.ClearInstance();
-                GameStateManager.Instance.ClearInstance();
-                BagManager.Instance.ClearInstance();
                 foreach (var (field, value) in initialStatics)
                 {
                     field.SetValue(null, value);
+                }
+                // The singletons held by a Nested class can't be replaced: each takes the fields of a new one.
+                foreach (var holder in typeof(GlobalManager).Assembly.GetTypes().Where(type => type.Name == "Nested"))
+                {
+                    var instance = holder.GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+                    var fresh = Activator.CreateInstance(instance.GetType(), true);
+                    for (var type = instance.GetType(); type != null; type = type.BaseType)
+                    {
+                        foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        {
+                            field.SetValue(instance, field.GetValue(fresh));
+                        }
+                    }
                 }
             }
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataPath);

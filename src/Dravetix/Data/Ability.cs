@@ -10,10 +10,6 @@ namespace Dravetix.Data
     {
         Null,
         /// <summary>
-        /// A rate on every output (buffs).
-        /// </summary>
-        Scalar,
-        /// <summary>
         /// A floor's own income per collect.
         /// </summary>
         BuildingOut,
@@ -46,7 +42,7 @@ namespace Dravetix.Data
         }
 
         /// <summary>
-        /// Rates (Scalar, GlobalOut) combine to a multiplier, 1 plus their sum; other abilities
+        /// Rates (GlobalOut) combine to a multiplier, 1 plus their sum; other abilities
         /// are the sum of their parts. Example: two income-rate floors of 0.1 and 0.2 give 1.3.
         /// </summary>
         public static double CalCombined(ModifyDataType type, double localLevelValue, double localItemValue, double globalValue)
@@ -57,7 +53,7 @@ namespace Dravetix.Data
 
         public static bool IsRate(ModifyDataType type)
         {
-            return type == ModifyDataType.Scalar || type == ModifyDataType.GlobalOut;
+            return type == ModifyDataType.GlobalOut;
         }
     }
 

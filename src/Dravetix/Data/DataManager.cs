@@ -8,8 +8,7 @@ namespace Dravetix.Data
     /// </summary>
     public class DataManager
     {
-        private static DataManager instance;
-        public static DataManager Instance => instance ?? (instance = new DataManager());
+        public static DataManager Instance { get { return Nested.instance; } }
 
         /// <summary>
         /// Returns default(T) when there is no such file.
@@ -22,6 +21,11 @@ namespace Dravetix.Data
                 return default(T);
             }
             return JsonConvert.DeserializeObject<T>(asset.text, GameDataJson.Settings);
+        }
+
+        class Nested
+        {
+            internal static readonly DataManager instance = new DataManager();
         }
     }
 

@@ -45,11 +45,8 @@ namespace Dravetix.Data
     [AttributeUsage(AttributeTargets.Field)]
     public class ULongEnumAttribute : Attribute
     {
-        public Type EnumType { get; }
-
         public ULongEnumAttribute(Type enumType)
         {
-            EnumType = enumType;
         }
     }
 }

@@ -8,8 +8,7 @@ namespace Dravetix.DataBinding
     /// </summary>
     public class BindingManager
     {
-        private static BindingManager instance;
-        public static BindingManager Instance => instance ?? (instance = new BindingManager());
+        public static BindingManager Instance { get { return Nested.instance; } }
 
         private readonly Dictionary<string, object> sources = new Dictionary<string, object>();
 
@@ -40,6 +39,11 @@ namespace Dravetix.DataBinding
         {
             sources.TryGetValue(name, out var source);
             return source;
+        }
+
+        class Nested
+        {
+            internal static readonly BindingManager instance = new BindingManager();
         }
     }
 

@@ -15,24 +15,6 @@ namespace Dravetix.DataBinding
 
         public int Count => items.Count;
         public ICollection<TKey> Keys => items.Keys;
-        public ICollection<TValue> Values => items.Values;
-
-        public TValue this[TKey key]
-        {
-            get => items[key];
-            set
-            {
-                if (items.TryGetValue(key, out var old))
-                {
-                    items[key] = value;
-                    Raise(NotifyCollectionChangedAction.Update, new KeyValuePair<TKey, TValue>(key, value), new KeyValuePair<TKey, TValue>(key, old));
-                }
-                else
-                {
-                    Add(key, value);
-                }
-            }
-        }
 
         public void Add(TKey key, TValue value)
         {
@@ -49,14 +31,6 @@ namespace Dravetix.DataBinding
             items.Remove(key);
             Raise(NotifyCollectionChangedAction.Remove, null, new KeyValuePair<TKey, TValue>(key, old));
             return true;
-        }
-
-        public void Clear()
-        {
-            foreach (var key in new List<TKey>(items.Keys))
-            {
-                Remove(key);
-            }
         }
 
         public bool ContainsKey(TKey key) => items.ContainsKey(key);

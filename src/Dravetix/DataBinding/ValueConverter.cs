@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-
 namespace Dravetix.DataBinding
 {
     /// <summary>
@@ -15,22 +13,19 @@ namespace Dravetix.DataBinding
     /// </summary>
     public class ValueConverterProvider
     {
-        private static ValueConverterProvider instance;
-        public static ValueConverterProvider Instance => instance ?? (instance = new ValueConverterProvider());
-
-        private readonly Dictionary<string, IValueConverter> converters = new Dictionary<string, IValueConverter>();
+        public static ValueConverterProvider Instance { get { return Nested.instance; } }
 
         /// <summary>
-        /// The converter of that name, or null: the value then reaches its target as it is.
+        /// The converter of that name; none is registered, so the value reaches its target as it is.
         /// </summary>
         public IValueConverter GetValueConverter(string name)
         {
-            if (string.IsNullOrEmpty(name))
-            {
-                return null;
-            }
-            converters.TryGetValue(name, out var converter);
-            return converter;
+            return null;
+        }
+
+        class Nested
+        {
+            internal static readonly ValueConverterProvider instance = new ValueConverterProvider();
         }
     }
 }

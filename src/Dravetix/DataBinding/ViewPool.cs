@@ -40,8 +40,7 @@ namespace Dravetix.DataBinding
 
     public class ViewPoolManager
     {
-        private static ViewPoolManager instance;
-        public static ViewPoolManager Instance => instance ?? (instance = new ViewPoolManager());
+        public static ViewPoolManager Instance { get { return Nested.instance; } }
 
         private readonly Dictionary<GameObject, ViewPool> pools = new Dictionary<GameObject, ViewPool>();
 
@@ -53,6 +52,11 @@ namespace Dravetix.DataBinding
                 pools.Add(prefab, pool);
             }
             return pool;
+        }
+
+        class Nested
+        {
+            internal static readonly ViewPoolManager instance = new ViewPoolManager();
         }
     }
 }

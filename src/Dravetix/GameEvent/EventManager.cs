@@ -8,12 +8,16 @@ namespace Dravetix.GameEvent
     {
         private static readonly ILogger logger = new UnityLogger(typeof(EventManager));
 
-        private static EventManager instance;
-        public static EventManager Instance => instance ?? (instance = new EventManager());
+        public static EventManager Instance { get { return Nested.instance; } }
 
         public void QueueEvent(object gameEvent)
         {
             logger.Info("{0} queued; nothing handles it.", gameEvent.GetType().Name);
+        }
+
+        class Nested
+        {
+            internal static readonly EventManager instance = new EventManager();
         }
     }
 }

@@ -6,15 +6,11 @@ namespace Dravetix.LocalServer
 {
     /// <summary>
     /// The client's side of the game server: requests go out through ServerService, replies and
-    /// pushed messages come back as these events. Each listener is called on its own: one that
-    /// throws is logged and the others still hear, as they would across a network.
+    /// pushed messages come back as these events.
     /// </summary>
     public class ClientService
     {
-        private static readonly ILogger logger = new UnityLogger(typeof(ClientService));
-
-        private static ClientService instance;
-        public static ClientService Instance => instance ?? (instance = new ClientService());
+        public static ClientService Instance { get { return Nested.instance; } }
 
         private ClientService()
         {
@@ -81,7 +77,7 @@ namespace Dravetix.LocalServer
             foreach (Action<NetBuffer> handler in handlers.GetInvocationList())
             {
                 buffer.Position = 0;
-                Call(handler, h => h(buffer));
+                handler(buffer);
             }
         }
 
@@ -166,28 +162,17 @@ namespace Dravetix.LocalServer
 
         private void Raise<T>(T handlers, Action<T> call) where T : Delegate
         {
-            if (handlers == null)
+            if (handlers != null)
             {
-                return;
-            }
-            foreach (T handler in handlers.GetInvocationList())
-            {
-                Call(handler, call);
+                call(handlers);
             }
         }
 
         #endregion
 
-        private void Call<T>(T handler, Action<T> call) where T : Delegate
+        class Nested
         {
-            try
-            {
-                call(handler);
-            }
-            catch (Exception e)
-            {
-                logger.Error("{0}.{1} failed: {2}", handler.Method.DeclaringType?.Name, handler.Method.Name, e);
-            }
+            internal static readonly ClientService instance = new ClientService();
         }
     }
 }

@@ -9,8 +9,7 @@ namespace Dravetix.LocalServer
     /// </summary>
     public class EncryptionService
     {
-        private static EncryptionService instance;
-        public static EncryptionService Instance => instance ?? (instance = new EncryptionService());
+        public static EncryptionService Instance { get { return Nested.instance; } }
 
         private readonly byte[] key;
 
@@ -56,6 +55,11 @@ namespace Dravetix.LocalServer
                 System.Array.Copy(data, iv.Length, cipher, 0, cipher.Length);
                 return aes.DecryptCbc(cipher, iv);
             }
+        }
+
+        class Nested
+        {
+            internal static readonly EncryptionService instance = new EncryptionService();
         }
     }
 }

@@ -188,11 +188,6 @@ namespace Dravetix.LocalServer
             return config ?? new KPIConfig { Type = type, Function = KPICompleteFunction.GreaterOrEqual };
         }
 
-        public MissionItemData GetMissionData(int missionID)
-        {
-            return Find(unlockMissionDictionary, missionID) ?? Find(achievementMissionDataDictionary, missionID);
-        }
-
         #endregion
 
         #region Dialogues

@@ -41,13 +41,7 @@ namespace Dravetix.LocalServer
                 floor.level = nextLevel;
                 missionsChanged = AddProgress(KPIType.BuildFloor, 1);
             }
-            SavePlayer();
-            PushInventory();
-            if (missionsChanged)
-            {
-                PushState();
-            }
-            PushPlayer();
+            SaveAndPush(missionsChanged);
         }
 
         public void SyncFloorLevel(long instanceID)
@@ -67,13 +61,7 @@ namespace Dravetix.LocalServer
             }
             floor.level = floor.realLevel;
             bool missionsChanged = AddProgress(KPIType.BuildFloor, gained);
-            SavePlayer();
-            PushInventory();
-            if (missionsChanged)
-            {
-                PushState();
-            }
-            PushPlayer();
+            SaveAndPush(missionsChanged);
         }
 
         /// <summary>
@@ -121,13 +109,7 @@ namespace Dravetix.LocalServer
             floor.lastCollectTime = TimeUtility.Now();
             floor.canCollect = false;
             bool missionsChanged = AddProgress(KPIType.CollectFloor, 1);
-            SavePlayer();
-            PushInventory();
-            if (missionsChanged)
-            {
-                PushState();
-            }
-            PushPlayer();
+            SaveAndPush(missionsChanged);
         }
 
         /// <summary>

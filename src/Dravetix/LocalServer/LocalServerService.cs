@@ -23,8 +23,7 @@ namespace Dravetix.LocalServer
         private const string VersionFileName = "Version.json";
         private const string SaveVersion = "1.0.4";
 
-        private static LocalServerService instance;
-        public static LocalServerService Instance => instance ?? (instance = new LocalServerService());
+        public static LocalServerService Instance { get { return Nested.instance; } }
 
         private PlayerSave save;
 
@@ -102,7 +101,7 @@ namespace Dravetix.LocalServer
         }
 
         /// <summary>
-        /// Adds gold (a negative amount takes it, down to 0); SavePlayer and SyncPlayer follow.
+        /// Adds gold; SavePlayer and SyncPlayer follow.
         /// </summary>
         public void AddGold(long amount)
         {
@@ -110,7 +109,7 @@ namespace Dravetix.LocalServer
             {
                 return;
             }
-            save.gold = Math.Max(0, save.gold + amount);
+            save.gold += amount;
         }
 
         public void AddDiamond(long amount)
@@ -119,7 +118,7 @@ namespace Dravetix.LocalServer
             {
                 return;
             }
-            save.diamond = Math.Max(0, save.diamond + amount);
+            save.diamond += amount;
         }
 
         private static PlayerSave LoadSave()
@@ -129,11 +128,6 @@ namespace Dravetix.LocalServer
             {
                 throw new InvalidDataException($"The save {SavePath} holds no game.");
             }
-            loaded.floors = loaded.floors ?? new List<FloorSave>();
-            loaded.characters = loaded.characters ?? new List<CharacterSave>();
-            loaded.fragments = loaded.fragments ?? new Dictionary<string, long>();
-            loaded.missions = loaded.missions ?? new Dictionary<int, MissionSave>();
-            loaded.ads = loaded.ads ?? new Dictionary<string, AdSave>();
             return loaded;
         }
 
@@ -185,10 +179,6 @@ namespace Dravetix.LocalServer
         /// </summary>
         private static void AddMissingEntries(PlayerSave target)
         {
-            if (target.floors.Count == 0)
-            {
-                target.floors = CreateFloors(target, target.level, target.round);
-            }
             foreach (var character in Data.CharacterDatas)
             {
                 if (!target.characters.Any(x => x.itemID == character.ItemID))
@@ -305,12 +295,7 @@ namespace Dravetix.LocalServer
             character.state = CharacterState.Unlocked;
             character.newFlag = true;
             bool missionsChanged = AddProgress(KPIType.UnlockCharacter, 1);
-            SavePlayer();
-            PushInventory();
-            if (missionsChanged)
-            {
-                PushState();
-            }
+            SaveAndPush(missionsChanged);
             Client.RaiseReplyUnlockCharacter(InventoryResult.Success, itemID);
         }
 
@@ -359,6 +344,21 @@ namespace Dravetix.LocalServer
         #endregion
 
         #region Pushes
+
+        /// <summary>
+        /// The end of a change: the save written, then the inventory, the state when the missions
+        /// changed, and the player pushed.
+        /// </summary>
+        private void SaveAndPush(bool missionsChanged)
+        {
+            SavePlayer();
+            PushInventory();
+            if (missionsChanged)
+            {
+                PushState();
+            }
+            PushPlayer();
+        }
 
         private void PushPlayer()
         {
@@ -482,5 +482,10 @@ namespace Dravetix.LocalServer
         }
 
         #endregion
+
+        class Nested
+        {
+            internal static readonly LocalServerService instance = new LocalServerService();
+        }
     }
 }

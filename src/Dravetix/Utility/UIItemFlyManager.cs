@@ -1,12 +1,11 @@
 using System;
-using System.Collections;
 using UnityEngine;
 
 namespace Dravetix.Utility
 {
     /// <summary>
-    /// Flies reward items across the UI to their counter (gold, diamonds, items, hearts) and tells
-    /// when they arrive. Nothing is drawn here: a flight lasts flyDuration seconds.
+    /// The flights of reward items across the UI to their counter (gold, diamonds, items, hearts):
+    /// the camera that renders the UI, and the arrivals' event.
     /// </summary>
     public class UIItemFlyManager : MonoBehaviour
     {
@@ -41,11 +40,6 @@ namespace Dravetix.Utility
         public Camera uiCamera;
 
         /// <summary>
-        /// Seconds from the start of a flight to its arrival.
-        /// </summary>
-        public float flyDuration = 1f;
-
-        /// <summary>
         /// Raised when a flight arrives, with its target and amount.
         /// </summary>
         public event Action<TargetType, double> ItemReachTarget;
@@ -64,22 +58,6 @@ namespace Dravetix.Utility
             {
                 instance = null;
             }
-        }
-
-        /// <summary>
-        /// Flies an amount to the counter of its target; on arrival onReach is called, then
-        /// ItemReachTarget is raised.
-        /// </summary>
-        public void FlyItem(TargetType target, double amount, Action onReach = null)
-        {
-            StartCoroutine(Fly(target, amount, onReach));
-        }
-
-        private IEnumerator Fly(TargetType target, double amount, Action onReach)
-        {
-            yield return new WaitForSecondsRealtime(flyDuration);
-            onReach?.Invoke();
-            ItemReachTarget?.Invoke(target, amount);
         }
     }
 }
