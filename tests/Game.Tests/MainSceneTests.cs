@@ -60,8 +60,12 @@ namespace Game.Tests
             using (var player = new PlayerRun())
             {
                 player.EditSave(save => PlayerRun.Floor(save, "Floor_Dorm")["realLevel"] = 1);
-                var output = player.Run("click Floor_Dorm_Props\nclick Floor_Dorm\nwait 1\nscreen\nshow FloorViewModel.ShowInfoModel.Level\nclick Floor_Dorm_Props\n");
+                var output = player.Run("click Floor_Dorm_Props\nclick Floor_Dorm\nscreen\nclick Floor_Canteen\nwait 1\nscreen\n" +
+                    "show FloorViewModel.ShowInfoModel.Level\nclick Floor_Dorm_Props\n");
                 Assert.Contains("click Floor_Dorm_Props: no such object\n", output);
+                // Input stays off until the description opens.
+                Assert.Contains("State: Loading > MainMenu\nInput: off\n", output);
+                Assert.Contains("click Floor_Canteen: input is off\n", output);
                 Assert.Contains("MessageBox: BuildingDescMessageBox", output);
                 Assert.EndsWith("\n1\nclick Floor_Dorm_Props: nothing there takes a click\nPlayer stopped\n", output);
             }
@@ -83,6 +87,8 @@ namespace Game.Tests
                 var output = player.Run(string.Concat(Enumerable.Repeat("wait 2\nscreen\n", 20)) + "show PlayerInfo.ViewGold\n");
                 Assert.Matches("\n(530|560)\n", output);
                 Assert.Contains("Text Value: +30\n", output);
+                // Each survivor is sent, only the first to finish collects.
+                Assert.DoesNotContain("has no income to collect", output);
             }
         }
 
@@ -129,7 +135,7 @@ namespace Game.Tests
                 var survivors = ViewModelManager.Instance.GetViewModel<CharacterViewModel>();
                 commands.Execute("tap MainMenuViewModel.CharacterMenuCommand");
                 Assert.Equal(ScreenStates.CharacterMenu, ScreenManagerEx.Instance.GetPeekStateName());
-                Assert.Equal(new[] { "Survivor_Tom", "Survivor_Lily", "Catherine" }, survivors.CharacterModels.Select(c => c.NestData.ItemID));
+                Assert.Equal(new[] { "Survivor_Tom", "Survivor_Lily", "Catherine", "Survivor_Anna" }, survivors.CharacterModels.Select(c => c.NestData.ItemID));
                 commands.Execute("tap CharacterViewModel.CloseCommand");
                 Assert.Equal(ScreenStates.MainMenu, ScreenManagerEx.Instance.GetPeekStateName());
 

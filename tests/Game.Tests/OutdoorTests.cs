@@ -77,15 +77,23 @@ namespace Game.Tests
         {
             using (var player = new PlayerRun())
             {
-                EditSave(player, ("Floor_Landing", 0), ("Floor_Canteen", 0), ("Floor_Farm", 0), ("Floor_Workshop", 0));
-                var output = player.Run("click Catherine(Clone)/HelpTarget\nclick Floor_Dorm\ntap FloorViewModel.CurrentModel.UpgradeCommand\nwait 1\n" +
-                    "show PlayerInfo.PlayerMsg.LevelState.FloorCount\nclick Catherine(Clone)/HelpTarget\nwait 15\nscreen\nwait 25\nscreen\n" +
-                    "show CharacterViewModel.CurrentModel.Unlocked\n");
+                // A new game played through the tutorial, whose stranger joins; then three floors
+                // built, and the sixth brings Catherine.
+                var tutorial = "wait 5\nclick TutorialContent\nwait 1.5\nclick TutorialHand\nwait 0.5\ntap FloorViewModel.CurrentModel.UpgradeCommand\n" +
+                    "wait 15\ntap FloorViewModel.CurrentModel.UpgradeCommand\nwait 25\nclick Floor_Canteen\nwait 1\ntap MessageBox.YesCommand\nwait 11\n" +
+                    "click TutorialHand\nwait 12\ntap MessageBox.YesCommand\nwait 1.5\nclick TutorialHand\nwait 1\ntap MessageBox.YesCommand\n" +
+                    "tap CharacterViewModel.CloseCommand\nwait 15\nclick TutorialContent\nwait 2\nclick TutorialContent\nwait 2\nclick TutorialHand\nwait 20\n";
+                var floors = string.Concat(new[] { "Floor_Landing", "Floor_Farm", "Floor_Workshop" }.Select(floor =>
+                    $"click {floor}\ntap FloorViewModel.CurrentModel.UpgradeCommand\nwait 1\n"));
+                var output = player.Run(tutorial + "tap MessageBox.YesCommand\n" + floors + "click Catherine(Clone)/HelpTarget\nclick Floor_Dorm\n" +
+                    "tap FloorViewModel.CurrentModel.UpgradeCommand\nwait 1\nshow PlayerInfo.PlayerMsg.LevelState.FloorCount\nclick Catherine(Clone)/HelpTarget\n" +
+                    string.Concat(Enumerable.Repeat("wait 2\nscreen\n", 20)) + "show CharacterViewModel.CurrentModel.NestData.ItemID\nshow CharacterViewModel.CurrentModel.Unlocked\n");
+                Assert.Contains("newbie_guide {\"stepid\":\"LeadIn\"}", output);
                 Assert.Equal(1, CountOf(output, "click Catherine(Clone)/HelpTarget:"));
                 Assert.Contains("\n6\n", output);
                 Assert.Contains("MessageBox: NewMemberMessageBox", output);
                 Assert.Contains("Text Value: +10\n", output);
-                Assert.EndsWith("\nTrue\nPlayer stopped\n", output);
+                Assert.EndsWith("\nCatherine\nTrue\nPlayer stopped\n", output);
             }
         }
 
@@ -94,7 +102,16 @@ namespace Game.Tests
         {
             using (var player = new PlayerRun())
             {
-                EditSave(player, ("Floor_Landing", 0), ("Floor_Canteen", 3), ("Floor_Farm", 3), ("Floor_Workshop", 3), ("Floor_Dorm", 3));
+                // Income falls due, so the survivors are on their way to collect when the evacuation starts.
+                RewardTests.EditSave(player, save =>
+                {
+                    RewardTests.SetLevel(save, "Floor_Landing", 0);
+                    foreach (var itemID in new[] { "Floor_Canteen", "Floor_Farm", "Floor_Workshop", "Floor_Dorm" })
+                    {
+                        RewardTests.SetLevel(save, itemID, 3);
+                        PlayerRun.Floor(save, itemID)["lastCollectTime"] = DateTime.Now.AddHours(-1);
+                    }
+                });
                 var output = player.Run("wait 3\nscreen\nwait 10\nscreen\ntap CharacterViewModel.EvacuateCommand\ntap MessageBox.YesCommand\nwait 1\nscreen\n" +
                     "tap MainMenuViewModel.FloorMenuCommand\nwait 39\nscreen\n" +
                     "show PlayerInfo.PlayerMsg.LevelState.Level\nclick Floor_Canteen\nshow FloorViewModel.CurrentModel.Level\n");
@@ -209,6 +226,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void MortarShellCoversItsSpeedEachSecondOfFrames()
+        {
+            using (var player = new PlayerRun())
+            {
+                OutdoorTests.EditSave(player, ("Floor_Landing", 0), ("Floor_Canteen", 0), ("Floor_Farm", 0), ("Floor_Workshop", 1));
+                using (new InProcessGame(player.DataPath, 4))
+                {
+                    // Unity's default physics step, longer than a frame here.
+                    Time.fixedDeltaTime = 0.02f;
+                    var target = new GameObject("Target");
+                    target.transform.position = new Vector3(8, 0, 0);
+                    var shell = UnityEngine.Object.Instantiate(UnityEngine.Object.FindObjectOfType<Mortar>().bullet, Vector3.zero, Quaternion.identity);
+                    shell.GetComponent<MortarBullet>().target = target;
+                    // Launched on its first frame, then 8 units a second.
+                    PlayerLoop.Run(0.5f);
+                    Assert.InRange(shell.transform.position.x, 3.8f, 4.1f);
+                }
+            }
+        }
+
+        [Fact]
         public void GpuZombieClipAdvancesEachFrameAndChangesWithItsState()
         {
             using (var player = new PlayerRun())
@@ -234,10 +272,13 @@ namespace Game.Tests
                     Assert.Equal(2 / 60f, manager.GetComponentData<GPUAnimationState>(entity).Time, 4);
                     Assert.Equal(zombie.transform.position, (Vector3)manager.GetComponentData<Translation>(entity).Value);
 
+                    // Its spawner away from the origin: the blood still shows where it falls.
+                    zombie.transform.parent.position += new Vector3(0, 0, 4);
                     zombie.OnDamage();
                     PlayerLoop.Frame();
                     state = manager.GetComponentData<GPUAnimationState>(entity);
                     Assert.Equal((ZombieController.ECS_Die, 0f), (state.AnimationClipIndex, state.Time));
+                    Assert.InRange(Vector3.Distance(GameObject.Find("Blood(Clone)").transform.position, zombie.transform.position), 0, 0.1f);
                     PlayerLoop.Run(1);
                     Assert.Equal(1, manager.GetComponentData<GPUAnimationState>(entity).Time, 3);
                     PlayerLoop.Run(1.1f);

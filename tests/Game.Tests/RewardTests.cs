@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Dravetix.IdleZombie;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -40,7 +41,7 @@ namespace Game.Tests
         /// The farm earns 30 every 12 s, half of it offline: 9000 for the 2 hours that count of
         /// 3 hours away.
         /// </summary>
-        private static void AwayThreeHours(JObject save)
+        internal static void AwayThreeHours(JObject save)
         {
             SetLevel(save, "Floor_Farm", 1);
             save["lastExitTime"] = DateTime.Now.AddHours(-3);
@@ -53,11 +54,9 @@ namespace Game.Tests
             {
                 EditSave(player, save => { });
                 var output = player.Run("tap MainMenuViewModel.DoubleIncomeCommand\ntap DoubleIncomeViewModel.AdvertisementItem.ClaimCommand\nscreen\n" +
-                    "wait 0.1\nscreen\ntap MainMenuViewModel.DoubleIncomeCommand\nshow DoubleIncomeViewModel.IsDoubleIncome\nshow AdvertisementViewModel.CurrentItem.ViewCountDesc\n");
+                    "wait 0.1\nscreen\nshow DoubleIncomeViewModel.IsDoubleIncome\nshow AdvertisementViewModel.CurrentItem.ViewCountDesc\n");
                 Assert.Contains("[Log] Ad DoubleIncome (Nothing) played\nState: Loading > MainMenu\nPanels: MaskMessageBox\nMessageBox: DoubleIncomeMessageBox", output);
-                // Input stays off while the reward's effect plays.
-                Assert.Contains("State: Loading > MainMenu\nInput: off\nText GoldText", output);
-                Assert.Contains("tap MainMenuViewModel.DoubleIncomeCommand: input is off\n", output);
+                Assert.Contains("State: Loading > MainMenu\nText GoldText", output);
                 Assert.EndsWith("\nTrue\n1/5\nPlayer stopped\n", output);
                 Assert.InRange(((DateTime)player.LoadSave()["doubleIncomeDate"] - DateTime.Now).TotalMinutes, 29, 31);
             }
@@ -76,10 +75,12 @@ namespace Game.Tests
                     ad["startTime"] = DateTime.Now.AddHours(-1);
                 });
                 var output = player.Run("tap MainMenuViewModel.DoubleIncomeCommand\ntap DoubleIncomeViewModel.AdvertisementItem.ClaimCommand\nwait 0.1\nscreen\n" +
-                    "show DoubleIncomeViewModel.IsDoubleIncome\n");
+                    "show DoubleIncomeViewModel.IsDoubleIncome\nwait 2\nscreen\n");
                 Assert.DoesNotContain("played", output);
                 Assert.Contains("Text Toast 0: No more ads today.\n", output);
-                Assert.EndsWith("\nFalse\nPlayer stopped\n", output);
+                Assert.Contains("\nFalse\n", output);
+                // Gone once its time is up.
+                Assert.DoesNotContain("Toast", output.Substring(output.LastIndexOf("State:")));
             }
         }
 
@@ -152,12 +153,15 @@ namespace Game.Tests
         {
             using (var player = new PlayerRun())
             {
-                EditSave(player, save => SetLevel(save, "Floor_Farm", 1));
-                var output = player.Run("tap MainMenuViewModel.DoubleIncomeCommand\ntap DoubleIncomeViewModel.AdvertisementItem.ClaimCommand\n" +
-                    string.Concat(Enumerable.Repeat("wait 2\nscreen\n", 20)) + "show PlayerInfo.ViewGold\ntap MainMenuViewModel.DoubleIncomeCommand\nwait 0.1\nscreen\n");
-                // The screen every 2 s, within each "+60"'s lifetime; one doubled collect or two, as
-                // the cooldown falls within the 40 s.
-                Assert.Matches("\n(560|620)\n", output);
+                // Claimed over the offline income's box, which stays.
+                EditSave(player, AwayThreeHours);
+                var output = player.Run("wait 0.1\ntap MainMenuViewModel.DoubleIncomeCommand\ntap DoubleIncomeViewModel.AdvertisementItem.ClaimCommand\n" +
+                    "wait 0.5\nshow MessageBox.CurrentOpenMSG\ntap OfflineIncomeViewModel.NormalOfflineIncome\n" +
+                    string.Concat(Enumerable.Repeat("wait 2\nscreen\n", 19)) + "wait 1.4\nshow PlayerInfo.ViewGold\ntap MainMenuViewModel.DoubleIncomeCommand\nwait 0.1\nscreen\n");
+                Assert.Contains("\nOfflineIncomeMessageBox\n", output);
+                // The offline gold, then one doubled collect or two, as the cooldown falls within the
+                // wait; the screen every 2 s, within each "+60"'s lifetime.
+                Assert.Matches("\n(9560|9620)\n", output);
                 Assert.Contains("Text Value: +60\n", output);
                 Assert.Contains("Text DoubleIncomeTimeText: 29m 2", output);
             }
@@ -227,6 +231,8 @@ namespace Game.Tests
                 var missions = player.LoadSave()["missions"];
                 Assert.Equal("Accept 1", $"{missions["2001"]["state"]} {missions["2001"]["currentValue"]}");
                 Assert.Equal("Completed 10", $"{missions["2002"]["state"]} {missions["2002"]["currentValue"]}");
+                // Still shown after a restart.
+                Assert.Contains("Text MissionRedPointNumber: 1\n", player.Run("screen\n"));
             }
         }
 
@@ -271,7 +277,8 @@ namespace Game.Tests
     }
 
     /// <summary>
-    /// What the typed commands can't reach: a dialogue that the game's code opens.
+    /// What the typed commands can't reach: a dialogue that the game's code opens, and the ad
+    /// poll that the offline income's box leaves.
     /// </summary>
     [Collection("InProcess")]
     public class RewardInProcessTests
@@ -305,6 +312,23 @@ namespace Game.Tests
                     commands.Execute("tap DialogueViewModel.CurrentItemModel.ContinueCommand");
                     Assert.True(ended);
                     Assert.Equal(ScreenStates.MainMenu, ScreenManagerEx.Instance.GetPeekStateName());
+                }
+            }
+        }
+
+        [Fact]
+        public void ClosedOfflineIncomeBoxLeavesNoAdPollRunning()
+        {
+            using (var player = new PlayerRun())
+            {
+                RewardTests.EditSave(player, RewardTests.AwayThreeHours);
+                using (new InProcessGame(player.DataPath, 3.1f))
+                {
+                    var offline = ViewModelManager.Instance.GetViewModel<OfflineIncomeViewModel>();
+                    Assert.Equal(ScreenStates.OfflineIncomeMessageBox, MessageBoxManager.Instance.CurrentOpenMSG);
+                    new Player.Commands(TextWriter.Null).Execute("tap OfflineIncomeViewModel.NormalOfflineIncome");
+                    PlayerLoop.Run(11);
+                    Assert.Null(typeof(OfflineIncomeViewModel).GetField("adCheck", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(offline));
                 }
             }
         }
