@@ -157,7 +157,10 @@ namespace Game.Tests
                 using (new InProcessGame(player.DataPath, 12))
                 {
                     var commands = new Player.Commands(TextWriter.Null);
+                    // The level's CameraDistanceController sets the distance of a camera that isn't
+                    // free (the Player's is, for the pinch).
                     var camera = SceneCameraController.Instance;
+                    camera.freeDistance = false;
                     Assert.Equal(30, Vector3.Distance(camera.sceneCamera.transform.position, camera.focusCenter.position), 3);
                     Assert.Empty(Zombies(false));
                     commands.Execute("click Floor_Farm");

@@ -316,9 +316,7 @@ namespace Dravetix.IdleZombie
                 return;
             }
             //野外直接拉伸
-            // A distance set by SetDistance (CameraDistanceController's, by the floors built) glides
-            // in free-distance mode too; the pinch takes over once it is reached.
-            if (!freeDistance || disTimer > 0)
+            if (!freeDistance)
             {
                 if (disTimer > 0)
                 {
