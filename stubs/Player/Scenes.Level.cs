@@ -102,7 +102,8 @@ namespace Player
             });
             var characters = Create<CharacterEntityController>("CharacterEntityController", c => c.testCharacters = new GameObject[0]);
 
-            // The camera's distance from the third floor on, and again from the fifth (without free distance).
+            // The camera's distance from the third floor on, and again from the fifth, for a camera
+            // without free distance.
             var distance = Create<CameraDistanceController>("CameraDistanceController", c =>
             {
                 c.cameraController = SceneCameraController.Instance;
