@@ -179,9 +179,7 @@ namespace Game.Tests
                 });
                 var output = player.Run("click Floor_Farm\nshow FloorViewModel.CurrentModel.AttributeIncome\n" +
                     "show DoubleIncomeViewModel.IsDoubleIncome\nwait 22\nshow FloorViewModel.CurrentModel.AttributeIncome\nshow DoubleIncomeViewModel.IsDoubleIncome\n");
-                // The wait may log a survivor's collect that the server refuses.
-                Assert.Contains("\n60\nTrue\n", output);
-                Assert.EndsWith("\n30\nFalse\nPlayer stopped\n", output);
+                Assert.EndsWith("\n60\nTrue\n30\nFalse\nPlayer stopped\n", output);
             }
         }
 
