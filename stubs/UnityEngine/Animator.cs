@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Animator: remembers its parameters and the state last played on each layer; animates nothing.
+// Stand-in for UnityEngine's Animator: remembers its parameters; animates nothing.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -8,7 +8,6 @@ namespace UnityEngine
         private readonly Dictionary<int, bool> m_Bools = new Dictionary<int, bool>();
         private readonly Dictionary<int, float> m_Floats = new Dictionary<int, float>();
         private readonly Dictionary<int, int> m_Integers = new Dictionary<int, int>();
-        private readonly Dictionary<int, string> m_StatePlayed = new Dictionary<int, string>();
 
         [SerializeField]
         private AnimatorCullingMode m_CullingMode = AnimatorCullingMode.AlwaysAnimate;
@@ -131,17 +130,9 @@ namespace UnityEngine
             Play(stateName, layer, float.NegativeInfinity);
         }
 
-        /// <summary>Remembers the state as the one playing on the layer (layer -1: the base layer).</summary>
+        /// <summary>Nothing plays here.</summary>
         public void Play(string stateName, int layer, float normalizedTime)
         {
-            m_StatePlayed[layer < 0 ? 0 : layer] = stateName;
-        }
-
-        /// <summary>Names the state last played on the layer (none if nothing was played there).</summary>
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-        {
-            m_StatePlayed.TryGetValue(layerIndex, out string state);
-            return new AnimatorStateInfo(state);
         }
     }
 }

@@ -8,8 +8,7 @@ namespace Dravetix.LocalServer
     {
         private static readonly ILogger logger = new UnityLogger(typeof(NetworkCore));
 
-        private static NetworkCore instance;
-        public static NetworkCore Instance => instance ?? (instance = new NetworkCore());
+        public static NetworkCore Instance { get { return Nested.instance; } }
 
         /// <summary>
         /// Points the client at the local game server and starts the time service.
@@ -17,13 +16,18 @@ namespace Dravetix.LocalServer
         public void Init()
         {
             ClientService.Instance.ServerService = LocalServerService.Instance;
-            var timeService = TimeService.Instance;
+            _ = TimeService.Instance;
         }
 
         public void Init(string ip, int port)
         {
             logger.Warn("No network to reach {0}:{1}; the local game server answers.", ip, port);
             Init();
+        }
+
+        class Nested
+        {
+            internal static readonly NetworkCore instance = new NetworkCore();
         }
     }
 }
