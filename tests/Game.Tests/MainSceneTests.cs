@@ -79,8 +79,7 @@ namespace Game.Tests
                 player.EditSave(save =>
                 {
                     save["tutorialFlag"] = (ulong)Dravetix.Data.ConditionTutorialStage.FloorFullState;
-                    PlayerRun.Floor(save, "Floor_Farm")["level"] = 1;
-                    PlayerRun.Floor(save, "Floor_Farm")["realLevel"] = 1;
+                    PlayerRun.SetLevel(save, "Floor_Farm", 1);
                 });
                 // The screen every 2 s, within each "+30"'s lifetime, then the gold: one collect or
                 // two, as the cooldown falls within the 40 s.

@@ -26,17 +26,14 @@ namespace Game.Tests
         /// </summary>
         internal static void EditSave(PlayerRun player, params (string itemID, int level)[] floors)
         {
-            player.EditSave(save =>
+            player.EditSaveTutorialDone(save =>
             {
-                save["tutorialFlag"] = ulong.MaxValue;
                 save["lastExitTime"] = null;
                 foreach (var (itemID, level) in floors)
                 {
-                    var floor = PlayerRun.Floor(save, itemID);
-                    floor["level"] = level;
-                    floor["realLevel"] = level;
+                    PlayerRun.SetLevel(save, itemID, level);
                     // No income falls due, so only outside rewards change the gold.
-                    floor["lastCollectTime"] = new DateTime(2100, 1, 1);
+                    PlayerRun.Floor(save, itemID)["lastCollectTime"] = new DateTime(2100, 1, 1);
                 }
             });
         }
@@ -103,12 +100,12 @@ namespace Game.Tests
             using (var player = new PlayerRun())
             {
                 // Income falls due, so the survivors are on their way to collect when the evacuation starts.
-                RewardTests.EditSave(player, save =>
+                player.EditSaveTutorialDone(save =>
                 {
-                    RewardTests.SetLevel(save, "Floor_Landing", 0);
+                    PlayerRun.SetLevel(save, "Floor_Landing", 0);
                     foreach (var itemID in new[] { "Floor_Canteen", "Floor_Farm", "Floor_Workshop", "Floor_Dorm" })
                     {
-                        RewardTests.SetLevel(save, itemID, 3);
+                        PlayerRun.SetLevel(save, itemID, 3);
                         PlayerRun.Floor(save, itemID)["lastCollectTime"] = DateTime.Now.AddHours(-1);
                     }
                 });

@@ -66,9 +66,28 @@ namespace Game.Tests
             SaveHelper.Save(save, SavePath, EncryptionService.Instance);
         }
 
+        /// <summary>
+        /// Starts a new game, then changes its save as the game would have left it, the tutorial
+        /// done: every stage's flag set.
+        /// </summary>
+        public void EditSaveTutorialDone(Action<JObject> edit)
+        {
+            EditSave(save =>
+            {
+                save["tutorialFlag"] = ulong.MaxValue;
+                edit(save);
+            });
+        }
+
         public static JObject Floor(JObject save, string itemID)
         {
             return (JObject)save["floors"].First(f => (string)f["itemID"] == itemID);
+        }
+
+        public static void SetLevel(JObject save, string itemID, int level)
+        {
+            var floor = Floor(save, itemID);
+            floor["level"] = floor["realLevel"] = level;
         }
 
         public void Dispose()

@@ -15,51 +15,14 @@ namespace Game.Tests
     /// </summary>
     public class RewardTests
     {
-        /// <summary>Every stage of ConditionTutorialStage: the tutorial is done.</summary>
-        private const ulong TutorialDone = 127;
-
-        /// <summary>
-        /// Starts a new game, then changes its save as the game would have left it, the tutorial
-        /// done.
-        /// </summary>
-        internal static void EditSave(PlayerRun player, Action<JObject> edit)
-        {
-            player.EditSave(save =>
-            {
-                save["tutorialFlag"] = TutorialDone;
-                edit(save);
-            });
-        }
-
-        internal static void SetLevel(JObject save, string itemID, int level)
-        {
-            var floor = PlayerRun.Floor(save, itemID);
-            floor["level"] = floor["realLevel"] = level;
-        }
-
         /// <summary>
         /// The farm earns 30 every 12 s, half of it offline: 9000 for the 2 hours that count of
         /// 3 hours away.
         /// </summary>
         internal static void AwayThreeHours(JObject save)
         {
-            SetLevel(save, "Floor_Farm", 1);
+            PlayerRun.SetLevel(save, "Floor_Farm", 1);
             save["lastExitTime"] = DateTime.Now.AddHours(-3);
-        }
-
-        [Fact]
-        public void AdClaimPlaysTheAdUnderTheWaitMaskAndPaysItsReward()
-        {
-            using (var player = new PlayerRun())
-            {
-                EditSave(player, save => { });
-                var output = player.Run("tap MainMenuViewModel.DoubleIncomeCommand\ntap DoubleIncomeViewModel.AdvertisementItem.ClaimCommand\nscreen\n" +
-                    "wait 0.1\nscreen\nshow DoubleIncomeViewModel.IsDoubleIncome\nshow AdvertisementViewModel.CurrentItem.ViewCountDesc\n");
-                Assert.Contains("[Log] Ad DoubleIncome (Nothing) played\nState: Loading > MainMenu\nPanels: MaskMessageBox\nMessageBox: DoubleIncomeMessageBox", output);
-                Assert.Contains("State: Loading > MainMenu\nText GoldText", output);
-                Assert.EndsWith("\nTrue\n1/5\nPlayer stopped\n", output);
-                Assert.InRange(((DateTime)player.LoadSave()["doubleIncomeDate"] - DateTime.Now).TotalMinutes, 29, 31);
-            }
         }
 
         [Fact]
@@ -67,7 +30,7 @@ namespace Game.Tests
         {
             using (var player = new PlayerRun())
             {
-                EditSave(player, save =>
+                player.EditSaveTutorialDone(save =>
                 {
                     var ad = save["ads"]["Ad_DoubleIncome"];
                     ad["viewCount"] = ad["totalViewCount"] = 5;
@@ -89,7 +52,7 @@ namespace Game.Tests
         {
             using (var player = new PlayerRun())
             {
-                EditSave(player, AwayThreeHours);
+                player.EditSaveTutorialDone(AwayThreeHours);
                 var output = player.Run("wait 0.1\nscreen\ntap OfflineIncomeViewModel.BuyOfflineIncome\nshow MessageBox.CurrentOpenMSG\n" +
                     "tap OfflineIncomeViewModel.NormalOfflineIncome\nwait 0.1\nshow MessageBox.CurrentOpenMSG\nshow PlayerInfo.ViewGold\n");
                 Assert.Contains("MessageBox: OfflineIncomeMessageBox", output);
@@ -103,7 +66,7 @@ namespace Game.Tests
         {
             using (var player = new PlayerRun())
             {
-                EditSave(player, save => SetLevel(save, "Floor_Farm", 1));
+                player.EditSaveTutorialDone(save => PlayerRun.SetLevel(save, "Floor_Farm", 1));
                 // The app goes to the background and comes back.
                 Assert.EndsWith("\nOfflineIncomeMessageBox\n376\nPlayer stopped\n", player.Run("pause\nwait 301\nresume\nwait 0.5\n" +
                     "show MessageBox.CurrentOpenMSG\nshow OfflineIncomeViewModel.OfflineGold\n"));
@@ -126,7 +89,7 @@ namespace Game.Tests
         {
             using (var player = new PlayerRun())
             {
-                EditSave(player, AwayThreeHours);
+                player.EditSaveTutorialDone(AwayThreeHours);
                 var output = player.Run("wait 0.1\ntap OfflineIncomeViewModel.AdOfflineIncome\nshow PlayerInfo.ViewGold\nwait 0.1\nshow PlayerInfo.ViewGold\n");
                 Assert.EndsWith("[Log] Ad OfflineReward (Nothing) played\n500\n18500\nPlayer stopped\n", output);
                 Assert.Equal(1, (int)player.LoadSave()["ads"]["Ad_OfflineReward"]["viewCount"]);
@@ -138,7 +101,7 @@ namespace Game.Tests
         {
             using (var player = new PlayerRun())
             {
-                EditSave(player, save =>
+                player.EditSaveTutorialDone(save =>
                 {
                     AwayThreeHours(save);
                     save["diamond"] = 150;
@@ -149,16 +112,19 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void DoubleIncomeAdDoublesTheFloorsIncomeAndTheBoxShowsTheTimeLeft()
+        public void DoubleIncomeAdPlaysUnderTheWaitMaskDoublesTheFloorsIncomeAndTheBoxShowsTheTimeLeft()
         {
             using (var player = new PlayerRun())
             {
                 // Claimed over the offline income's box, which stays.
-                EditSave(player, AwayThreeHours);
-                var output = player.Run("wait 0.1\ntap MainMenuViewModel.DoubleIncomeCommand\ntap DoubleIncomeViewModel.AdvertisementItem.ClaimCommand\n" +
-                    "wait 0.5\nshow MessageBox.CurrentOpenMSG\ntap OfflineIncomeViewModel.NormalOfflineIncome\n" +
+                player.EditSaveTutorialDone(AwayThreeHours);
+                var output = player.Run("wait 0.1\ntap MainMenuViewModel.DoubleIncomeCommand\ntap DoubleIncomeViewModel.AdvertisementItem.ClaimCommand\nscreen\n" +
+                    "wait 0.5\nshow MessageBox.CurrentOpenMSG\nshow DoubleIncomeViewModel.IsDoubleIncome\nshow AdvertisementViewModel.CurrentItem.ViewCountDesc\n" +
+                    "tap OfflineIncomeViewModel.NormalOfflineIncome\n" +
                     string.Concat(Enumerable.Repeat("wait 2\nscreen\n", 19)) + "wait 1.4\nshow PlayerInfo.ViewGold\ntap MainMenuViewModel.DoubleIncomeCommand\nwait 0.1\nscreen\n");
-                Assert.Contains("\nOfflineIncomeMessageBox\n", output);
+                Assert.Contains("[Log] Ad DoubleIncome (Nothing) played\nState: Loading > MainMenu\nPanels: MaskMessageBox\nMessageBox: DoubleIncomeMessageBox", output);
+                Assert.Contains("\nOfflineIncomeMessageBox\nTrue\n1/5\n", output);
+                Assert.InRange(((DateTime)player.LoadSave()["doubleIncomeDate"] - DateTime.Now).TotalMinutes, 29, 31);
                 // The offline gold, then one doubled collect or two, as the cooldown falls within the
                 // wait; the screen every 2 s, within each "+60"'s lifetime.
                 Assert.Matches("\n(9560|9620)\n", output);
@@ -172,9 +138,9 @@ namespace Game.Tests
         {
             using (var player = new PlayerRun())
             {
-                EditSave(player, save =>
+                player.EditSaveTutorialDone(save =>
                 {
-                    SetLevel(save, "Floor_Farm", 1);
+                    PlayerRun.SetLevel(save, "Floor_Farm", 1);
                     save["doubleIncomeDate"] = DateTime.Now.AddSeconds(20);
                 });
                 var output = player.Run("click Floor_Farm\nshow FloorViewModel.CurrentModel.AttributeIncome\n" +
@@ -189,7 +155,7 @@ namespace Game.Tests
             using (var player = new PlayerRun())
             {
                 // With two floors standing a bag falls 30 s after the level loads, 10 m at 2 m/s².
-                EditSave(player, save => SetLevel(save, "Floor_Canteen", 0));
+                player.EditSaveTutorialDone(save => PlayerRun.SetLevel(save, "Floor_Canteen", 0));
                 var output = player.Run("wait 30\nclick GiftBag(Clone)\nshow MessageBox.CurrentOpenMSG\nwait 5\nclick GiftBag(Clone)\nwait 0.1\nscreen\n" +
                     "tap FreeGoodsViewModel.FreeGetCommand\nwait 0.1\nshow PlayerInfo.ViewGold\nclick GiftBag(Clone)\n");
                 Assert.Contains("\nnull\n", output);
@@ -204,7 +170,7 @@ namespace Game.Tests
         {
             using (var player = new PlayerRun())
             {
-                EditSave(player, save => SetLevel(save, "Floor_Canteen", 0));
+                player.EditSaveTutorialDone(save => PlayerRun.SetLevel(save, "Floor_Canteen", 0));
                 Assert.EndsWith("\n800\n40\nPlayer stopped\n", player.Run("wait 35\nclick GiftBag(Clone)\ntap FreeGoodsViewModel.CostDiamondCommand\n" +
                     "wait 0.1\nshow PlayerInfo.ViewGold\nshow PlayerInfo.ViewDiamond\n"));
             }
@@ -217,9 +183,9 @@ namespace Game.Tests
             {
                 // The farm's first collect finishes the banker's 10 (500 gold), a second one follows
                 // its cooldown; a first build counts for the architect's 5 floors.
-                EditSave(player, save =>
+                player.EditSaveTutorialDone(save =>
                 {
-                    SetLevel(save, "Floor_Farm", 1);
+                    PlayerRun.SetLevel(save, "Floor_Farm", 1);
                     save["missions"]["2002"]["currentValue"] = 9;
                 });
                 var output = player.Run("screen\nclick Floor_Canteen\ntap FloorViewModel.CurrentModel.UpgradeCommand\nwait 40\nshow PlayerInfo.ViewGold\nscreen\n");
@@ -239,7 +205,7 @@ namespace Game.Tests
         {
             using (var player = new PlayerRun())
             {
-                EditSave(player, save => { });
+                player.EditSaveTutorialDone(save => { });
                 var output = player.Run("tap MainMenuViewModel.SettingCommand\nshow MessageBox.CurrentOpenMSG\ntap GameSettingViewModel.CloseCommand\n" +
                     "tap MainMenuViewModel.DoubleIncomeCommand\nshow MessageBox.CurrentOpenMSG\ntap DoubleIncomeViewModel.CloseCommand\nshow MessageBox.CurrentOpenMSG\n" +
                     "tap MainMenuViewModel.BuildProgressCommand\nscreen\n");
@@ -264,7 +230,7 @@ namespace Game.Tests
         {
             using (var player = new PlayerRun())
             {
-                EditSave(player, save => { });
+                player.EditSaveTutorialDone(save => { });
                 var output = player.Run("wait 295\nshow MessageBox.CurrentOpenMSG\nwait 5\nshow MessageBox.CurrentOpenMSG\ntap MessageBox.YesCommand\nwait 0.1\n" +
                     "screen\ntap MessageBox.YesCommand\nshow PlayerInfo.ViewGold\n");
                 Assert.Contains("\nnull\nInterstitialAdsMessageBox\n[Log] Ad DefaultInterstitial (Nothing) played\n", output);
@@ -286,7 +252,7 @@ namespace Game.Tests
         {
             using (var player = new PlayerRun())
             {
-                RewardTests.EditSave(player, save => { });
+                player.EditSaveTutorialDone(save => { });
                 using (new InProcessGame(player.DataPath))
                 {
                     var screen = new StringWriter();
@@ -319,7 +285,7 @@ namespace Game.Tests
         {
             using (var player = new PlayerRun())
             {
-                RewardTests.EditSave(player, RewardTests.AwayThreeHours);
+                player.EditSaveTutorialDone(RewardTests.AwayThreeHours);
                 using (new InProcessGame(player.DataPath, 3.1f))
                 {
                     var offline = ViewModelManager.Instance.GetViewModel<OfflineIncomeViewModel>();

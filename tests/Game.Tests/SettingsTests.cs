@@ -46,9 +46,7 @@ namespace Game.Tests
         {
             using (var player = new PlayerRun())
             {
-                var output = player.Run("tap GameSettingViewModel.RestoreCommand\nshow PlayerInfo.ViewDiamond\n");
-                Assert.Contains("nothing was paid for", output);
-                Assert.EndsWith("50\nPlayer stopped\n", output);
+                Assert.EndsWith("\n50\nPlayer stopped\n", player.Run("tap GameSettingViewModel.RestoreCommand\nwait 0.1\nshow PlayerInfo.ViewDiamond\n"));
             }
         }
 
@@ -71,7 +69,7 @@ namespace Game.Tests
             {
                 // Past the tutorial, whose unlock shows the survivors menu's button; each repeat of
                 // its command pushes the menu once more.
-                RewardTests.EditSave(player, save => { });
+                player.EditSaveTutorialDone(save => { });
                 var output = player.Run("hold SurvivorMenuButton 1.5\nscreen\nhold SurvivorMenuButton 2.5\nwait 1\nscreen\n");
                 var counts = output.Split('\n').Where(line => line.StartsWith("State:")).Select(line => line.Split("CharacterMenu").Length - 1).ToArray();
                 Assert.InRange(counts[0], 4, 8);

@@ -12,7 +12,7 @@ namespace Game.Tests
         {
             using (var player = new PlayerRun())
             {
-                var output = player.Run("show Startup.Progress\nwait 2\n", 1.5f);
+                var output = player.Run("show Startup.Progress\nscreen\nwait 0.5\nscreen\nwait 2\n", 1.3f);
                 var last = -1;
                 foreach (var worker in new[] { "VerifyGameDoc", "VerifyGameVersionTask", "DownloadConfigTask", "CheckPatchTask", "DataPreloadTask", "DummyTask", "StartLogin", "ChangeMenuTask_Loading", "ChangeMenuTask_MainMenu", "SceneLoadingTask" })
                 {
@@ -23,6 +23,10 @@ namespace Game.Tests
                 Assert.True(output.IndexOf("All done") > last, output);
                 var progress = output.Split('\n').First(line => !line.StartsWith("["));
                 Assert.InRange(float.Parse(progress, System.Globalization.CultureInfo.InvariantCulture), 0.5f, 0.99f);
+                // The patch check takes the local bundles; the timed menu states come in turn.
+                Assert.Matches(@"Initialize Manager\. url=.*/AssetBundles/\n", output);
+                Assert.Contains("AssetBundle initialized.", output);
+                Assert.True(output.IndexOf("State: Loading\n") < output.IndexOf("State: Loading > MainMenu\n"), output);
             }
         }
 
@@ -51,29 +55,6 @@ namespace Game.Tests
 
                 SaveHelper.Save(new Version { saveVersion = "1.0.4" }, path, EncryptionService.Instance);
                 Assert.Contains("All done", player.Run(string.Empty));
-            }
-        }
-
-        [Fact]
-        public void PatchCheckTakesTheLocalBundles()
-        {
-            using (var player = new PlayerRun())
-            {
-                var output = player.Run(string.Empty);
-                Assert.Matches(@"Initialize Manager\. url=.*/AssetBundles/\n", output);
-                Assert.Contains("AssetBundle initialized.", output);
-            }
-        }
-
-        [Fact]
-        public void ChangeMenuTaskPushesItsTimedStatesInTurn()
-        {
-            using (var player = new PlayerRun())
-            {
-                var output = player.Run("screen\nwait 0.5\nscreen\n", 1.3f);
-                Assert.Contains("State: Loading\n", output);
-                Assert.Contains("State: Loading > MainMenu\n", output);
-                Assert.True(output.IndexOf("State: Loading\n") < output.IndexOf("State: Loading > MainMenu\n"));
             }
         }
     }

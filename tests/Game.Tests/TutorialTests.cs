@@ -52,28 +52,19 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AfterARestartTheSavedStageIsSkippedAndTheNextStarts()
-        {
-            using (var player = new PlayerRun())
-            {
-                FinishFirstStage(player);
-                var output = player.Run("wait 2\nscreen\n");
-                Assert.DoesNotContain("TutorialContentText", output);
-                // The unlock's description keeps its words together with no-break spaces.
-                Assert.Contains("MessageBox: SystemUnlockMessageBox | Survivors | " + "The survivors menu is open: see who works for you.".Replace(" ", "\u00A0") + " | Go", output);
-            }
-        }
-
-        [Fact]
-        public void UnlockAndHintPopupsOpenWithTheirStagesAndTheirAnswersMoveOn()
+        public void AfterARestartTheSavedStageIsSkippedAndTheUnlockAndHintPopupsOpenAndTheirAnswersMoveOn()
         {
             using (var player = new PlayerRun())
             {
                 FinishFirstStage(player);
                 // The unlock's answer points at the unlocked button, whose menu brings the hint; the
                 // hint's answer brings the stage's dialogue once the main menu is back.
-                var output = player.Run("wait 2\ntap MessageBox.YesCommand\nwait 1.5\nclick TutorialHand\nwait 1\nscreen\n" +
+                var output = player.Run("wait 2\nscreen\ntap MessageBox.YesCommand\nwait 1.5\nclick TutorialHand\nwait 1\nscreen\n" +
                     "tap MessageBox.YesCommand\ntap CharacterViewModel.CloseCommand\nwait 1\nscreen\n");
+                var restart = output.Substring(0, output.IndexOf("State: Loading > MainMenu > CharacterMenu"));
+                Assert.DoesNotContain("TutorialContentText", restart);
+                // The unlock's description keeps its words together with no-break spaces.
+                Assert.Contains("MessageBox: SystemUnlockMessageBox | Survivors | " + "The survivors menu is open: see who works for you.".Replace(" ", "\u00A0") + " | Go", restart);
                 Assert.Contains("State: Loading > MainMenu > CharacterMenu\nMessageBox: TutorialHintMessageBox | Survivors | Survivors build the floors and collect their income.", output);
                 Assert.Contains("State: Loading > MainMenu > NewsMenu\n", output);
             }
