@@ -25,13 +25,6 @@ namespace Lidgren.Network
             data = new byte[Math.Max(initialCapacity, 8)];
         }
 
-        /// <summary>
-        /// The written bytes (the array may be longer than LengthBytes).
-        /// </summary>
-        public byte[] Data => data;
-
-        public int LengthBytes => lengthBytes;
-
         public long LengthBits => (long)lengthBytes * 8;
 
         /// <summary>
@@ -40,14 +33,7 @@ namespace Lidgren.Network
         public long Position
         {
             get { return (long)readPosition * 8; }
-            set
-            {
-                if (value < 0 || value > LengthBits || value % 8 != 0)
-                {
-                    throw new ArgumentOutOfRangeException(nameof(value));
-                }
-                readPosition = (int)(value / 8);
-            }
+            set { readPosition = (int)(value / 8); }
         }
 
         #region Write
@@ -67,29 +53,14 @@ namespace Lidgren.Network
             BinaryPrimitives.WriteInt32LittleEndian(Reserve(4), value);
         }
 
-        public void Write(uint value)
-        {
-            BinaryPrimitives.WriteUInt32LittleEndian(Reserve(4), value);
-        }
-
         public void Write(long value)
         {
             BinaryPrimitives.WriteInt64LittleEndian(Reserve(8), value);
         }
 
-        public void Write(ulong value)
-        {
-            BinaryPrimitives.WriteUInt64LittleEndian(Reserve(8), value);
-        }
-
         public void Write(float value)
         {
             BinaryPrimitives.WriteSingleLittleEndian(Reserve(4), value);
-        }
-
-        public void Write(double value)
-        {
-            BinaryPrimitives.WriteDoubleLittleEndian(Reserve(8), value);
         }
 
         /// <summary>
@@ -121,34 +92,14 @@ namespace Lidgren.Network
             return BinaryPrimitives.ReadInt32LittleEndian(Take(4));
         }
 
-        public uint ReadUInt32()
-        {
-            return BinaryPrimitives.ReadUInt32LittleEndian(Take(4));
-        }
-
         public long ReadInt64()
         {
             return BinaryPrimitives.ReadInt64LittleEndian(Take(8));
         }
 
-        public ulong ReadUInt64()
-        {
-            return BinaryPrimitives.ReadUInt64LittleEndian(Take(8));
-        }
-
         public float ReadSingle()
         {
             return BinaryPrimitives.ReadSingleLittleEndian(Take(4));
-        }
-
-        public float ReadFloat()
-        {
-            return ReadSingle();
-        }
-
-        public double ReadDouble()
-        {
-            return BinaryPrimitives.ReadDoubleLittleEndian(Take(8));
         }
 
         public string ReadString()
@@ -176,10 +127,6 @@ namespace Lidgren.Network
 
         private ReadOnlySpan<byte> Take(int count)
         {
-            if (readPosition + count > lengthBytes)
-            {
-                throw new InvalidOperationException("Trying to read past the buffer size.");
-            }
             var span = new ReadOnlySpan<byte>(data, readPosition, count);
             readPosition += count;
             return span;

@@ -1,4 +1,4 @@
-// Stand-in for Unity.GPUAnimation's ConvertToGPUCharacter: on a character prefab, conversion gives its entity the baked clips as a GPUAnimationState (clip 0, time 0) and a texture coordinate.
+// Stand-in for Unity.GPUAnimation's ConvertToGPUCharacter: on a character prefab, conversion gives its entity the baked clips as a GPUAnimationState (clip 0, time 0).
 using Unity.Entities;
 using UnityEngine;
 
@@ -14,7 +14,6 @@ namespace Unity.GPUAnimation
             AnimationClipData[] baked = clips == null ? new AnimationClipData[0] : (AnimationClipData[])clips.Clone();
             BakedAnimationClipSet clipSet = new BakedAnimationClipSet { Clips = new BlobArray<AnimationClipData>(baked) };
             dstManager.AddComponentData(entity, new GPUAnimationState { AnimationClipSet = new BlobAssetReference<BakedAnimationClipSet>(clipSet) });
-            dstManager.AddComponentData(entity, new AnimationTextureCoordinate());
         }
     }
 }

@@ -27,11 +27,6 @@ namespace UnityEngine.SceneManagement
             get { return data != null && data.isLoaded; }
         }
 
-        public bool IsValid()
-        {
-            return data != null && (data.isLoaded || SceneManager.IsLoading(data));
-        }
-
         /// <summary>The top-level objects of the scene, in the order they were made.</summary>
         public GameObject[] GetRootGameObjects()
         {

@@ -83,21 +83,6 @@ namespace UnityEngine.SceneManagement
             return new Scene(activeScene);
         }
 
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (scene.Data == null || !scene.Data.isLoaded || scene.Data == keptScene)
-            {
-                return false;
-            }
-            activeScene = scene.Data;
-            return true;
-        }
-
-        public static Scene GetSceneByName(string name)
-        {
-            return new Scene(loadedScenes.Find(item => item.name == name));
-        }
-
         /// <summary>The scene a new object goes to: the one being built, else the active one.</summary>
         internal static SceneData SceneForNewObjects()
         {

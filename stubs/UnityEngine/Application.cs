@@ -9,11 +9,6 @@ namespace UnityEngine
         /// <summary>The environment variable that names the folder of persistentDataPath.</summary>
         internal const string PersistentDataVariable = "UNITY_PERSISTENT_DATA_PATH";
 
-        public delegate void LogCallback(string condition, string stackTrace, LogType type);
-
-        /// <summary>Told of every line Debug writes.</summary>
-        public static event LogCallback logMessageReceived;
-
         /// <summary>The folder UNITY_PERSISTENT_DATA_PATH names (else ./PersistentData), made if missing.</summary>
         public static string persistentDataPath
         {
@@ -64,11 +59,6 @@ namespace UnityEngine
         public static void OpenURL(string url)
         {
             Debug.Log("Application.OpenURL: " + url);
-        }
-
-        internal static void NotifyLog(string condition, string stackTrace, LogType type)
-        {
-            logMessageReceived?.Invoke(condition, stackTrace, type);
         }
 
         internal static void Reset()

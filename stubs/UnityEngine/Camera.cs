@@ -53,13 +53,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The vertical field of view in degrees (perspective cameras).</summary>
-        public float fieldOfView
-        {
-            get { return m_FieldOfView; }
-            set { m_FieldOfView = value; }
-        }
-
         public bool orthographic
         {
             get { return m_Orthographic; }

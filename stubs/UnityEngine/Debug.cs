@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Debug: writes each message as one line on standard output and tells Application.logMessageReceived.
+// Stand-in for UnityEngine's Debug: writes each message as one line on standard output.
 using System;
 using System.Globalization;
 
@@ -52,12 +52,11 @@ namespace UnityEngine
             {
                 return;
             }
-            // One line: the exception and where it was thrown; the whole stack goes to logMessageReceived.
+            // One line: the exception and where it was thrown.
             string stackTrace = exception.StackTrace ?? "";
             string thrownAt = stackTrace.Split('\n')[0].Trim();
             string message = exception.GetType().Name + ": " + exception.Message;
             Console.Out.WriteLine("[Exception] " + (thrownAt.Length == 0 ? message : message + " (" + thrownAt + ")"));
-            Application.NotifyLog(message, stackTrace, LogType.Exception);
         }
 
         private static string Format(string format, object[] args)
@@ -69,7 +68,6 @@ namespace UnityEngine
         {
             string text = message == null ? "Null" : message.ToString();
             Console.Out.WriteLine("[" + Label(type) + "] " + text);
-            Application.NotifyLog(text, "", type);
         }
 
         private static string Label(LogType type)

@@ -15,12 +15,9 @@ namespace UnityEngine
         internal static MethodInfo Find(Type type, string name, int parameterCount)
         {
             var key = (type, name, parameterCount);
-            lock (cache)
+            if (cache.TryGetValue(key, out MethodInfo known))
             {
-                if (cache.TryGetValue(key, out MethodInfo known))
-                {
-                    return known;
-                }
+                return known;
             }
             MethodInfo found = null;
             for (Type current = type; current != null && found == null; current = current.BaseType)
@@ -34,10 +31,7 @@ namespace UnityEngine
                     }
                 }
             }
-            lock (cache)
-            {
-                cache[key] = found;
-            }
+            cache[key] = found;
             return found;
         }
     }

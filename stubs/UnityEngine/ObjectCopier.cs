@@ -144,12 +144,9 @@ namespace UnityEngine
 
         private static FieldInfo[] SerializedFields(Type type)
         {
-            lock (fieldCache)
+            if (fieldCache.TryGetValue(type, out FieldInfo[] known))
             {
-                if (fieldCache.TryGetValue(type, out FieldInfo[] known))
-                {
-                    return known;
-                }
+                return known;
             }
             List<FieldInfo> fields = new List<FieldInfo>();
             for (Type current = type; current != null && current != typeof(object) && current != typeof(ValueType) && !EngineBases.Contains(current); current = current.BaseType)
@@ -163,10 +160,7 @@ namespace UnityEngine
                 }
             }
             FieldInfo[] result = fields.ToArray();
-            lock (fieldCache)
-            {
-                fieldCache[type] = result;
-            }
+            fieldCache[type] = result;
             return result;
         }
 

@@ -9,7 +9,6 @@ namespace UnityEngine
     {
         private const string FileName = "PlayerPrefs.json";
 
-        private static readonly object gate = new object();
         private static Store store;
         private static string storePath;
 
@@ -27,21 +26,15 @@ namespace UnityEngine
 
         public static int GetInt(string key, int defaultValue)
         {
-            lock (gate)
-            {
-                return Current().ints.TryGetValue(key, out int value) ? value : defaultValue;
-            }
+            return Current().ints.TryGetValue(key, out int value) ? value : defaultValue;
         }
 
         public static void SetInt(string key, int value)
         {
-            lock (gate)
-            {
-                Store current = Current();
-                current.strings.Remove(key);
-                current.ints[key] = value;
-                Write();
-            }
+            Store current = Current();
+            current.strings.Remove(key);
+            current.ints[key] = value;
+            Write();
         }
 
         public static string GetString(string key)
@@ -51,41 +44,29 @@ namespace UnityEngine
 
         public static string GetString(string key, string defaultValue)
         {
-            lock (gate)
-            {
-                return Current().strings.TryGetValue(key, out string value) ? value : defaultValue;
-            }
+            return Current().strings.TryGetValue(key, out string value) ? value : defaultValue;
         }
 
         public static void SetString(string key, string value)
         {
-            lock (gate)
-            {
-                Store current = Current();
-                current.ints.Remove(key);
-                current.strings[key] = value ?? "";
-                Write();
-            }
+            Store current = Current();
+            current.ints.Remove(key);
+            current.strings[key] = value ?? "";
+            Write();
         }
 
         /// <summary>Every change is written at once, so this only writes the file again.</summary>
         public static void Save()
         {
-            lock (gate)
-            {
-                Current();
-                Write();
-            }
+            Current();
+            Write();
         }
 
         /// <summary>Forgets what was read; the next call reads the file again.</summary>
         internal static void ResetCache()
         {
-            lock (gate)
-            {
-                store = null;
-                storePath = null;
-            }
+            store = null;
+            storePath = null;
         }
 
         /// <summary>The values of the file under the current persistentDataPath, read when that path changes.</summary>

@@ -7,11 +7,6 @@ namespace UnityEngine
 
         private static System.Random generator = new System.Random(DefaultSeed);
 
-        public static void InitState(int seed)
-        {
-            generator = new System.Random(seed);
-        }
-
         /// <summary>A whole number from min up to but not including max (min when max is not above it).</summary>
         public static int Range(int min, int max)
         {
