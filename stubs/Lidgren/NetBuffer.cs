@@ -25,8 +25,6 @@ namespace Lidgren.Network
             data = new byte[Math.Max(initialCapacity, 8)];
         }
 
-        public long LengthBits => (long)lengthBytes * 8;
-
         /// <summary>
         /// The read position in bits, as Lidgren counts it; always a whole number of bytes here.
         /// </summary>
@@ -105,10 +103,6 @@ namespace Lidgren.Network
         public string ReadString()
         {
             int length = ReadInt32();
-            if (length < 0)
-            {
-                throw new InvalidOperationException("Negative string length in NetBuffer.");
-            }
             return Encoding.UTF8.GetString(Take(length));
         }
 

@@ -43,10 +43,5 @@ namespace UnityEngine.SceneManagement
             }
             return roots.ToArray();
         }
-
-        internal SceneData Data
-        {
-            get { return data; }
-        }
     }
 }

@@ -89,11 +89,6 @@ namespace UnityEngine.SceneManagement
             return buildingScene ?? activeScene;
         }
 
-        internal static bool IsLoading(SceneData scene)
-        {
-            return scene == buildingScene;
-        }
-
         internal static void KeepOnLoad(Object target)
         {
             GameObject gameObject = target as GameObject ?? (target as Component)?.gameObject;

@@ -5,7 +5,6 @@ namespace UnityEngine
     {
         Error = 0,
         Warning = 2,
-        Log = 3,
-        Exception = 4
+        Log = 3
     }
 }
