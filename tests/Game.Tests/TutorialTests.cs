@@ -27,6 +27,18 @@ namespace Game.Tests
             });
         }
 
+        /// <summary>
+        /// A save past the survivors' unlock too: the next start leads to the survivors' hint.
+        /// </summary>
+        private static void FinishSurvivorsUnlock(PlayerRun player)
+        {
+            player.EditSave(save =>
+            {
+                save["tutorialFlag"] = (ulong)(ConditionTutorialStage.FloorFullState | ConditionTutorialStage.row_4);
+                save["missions"]["1002"]["state"] = "Completed";
+            });
+        }
+
         [Fact]
         public void NewGameRunsTheFirstStageStepByStepOnThePlayersActionsAndSavesIt()
         {
@@ -75,17 +87,13 @@ namespace Game.Tests
         {
             using (var player = new PlayerRun())
             {
-                player.EditSave(save =>
-                {
-                    save["tutorialFlag"] = (ulong)(ConditionTutorialStage.FloorFullState | ConditionTutorialStage.row_4);
-                    save["missions"]["1002"]["state"] = "Completed";
-                });
+                FinishSurvivorsUnlock(player);
                 // The survivors' hint and dialogue lead to the cut-scene, whose end shows the stage's
-                // scripts; its two texts are answered, on the panel and on the overlay, then the tap
-                // on the stranger leads her in.
+                // scripts; its two texts are answered, on the panel and on the overlay (whose tap while
+                // the text opens is ignored), then the tap on the stranger leads her in.
                 var output = player.Run("wait 2\ntap MainMenuViewModel.CharacterMenuCommand\nwait 1\ntap MessageBox.YesCommand\n" +
                     "tap CharacterViewModel.CloseCommand\nwait 8\nclick Survivor_Anna(Clone)/Model\nclick StandingZombie(Clone)\n" +
-                    "wait 7\nclick TutorialContent\nwait 2\nclick TutorialManager\nwait 2\nclick TutorialHand\nwait 20\n");
+                    "wait 7\nclick TutorialContent\nwait 1\nclick TutorialManager\nwait 2\nclick TutorialManager\nwait 2\nclick TutorialHand\nwait 20\n");
                 Assert.Contains("click Survivor_Anna(Clone)/Model: nothing there takes a click\nclick StandingZombie(Clone): nothing there takes a click\n", output);
                 var steps = new[] { "IntroScene", "SurvivorAppear", "ZombieAppear", "LeadIn" }.Select(step => output.IndexOf("newbie_guide {\"stepid\":\"" + step + "\"}")).ToArray();
                 Assert.True(steps[0] > 0 && steps[0] < steps[1] && steps[1] < steps[2] && steps[2] < steps[3], output);
@@ -101,11 +109,7 @@ namespace Game.Tests
         {
             using (var player = new PlayerRun())
             {
-                player.EditSave(save =>
-                {
-                    save["tutorialFlag"] = (ulong)(ConditionTutorialStage.FloorFullState | ConditionTutorialStage.row_4);
-                    save["missions"]["1002"]["state"] = "Completed";
-                });
+                FinishSurvivorsUnlock(player);
                 // The hint saves the survivors' stage, so its cut-scene, which brings her, is skipped
                 // after the restart.
                 player.Run("wait 2\ntap MainMenuViewModel.CharacterMenuCommand\nwait 1\n");

@@ -1294,6 +1294,13 @@ namespace Dravetix.IdleZombie
                 return;
             }
 
+            // As in OnClick: a tap on the overlay within contentActiveTime after the panel
+            // opens is ignored, so the opening tap cannot clear the intro.
+            if ((currentConfig.introStep & StepAction.Intro) != 0 && Time.unscaledTime - activeContentTime < contentActiveTime)
+            {
+                return;
+            }
+
             // The count goes up on every accepted tap. TryMoveNextStep compares it with
             // repeatCount.
             currentConfig.currentCount++;
@@ -1303,13 +1310,6 @@ namespace Dravetix.IdleZombie
 
             if ((currentConfig.introStep & StepAction.Intro) != 0)
             {
-                // As in OnClick: a tap on the overlay within contentActiveTime after the panel
-                // opens is ignored, so the opening tap cannot clear the intro.
-                if (Time.unscaledTime - activeContentTime < contentActiveTime)
-                {
-                    return;
-                }
-                
                 currentConfig.introStep -= (int) StepAction.Intro;
                 StartCoroutine(DelayDisableContent());
             }
