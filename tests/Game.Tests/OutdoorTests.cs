@@ -118,6 +118,8 @@ namespace Game.Tests
                 Assert.Contains("Canvas: hidden\n", output);
                 Assert.Contains("tap MainMenuViewModel.FloorMenuCommand: the canvas is hidden\n", output);
                 Assert.Contains("State: Loading > MainMenu > MapMenu\n", output);
+                // The box is closed once the survivors are flown out.
+                Assert.DoesNotContain("MessageBox:", output.Substring(output.LastIndexOf("State: ")));
                 Assert.EndsWith("\n2\n-1\nPlayer stopped\n", output);
             }
         }
