@@ -20,6 +20,9 @@ namespace Player
 
         private readonly TextWriter output;
 
+        /// <summary>Set by pause, cleared by resume: a wait between them runs no frames.</summary>
+        private bool paused;
+
         public Commands(TextWriter output)
         {
             this.output = output;
@@ -41,7 +44,14 @@ namespace Player
                 case "wait":
                     if (float.TryParse(argument, NumberStyles.Float, CultureInfo.InvariantCulture, out var seconds))
                     {
-                        PlayerLoop.Run(seconds);
+                        if (paused)
+                        {
+                            PlayerLoop.RunInBackground(seconds);
+                        }
+                        else
+                        {
+                            PlayerLoop.Run(seconds);
+                        }
                     }
                     else
                     {
@@ -71,7 +81,8 @@ namespace Player
                     break;
                 case "pause":
                 case "resume":
-                    PlayerLoop.SendApplicationMessage("OnApplicationPause", parts[0] == "pause");
+                    paused = parts[0] == "pause";
+                    PlayerLoop.SendApplicationMessage("OnApplicationPause", paused);
                     break;
                 case "quit":
                     return false;

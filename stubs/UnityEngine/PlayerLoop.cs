@@ -49,6 +49,12 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Lets seconds pass with the application in the background: the real time moves on, no frame runs.</summary>
+        public static void RunInBackground(float seconds)
+        {
+            Time.PassInBackground(seconds);
+        }
+
         /// <summary>
         /// Starts again from nothing: destroys every scene object, drops coroutines, Invoke calls and
         /// pending loads and touches, sets time to 0, clears the quit flag and the PlayerPrefs and Resources caches.

@@ -13,6 +13,7 @@ namespace UnityEngine
 
         private static double scaledSeconds;
         private static double unscaledSeconds;
+        private static double backgroundSeconds;
         private static int frames;
         private static float scale = 1f;
         private static float fixedStep = (float)Step;
@@ -39,7 +40,7 @@ namespace UnityEngine
 
         public static float realtimeSinceStartup
         {
-            get { return (float)unscaledSeconds; }
+            get { return (float)(unscaledSeconds + backgroundSeconds); }
         }
 
         public static float timeScale
@@ -82,10 +83,17 @@ namespace UnityEngine
             unscaledSeconds += Step;
         }
 
+        /// <summary>Time spent in the background, where no frame runs: only the real time moves on.</summary>
+        internal static void PassInBackground(float seconds)
+        {
+            backgroundSeconds += seconds;
+        }
+
         internal static void Reset()
         {
             scaledSeconds = 0.0;
             unscaledSeconds = 0.0;
+            backgroundSeconds = 0.0;
             frames = 0;
             scale = 1f;
             fixedStep = (float)Step;

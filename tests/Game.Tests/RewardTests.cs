@@ -67,9 +67,10 @@ namespace Game.Tests
             using (var player = new PlayerRun())
             {
                 player.EditSaveTutorialDone(save => PlayerRun.SetLevel(save, "Floor_Farm", 1));
-                // The app goes to the background and comes back.
-                Assert.EndsWith("\nOfflineIncomeMessageBox\n376\nPlayer stopped\n", player.Run("pause\nwait 301\nresume\nwait 0.5\n" +
-                    "show MessageBox.CurrentOpenMSG\nshow OfflineIncomeViewModel.OfflineGold\n"));
+                // The app goes to the background, where nothing is earned, and comes back.
+                var output = player.Run("pause\nshow PlayerInfo.ViewGold\nwait 301\nshow PlayerInfo.ViewGold\nresume\nwait 0.5\n" +
+                    "show MessageBox.CurrentOpenMSG\nshow OfflineIncomeViewModel.OfflineGold\n");
+                Assert.EndsWith("\n500\n500\nOfflineIncomeMessageBox\n376\nPlayer stopped\n", output);
             }
         }
 
