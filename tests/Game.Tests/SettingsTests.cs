@@ -46,7 +46,11 @@ namespace Game.Tests
         {
             using (var player = new PlayerRun())
             {
-                Assert.EndsWith("\n50\nPlayer stopped\n", player.Run("tap GameSettingViewModel.RestoreCommand\nwait 0.1\nshow PlayerInfo.ViewDiamond\n"));
+                var output = player.Run("tap GameSettingViewModel.RestoreCommand\nwait 0.1\nshow PlayerInfo.ViewDiamond\n");
+                // The tap ran: neither refused nor thrown.
+                Assert.DoesNotContain("tap GameSettingViewModel.RestoreCommand:", output);
+                Assert.DoesNotContain("[Exception]", output);
+                Assert.EndsWith("\n50\nPlayer stopped\n", output);
             }
         }
 
