@@ -15,18 +15,15 @@ namespace AssetBundles
 
         public static LogMode logMode = LogMode.All;
 
-        public static string BaseDownloadingURL { get; private set; }
-
         public static AssetBundleManifest AssetBundleManifestObject { get; private set; }
 
+        /// <summary>Nothing is downloaded, so the bundles' address is not kept.</summary>
         public static void SetSourceAssetBundleURL(string url)
         {
-            BaseDownloadingURL = url;
         }
 
         public static void SetDevelopmentAssetBundleServer()
         {
-            BaseDownloadingURL = null;
         }
 
         public static void Reset()

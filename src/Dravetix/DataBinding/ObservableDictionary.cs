@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace Dravetix.DataBinding
 {
     /// <summary>
-    /// A dictionary that tells its listeners of each entry added, replaced or removed; the changed
+    /// A dictionary that tells its listeners of each entry added or removed; the changed
     /// entries travel as boxed KeyValuePairs.
     /// </summary>
     public class ObservableDictionary<TKey, TValue> : IEnumerable<KeyValuePair<TKey, TValue>>

@@ -148,8 +148,8 @@ namespace Dravetix.IdleZombie
                     break;
                 case CharacterActionType.Collect:
 
-                    // Every survivor gets the collect job; the first to finish runs
-                    // CollectComplete.
+                    // Every survivor gets the collect job and runs CollectComplete; only the first
+                    // to finish collects.
                     foreach (var x in characters)
                     {
                         x.AddAction(actionType, posInt, pathTarget);
