@@ -16,25 +16,13 @@ namespace Game.Tests
     {
         /// <summary>
         /// A save whose first stage is done, as its collect leaves it: the stage's flag saved and
-        /// the collect's unlock mission complete.
+        /// the collect's unlock mission complete; alsoDone adds later stages' flags.
         /// </summary>
-        private static void FinishFirstStage(PlayerRun player)
+        private static void FinishFirstStage(PlayerRun player, ConditionTutorialStage alsoDone = 0)
         {
             player.EditSave(save =>
             {
-                save["tutorialFlag"] = (ulong)ConditionTutorialStage.FloorFullState;
-                save["missions"]["1002"]["state"] = "Completed";
-            });
-        }
-
-        /// <summary>
-        /// A save past the survivors' unlock too: the next start leads to the survivors' hint.
-        /// </summary>
-        private static void FinishSurvivorsUnlock(PlayerRun player)
-        {
-            player.EditSave(save =>
-            {
-                save["tutorialFlag"] = (ulong)(ConditionTutorialStage.FloorFullState | ConditionTutorialStage.row_4);
+                save["tutorialFlag"] = (ulong)(ConditionTutorialStage.FloorFullState | alsoDone);
                 save["missions"]["1002"]["state"] = "Completed";
             });
         }
@@ -87,7 +75,7 @@ namespace Game.Tests
         {
             using (var player = new PlayerRun())
             {
-                FinishSurvivorsUnlock(player);
+                FinishFirstStage(player, ConditionTutorialStage.row_4);
                 // The survivors' hint and dialogue lead to the cut-scene, whose end shows the stage's
                 // scripts; its two texts are answered, on the panel and on the overlay (whose tap while
                 // the text opens is ignored), then the tap on the stranger leads her in.
@@ -109,7 +97,7 @@ namespace Game.Tests
         {
             using (var player = new PlayerRun())
             {
-                FinishSurvivorsUnlock(player);
+                FinishFirstStage(player, ConditionTutorialStage.row_4);
                 // The hint saves the survivors' stage, so its cut-scene, which brings her, is skipped
                 // after the restart.
                 player.Run("wait 2\ntap MainMenuViewModel.CharacterMenuCommand\nwait 1\n");
