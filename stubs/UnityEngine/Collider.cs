@@ -20,7 +20,11 @@ namespace UnityEngine
 
         public bool enabled
         {
-            get { return m_Enabled; }
+            get
+            {
+                ThrowIfDestroyed();
+                return m_Enabled;
+            }
             set { m_Enabled = value; }
         }
 

@@ -51,6 +51,7 @@ namespace UnityEngine
 
         public T GetComponent<T>()
         {
+            ThrowIfDestroyed();
             return m_GameObject.GetComponent<T>();
         }
 

@@ -145,6 +145,15 @@ namespace UnityEngine
             return found.ToArray();
         }
 
+        /// <summary>As the engine does, a member of a destroyed object can't be read.</summary>
+        internal void ThrowIfDestroyed()
+        {
+            if (isDestroyed)
+            {
+                throw new MissingReferenceException("The object of type '" + GetType().Name + "' has been destroyed but you are still trying to access it.");
+            }
+        }
+
         internal static bool IsNullOrDestroyed(Object obj)
         {
             return ReferenceEquals(obj, null) || obj.isDestroyed;

@@ -38,7 +38,11 @@ namespace UnityEngine
 
         public Vector3 position
         {
-            get { return m_Parent == null ? m_LocalPosition : m_Parent.TransformPoint(m_LocalPosition); }
+            get
+            {
+                ThrowIfDestroyed();
+                return m_Parent == null ? m_LocalPosition : m_Parent.TransformPoint(m_LocalPosition);
+            }
             set { m_LocalPosition = m_Parent == null ? value : m_Parent.InverseTransformPoint(value); }
         }
 
