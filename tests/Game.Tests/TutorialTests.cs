@@ -141,5 +141,22 @@ namespace Game.Tests
                 }
             }
         }
+
+        [Fact]
+        public void TwoStagesSavedBeforeTheServerRepliesAreBothKept()
+        {
+            using (var player = new PlayerRun())
+            {
+                using (new InProcessGame(player.DataPath))
+                {
+                    // The camera's turn and the first stage's collect, saved in one frame.
+                    TutorialManager.Instance.SaveConditonTutorialState(ConditionTutorialStage.RotateCamera);
+                    TutorialManager.Instance.SaveConditonTutorialState(ConditionTutorialStage.FloorFullState);
+                    PlayerLoop.Run(0.1f);
+                    Assert.True(TutorialManager.Instance.CheckConditionStageStateComplete(ConditionTutorialStage.RotateCamera));
+                }
+                Assert.Equal((ulong)(ConditionTutorialStage.RotateCamera | ConditionTutorialStage.FloorFullState), (ulong)player.LoadSave()["tutorialFlag"]);
+            }
+        }
     }
 }

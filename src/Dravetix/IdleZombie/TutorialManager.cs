@@ -423,9 +423,8 @@ namespace Dravetix.IdleZombie
                         MissionItemModel missionItemModel = GameStateManager.Instance.TryGetMissionModel(stageConfig.conditionMission);
                         if (missionItemModel == null)
                         {
-                            // A missing condition mission returns from the whole method, not just
-                            // this stage, so later stages in the list are not wired up.
-                            return;
+                            // A missing condition mission skips only this stage.
+                            continue;
                         }
                         
                         stageConfig.missionModel = missionItemModel;
@@ -460,7 +459,7 @@ namespace Dravetix.IdleZombie
         {
             if (result == MissionResult.Success)
             {
-                conditionTutorialFlag = flag;
+                conditionTutorialFlag |= flag;
             }
         }
 
@@ -555,7 +554,7 @@ namespace Dravetix.IdleZombie
                 if (((currentConfig.introStep & StepAction.Interaction) == StepAction.Interaction) && 
                     !tutorialContainer.TryGetValue(currentConfig.stepType, out tutorialBinder))
                 {
-                    pendingConfigs.Add(currentConfig.stepType, currentConfig);
+                    pendingConfigs[currentConfig.stepType] = currentConfig;
                     return;
                 }
                 
@@ -1056,11 +1055,10 @@ namespace Dravetix.IdleZombie
             {
                 if (currentConfig.stepType != GuideStepType.None)
                 {
-                    // A different active step blocks this one. Note that currentConfig is the step
-                    // re-queued here, not the requested config.
+                    // A different active step blocks this one, which is queued.
                     if (currentConfig != config)
                     {
-                        queuedSteps.Add(currentConfig);
+                        queuedSteps.Add(config);
                         return;
                     }
                 }
@@ -1354,10 +1352,9 @@ namespace Dravetix.IdleZombie
                 return;
             }
 
-            // The server reply, not this call, updates conditionTutorialFlag. Two saves sent
-            // before the first reply both OR into the old flag, so the later request can drop the
-            // earlier bit.
-            ulong modifyFlag = conditionTutorialFlag | (ulong)stage;
+            // The bit joins conditionTutorialFlag at once, so a second save sent before the first
+            // reply keeps it; the reply adds what the server stored.
+            ulong modifyFlag = conditionTutorialFlag |= (ulong)stage;
             ClientService.Instance.ServerService.SetTutorialFlag(modifyFlag);
         }
         
@@ -1369,7 +1366,7 @@ namespace Dravetix.IdleZombie
                 return;
             }
 
-            ulong modifyFlag = conditionTutorialFlag | stage;
+            ulong modifyFlag = conditionTutorialFlag |= stage;
             ClientService.Instance.ServerService.SetTutorialFlag(modifyFlag);
         }
 
