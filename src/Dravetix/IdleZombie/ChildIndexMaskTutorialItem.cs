@@ -26,14 +26,21 @@ namespace Dravetix.IdleZombie
         {
             set
             {
-                // Unlike ChildMaskTutorialItem, a later mismatch resets the condition, and a match
-                // alone does not register.
+                // Unlike ChildMaskTutorialItem, a later mismatch resets the condition and
+                // unregisters; with no delay, a match while enabled at the child index registers.
                 if(targetItemID != value)
                 {
                     conditionOK = false;
+                    if (register)
+                    {
+                        TutorialManager.Instance.UnregisterTutorialItem(this);
+                        register = false;
+                    }
                     return;
                 }
                 conditionOK = true;
+                if (delayRegisterFrame == 0 && isActiveAndEnabled && this.transform.GetSiblingIndex() == this.childIndex)
+                    Register();
             }
         }
 
@@ -76,16 +83,15 @@ namespace Dravetix.IdleZombie
 
         protected override void OnDisable()
         {
-            // The coroutine is stopped only when already registered, so a pending delay can still
-            // fire after disable.
-            if (!TutorialManager.Instance || !register)
-                return;
-            TutorialManager.Instance.UnregisterTutorialItem(this);
+            // A pending delay is stopped too, so it cannot register after disable.
             if (registerTask != null)
             {
                 StopCoroutine(registerTask);
                 registerTask = null;
             }
+            if (!TutorialManager.Instance || !register)
+                return;
+            TutorialManager.Instance.UnregisterTutorialItem(this);
             register = false;
         }
 

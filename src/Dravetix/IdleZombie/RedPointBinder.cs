@@ -29,7 +29,7 @@ namespace Dravetix.IdleZombie
 
 		private IDataContext dataContext;
 
-		private long redPointValue;
+		private long? redPointValue;
 
 		public long RedPointValue
 		{
@@ -127,7 +127,7 @@ namespace Dravetix.IdleZombie
 		/// </summary>
 		public void ResetValue()
 		{
-			redPointValue = 0;
+			redPointValue = null;
 		}
 	}
 }

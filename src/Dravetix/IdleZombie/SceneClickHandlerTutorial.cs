@@ -147,8 +147,7 @@ namespace Dravetix.IdleZombie
                 float t = timer / maskFadeDuration;
 
                 Vector2 vec = Vector2.Lerp(maskSizeMax, maskSizeMin, curve.Evaluate(t));
-                // Only the y component is animated; x stays at the final size throughout.
-                Shader.SetGlobalVector(circleMaskID, new Vector4(position.x, position.y, maskSizeMin.x, vec.y));
+                Shader.SetGlobalVector(circleMaskID, new Vector4(position.x, position.y, vec.x, vec.y));
 
                 yield return null;
             }

@@ -169,7 +169,7 @@ namespace Dravetix.IdleZombie
                     Vector2 vec = Vector2.Lerp(maskSizeMax, maskSizeMin, curve.Evaluate(t));
 
 
-                    Shader.SetGlobalVector(circleMaskID, new Vector4(position.x, position.y, maskSizeMin.x, vec.y));
+                    Shader.SetGlobalVector(circleMaskID, new Vector4(position.x, position.y, vec.x, vec.y));
 
                     yield return null;
                 }

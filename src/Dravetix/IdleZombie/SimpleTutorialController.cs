@@ -36,6 +36,11 @@ namespace Dravetix.IdleZombie
             }
         }
         
+        void OnDestroy()
+        {
+            PlayerCharacter.Instance.PlayerMsg.HeartState.PropertyChanged -= HeartState_PropertyChanged;
+        }
+
         void OnClickHandler()
         {
             // A click after completion is ignored, so the state is saved only once.

@@ -68,8 +68,8 @@ namespace Dravetix.IdleZombie
             // starts.
             yield return null;
             TutorialManager.Instance.circleMask.SetActive(false);
-            // Needs at least two anchor positions; it slides from anchorPos[0] to anchorPos[1].
-            if (anchorPos.Length > 0)
+            // With two anchor positions, it slides from anchorPos[0] to anchorPos[1].
+            if (anchorPos.Length > 1)
             {
                 float timer = 0;
                 while (true)

@@ -18,7 +18,7 @@ namespace Dravetix.IdleZombie
             // A mission of 0 means always unlocked. If the ID is unknown, nothing changes.
             if (unlockMission == 0)
             {
-                this.SetContentActive(!inverse);
+                this.SetContentActive(true);
                 return;
             }
             mission = GameStateManager.Instance.TryGetMissionModel(unlockMission);

@@ -59,10 +59,11 @@ namespace Dravetix.IdleZombie
         {
             if (mission == null)
                 return;
-            // Any state from Accept onward spawns the zombie; each such State change calls
-            // CreateCharacter again.
+            // Any state from Accept onward spawns the zombie, once: later State changes are not
+            // watched.
             if (mission.State < MissionState.Accept)
                 return;
+            mission.PropertyChanged -= Mission_PropertyChanged;
             CreateCharacter();
         }
 
