@@ -3,5 +3,8 @@ namespace UnityEngine.UI
 {
     public class VertexHelper
     {
+        public void Clear()
+        {
+        }
     }
 }
