@@ -143,7 +143,7 @@ public class DownloadConfigTask : MonoBehaviour, ITask
                 if (metadata.noticeVersion != version)
                 {
                     metadata.lastViewTime = DateTime.Now;
-                    metadata.viewCount = 0;
+                    metadata.viewCount = 1;
                     metadata.noticeVersion = version;
                     push = true;
                 }

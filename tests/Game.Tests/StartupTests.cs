@@ -47,7 +47,7 @@ namespace Game.Tests
             using (var player = new PlayerRun())
             {
                 var path = Path.Combine(player.DataPath, "Version.json");
-                SaveHelper.Save(new Version { saveVersion = "1.0.5" }, path, EncryptionService.Instance);
+                SaveHelper.Save(new Version { saveVersion = "1.0.10" }, path, EncryptionService.Instance);
                 var output = player.Run("screen\ntap MessageBox.YesCommand\nshow Startup.Progress\n");
                 Assert.Contains("MessageBox: MessageBox | 版本错误", output);
                 Assert.DoesNotContain("All done", output);

@@ -138,6 +138,7 @@ namespace Dravetix.IdleZombie
         void ChangeToOffline()
         {
             // Other wise, we are just a offline client
+            StopTimeout();
             CurrentState = State.EnterGame;
             LocalServerService.Instance.BeginGame();
             ConnectionController.Instance.DisableNetwork = true;
@@ -165,8 +166,8 @@ namespace Dravetix.IdleZombie
             // timeout started next covers the whole login exchange.
             ClientNetworkService.Instance.ServerService.GetServerVersion();
 
-            // Ten seconds after this, the client goes offline unless StopTimeout runs first. Only
-            // a successful login stops it.
+            // Ten seconds after this, the client goes offline unless StopTimeout runs first: a
+            // successful login, the version dialog or going offline stops it.
             StartTimeout(() =>
             {
                 OnNetworkTimeout();
@@ -206,9 +207,8 @@ namespace Dravetix.IdleZombie
             ClientNetworkService.Instance.ServerService.SetPlatformInfo(platformInfo);
 
             CurrentState = State.EnterGame;
-            // The login timer is stopped only here, so a failed version check or account creation
-            // leaves it running until ChangeToOffline has been reached.
             StopTimeout();
+            done = true;
         }
 
         void Instance_ReplyCreateAccountEvent(AccountResult result)
@@ -237,6 +237,7 @@ namespace Dravetix.IdleZombie
             // offline.
             if (clientVersion != serverVersion)
             {
+                StopTimeout();
                 MessageBoxManager.MessageBoxArgs args = new MessageBoxManager.MessageBoxArgs();
                 args.titleText = "版本更新提示";
                 args.messageText = "请更新游戏到最新版本";

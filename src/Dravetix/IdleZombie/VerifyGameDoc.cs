@@ -28,9 +28,7 @@ namespace Dravetix.IdleZombie
                 return;
             }
             var saveVersion = version.saveVersion;
-            // This is an ordinal string compare, not a numeric one. For example, "1.0.10" sorts
-            // below "1.0.4", so it would be accepted.
-            if (saveVersion.CompareTo("1.0.4") > 0)
+            if (System.Version.Parse(saveVersion) > System.Version.Parse("1.0.4"))
             {
                 Debug.LogFormat("Invalid save version {0}, path = {1}", saveVersion, path);
                 VerifyGameSaveDocFailed();
