@@ -1,7 +1,11 @@
+using System;
 using System.Linq;
+using System.Reflection;
+using Dravetix.DataBinding;
 using Dravetix.IdleZombie;
 using Dravetix.Platform;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -63,6 +67,62 @@ namespace Game.Tests
                 Assert.Contains("Text GoldText: 10500\n", output);
                 Assert.Contains("Text SurvivorItem 0: Tom\nText SurvivorItem 1: Lily\nState", output);
                 Assert.EndsWith("Text SurvivorItem 1: Lily\nText SurvivorItem 2: ???\nPlayer stopped\n", output);
+            }
+        }
+
+        private class SizedItem : IDynamicSizeViewItem
+        {
+            public int ItemSizeIndex => 0;
+            public Action OnItemSizeChanged { get; set; }
+        }
+
+        [Fact]
+        public void ListsSnapTheirParentShowTheirArrowsAndScrollAcrossToTheirFocus()
+        {
+            using (var player = new PlayerRun())
+            using (new InProcessGame(player.DataPath))
+            {
+                // A list nested in the survivors' list, enabled before its Start: its drag end snaps
+                // the survivors' list to the nearest item.
+                var list = GameObject.Find("SurvivorList").GetComponent<CustomDynamicBinder>();
+                var content = list.GetComponent<ScrollRect>().content;
+                var nested = (CustomDynamicBinder)typeof(Player.Scenes).GetMethod("CreateList", BindingFlags.NonPublic | BindingFlags.Static)
+                    .Invoke(null, new object[] { list.gameObject, "NestedList", "CharacterViewModel.CharacterModels", "NestedItem", "Name", 100f });
+                content.anchoredPosition = new Vector2(0, 60);
+                PlayerLoop.Run(0.1f);
+                nested.OnEndDrag(null);
+                PlayerLoop.Run(0.5f);
+                Assert.Equal(100, content.anchoredPosition.y, 2);
+
+                // Across, four items in a view of three: the first focus lays it out at its start,
+                // with no previous arrow; the second scrolls it to its end, with no next arrow.
+                list.viewType = CustomDynamicBinder.ScrollViewType.Horizontal;
+                list.prevArrow = new GameObject("PrevArrow");
+                list.nextArrow = new GameObject("NextArrow");
+                list.FocusIndex = 3;
+                PlayerLoop.Run(0.5f);
+                Assert.False(list.prevArrow.activeSelf);
+                list.FocusIndex = 3;
+                PlayerLoop.Run(0.5f);
+                Assert.False(list.nextArrow.activeSelf);
+
+                // A list of sized items across, after an item of no size: laid out, and its bound
+                // focus scrolls it to its item.
+                var sized = new GameObject("SizedList", typeof(RectTransform));
+                var scrollRect = sized.AddComponent<ScrollRect>();
+                scrollRect.viewport = sized.GetComponent<RectTransform>();
+                scrollRect.content = new GameObject("Content", typeof(RectTransform)).GetComponent<RectTransform>();
+                sized.AddComponent<DataContext>().Source = new { Items = new object[] { "plain", new SizedItem(), new SizedItem(), new SizedItem() }, Focus = 2 };
+                var binder = sized.AddComponent<MultiItemSizeDynamicBinder>();
+                binder.path = "Items";
+                binder.focusPath = "Focus";
+                binder.itemPrefab = list.itemPrefab;
+                binder.itemSize = new[] { 100f };
+                binder.offset = new float[0];
+                binder.viewType = MultiItemSizeDynamicBinder.ScrollViewType.Horizontal;
+                PlayerLoop.Run(0.5f);
+                Assert.Equal(new Vector2(300, 0), scrollRect.content.sizeDelta);
+                Assert.Equal(-100, scrollRect.content.anchoredPosition.x, 2);
             }
         }
 

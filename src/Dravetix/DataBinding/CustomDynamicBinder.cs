@@ -122,6 +122,7 @@ namespace Dravetix.DataBinding
             }
 
             initialized = true;
+            parentBinder = transform.parent.GetComponentInParent<CustomDynamicBinder>();
 
             focusLerp = true;
             UpdateLerpTargetPosition();
@@ -172,8 +173,8 @@ namespace Dravetix.DataBinding
             if (parentBinder == null)
             {
                 // The lookup starts at the parent, because GetComponentInParent would otherwise
-                // return this same component. It is done only after initialization, so it needs a
-                // parent transform then.
+                // return this same component. Start does it too, as the first enable comes before
+                // it; both need a parent transform.
                 parentBinder = transform.parent.GetComponentInParent<CustomDynamicBinder>();
             }
         }
@@ -244,18 +245,17 @@ namespace Dravetix.DataBinding
                 }
                 else
                 {
-                    // Horizontal content moves toward negative x as it scrolls forward. Here the
-                    // arrows are swapped compared with the vertical branch: when x is near 0, only
-                    // prevArrow is shown.
+                    // Horizontal content moves toward negative x as it scrolls forward: x = 0 is
+                    // the start.
                     if (content.anchoredPosition.x > -0.01f)
-                    {
-                        prevArrow.SetActive(true);
-                        nextArrow.SetActive(false);
-                    }
-                    else if (content.anchoredPosition.x < -totalSize + 0.01f)
                     {
                         prevArrow.SetActive(false);
                         nextArrow.SetActive(true);
+                    }
+                    else if (content.anchoredPosition.x < -totalSize + 0.01f)
+                    {
+                        prevArrow.SetActive(true);
+                        nextArrow.SetActive(false);
                     }
                     else
                     {

@@ -60,8 +60,16 @@ namespace Dravetix.DataBinding
                 oldInstance = null;
             }
 
+            if(value == null)
+            {
+                return;
+            }
             string name = value.ToString(); // 子类重写Prefab ToString方法返回name
             GameObject prefab = Resources.Load<GameObject>(resourcePath + name);
+            if(prefab == null)
+            {
+                return;
+            }
             GameObject ins = Instantiate(prefab);
             // SetParent keeps world position here, but the offset and the prefab's own scale are
             // applied right after, in local space.

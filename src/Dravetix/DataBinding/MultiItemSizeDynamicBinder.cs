@@ -253,7 +253,7 @@ namespace Dravetix.DataBinding
 
             for (int i = 0; i < itemsSource.Count; i++)
             {
-                (itemsSource[i] as IDynamicSizeViewItem).OnItemSizeChanged = OnItemSizeChanged;
+                (itemsSource[i] as IDynamicSizeViewItem)?.OnItemSizeChanged = OnItemSizeChanged;
 
                 totalLength += GetItemSize(i, ref sizeIndex);
 
@@ -304,17 +304,18 @@ namespace Dravetix.DataBinding
 
             if (viewType == ScrollViewType.Vertical)
             {
-                tx = contentRect.width / 2;
+                tx = startPosition.x;
                 ty = GetSizeByIndex(focusIndex) - scrollRect.viewport.rect.height * 0.5f;
                 ty = ty < 0 ? 0 : ty;
             }
             else
             {
-                tx = GetSizeByIndex(focusIndex);
-                ty = contentRect.height / 2;
+                // The content moves toward negative x as it scrolls forward.
+                tx = -GetSizeByIndex(focusIndex);
+                ty = startPosition.y;
             }
 
-            targetPosition = new Vector3(startPosition.x, ty, 0);
+            targetPosition = new Vector3(tx, ty, 0);
             timer = 0;
         }
 
