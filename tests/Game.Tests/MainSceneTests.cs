@@ -174,6 +174,11 @@ namespace Game.Tests
                 Assert.Equal(90, camera.rotation.eulerAngles.y, 2);
                 Assert.Equal(10, camera.rotation.eulerAngles.x, 2);
                 Assert.Equal(20, Vector3.Distance(camera.position, center), 3);
+
+                // A follow moves the camera onto its target, at the camera's own depth.
+                controller.FollowTarget(controller.focusCenter, true);
+                PlayerLoop.Run(1);
+                Assert.Equal(0, Vector3.Distance(camera.position, center), 2);
             }
         }
     }

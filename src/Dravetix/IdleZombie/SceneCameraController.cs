@@ -53,6 +53,7 @@ namespace Dravetix.IdleZombie
         float resumeTimer;
         bool markBoundsDirty;
         bool cameraZooming;
+        bool rttCreated;
 
 
         /// <summary>
@@ -113,6 +114,7 @@ namespace Dravetix.IdleZombie
                 rtt = new RenderTexture(512, 512, 1, RenderTextureFormat.Default);
                
                 rtt.name = "BackgroundRTT";
+                rttCreated = true;
             }
             angle = sceneCamera.transform.rotation.eulerAngles;
             targetDistance = focusDistance;
@@ -124,6 +126,8 @@ namespace Dravetix.IdleZombie
         void OnDestroy()
         {
             instance = null;
+            if (rttCreated)
+                Destroy(rtt);
         }
 
         void Start()
@@ -146,10 +150,10 @@ namespace Dravetix.IdleZombie
             }
 
             // With no new drag this frame the orbit is only reapplied when something marked the
-            // bounds dirty.
+            // bounds dirty, and not while a follow or a focus effect moves the camera.
             if (!isDraging)
             {
-                if (markBoundsDirty)
+                if (markBoundsDirty && state != CameraState.Follow && state != CameraState.FocusEffect)
                     UpdateCamera(Vector2.zero);
                 return;
             }
@@ -205,12 +209,16 @@ namespace Dravetix.IdleZombie
             focusTimer.Duration = focusTarget.duation;
             focusTimer.Reset();
             focusTargetConfig = focusTarget;
-            // Start pose is the current orbit. Both yaw ends are wrapped so the Lerp runs between
-            // values in [0, 360).
+            // Start pose is the current orbit. Both yaw ends are wrapped, then the start is moved
+            // by a turn where that makes the Lerp take the short way.
             focusTargetConfig.angle = angle;
             focusTargetConfig.distance = focusDistance;
             focusTargetConfig.angle.y = CheckAngle(focusTargetConfig.angle.y);
             focusTargetConfig.targetAngle.y = CheckAngle(focusTargetConfig.targetAngle.y);
+            if (focusTargetConfig.targetAngle.y - focusTargetConfig.angle.y > 180f)
+                focusTargetConfig.angle.y += 360f;
+            else if (focusTargetConfig.angle.y - focusTargetConfig.targetAngle.y > 180f)
+                focusTargetConfig.angle.y -= 360f;
             if (callBack != null)
             {
                 // A null callback keeps any callback already pending from an earlier focus.
