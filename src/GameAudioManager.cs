@@ -177,6 +177,7 @@ public class GameAudioManager : MonoBehaviour
     private void OnDisable()
     {
         instance = null;
+        pendingBgm = null;
     }
 
     public void ChangeBGMAudio()
@@ -253,8 +254,8 @@ public class GameAudioManager : MonoBehaviour
             return;
         }
         var bgmOn = GameSettingViewModel.PlayerPrefsGetBool("SoundSwitch");
-        // With no current music, the destination just fades in. pendingBgm is released only when
-        // that fade finishes.
+        // With no current music, the destination just fades in. pendingBgm is released when that
+        // fade finishes, or when the object is disabled, which stops the fade.
         if (!loopBgm)
         {
             this.mutipleAudioDictionary.TryGetValue(dest, out var destAudioUnit);

@@ -15,12 +15,13 @@ namespace Dravetix.IdleZombie
         public float animationSpeed =1;
 
         bool paused;
+        Coroutine loop;
         IEnumerator DoScaleAnimation()
         {
             float timer = 0;
             float duration = clip.length;
-            // The loop never ends by itself and only stops when the coroutine is stopped, for
-            // example by disabling the object.
+            // The loop never ends by itself and only stops when the coroutine is stopped, by
+            // disabling the object or this component.
             while (true)
             {
                 if (paused)
@@ -43,7 +44,12 @@ namespace Dravetix.IdleZombie
         void OnEnable()
         {
             // Each enable starts a new loop, so the timer restarts from zero.
-            StartCoroutine(DoScaleAnimation());
+            loop = StartCoroutine(DoScaleAnimation());
+        }
+
+        void OnDisable()
+        {
+            StopCoroutine(loop);
         }
 
         public void Pause()

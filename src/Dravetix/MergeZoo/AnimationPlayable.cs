@@ -85,11 +85,12 @@ namespace Dravetix.MergeZoo
 			}
 
 			// A finished coroutine still leaves scaleTask set, so later enables and plays take
-			// this branch.
+			// this branch, which replaces it.
 			if( scaleTask != null )
 			{
 				restart = true;
-				StartCoroutine( DoScaleAnimation() );
+				StopCoroutine( scaleTask );
+				scaleTask = StartCoroutine( DoScaleAnimation() );
 				return;
 			}
 			else
@@ -97,6 +98,15 @@ namespace Dravetix.MergeZoo
 				scaleTask = StartCoroutine( DoScaleAnimation() );
 			}
 			
+		}
+
+		void OnDisable()
+		{
+			// Deactivating the object has stopped the coroutine.
+			if( !gameObject.activeInHierarchy )
+			{
+				scaleTask = null;
+			}
 		}
 
 		public void Pause()
@@ -118,7 +128,8 @@ namespace Dravetix.MergeZoo
 				// A looping clip is still running, so the restart flag alone rewinds it.
 				if( !clip.isLooping )
 				{
-					StartCoroutine( DoScaleAnimation() );
+					StopCoroutine( scaleTask );
+					scaleTask = StartCoroutine( DoScaleAnimation() );
 				}
 
 				return;
