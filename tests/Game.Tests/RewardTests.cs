@@ -157,9 +157,10 @@ namespace Game.Tests
             {
                 // With two floors standing a bag falls 30 s after the level loads, 10 m at 2 m/s².
                 player.EditSaveTutorialDone(save => PlayerRun.SetLevel(save, "Floor_Canteen", 0));
-                var output = player.Run("wait 30\nclick GiftBag(Clone)\nshow MessageBox.CurrentOpenMSG\nwait 5\nclick GiftBag(Clone)\nwait 0.1\nscreen\n" +
+                // The reward reads 0 until the box opens.
+                var output = player.Run("show FreeGoodsViewModel.RewardNumber\nwait 30\nclick GiftBag(Clone)\nshow MessageBox.CurrentOpenMSG\nwait 5\nclick GiftBag(Clone)\nwait 0.1\nscreen\n" +
                     "tap FreeGoodsViewModel.FreeGetCommand\nwait 0.1\nshow PlayerInfo.ViewGold\nclick GiftBag(Clone)\n");
-                Assert.Contains("\nnull\n", output);
+                Assert.Contains("\n0\nnull\n", output);
                 Assert.Contains("MessageBox: FreeGoodsMessageBox", output);
                 Assert.Contains("Text AirdropRewardText: 100\nText AirdropDiamondText: 10\n", output);
                 Assert.EndsWith("\n600\nclick GiftBag(Clone): no such object\nPlayer stopped\n", output);

@@ -34,9 +34,9 @@ namespace Dravetix.IdleZombie
 					int level = item.Value.Level;
 					calculatedCoin *= nestData.AirdropScale.GetValue(level);
 				}
-				// Needs currentDropData, which is set only on opening the box; the product is
+				// Reads 0 until a drop entry has been loaded when the box opens; the product is
 				// truncated toward zero.
-				return (int)(calculatedCoin * currentDropData.RewardCount);
+				return (int)(calculatedCoin * (currentDropData?.RewardCount ?? 0));
 			}
 		}
 
