@@ -59,8 +59,11 @@ namespace Game.Tests
         {
             using (var player = new PlayerRun())
             {
-                var output = player.Run("click AddWoodButton\nscreen\nclick SurvivorNextButton\nwait 0.5\nscreen\n");
-                Assert.Contains("Text GoldText: 10500\n", output);
+                // The 50 gold that a build reserves is gone from the text before the server answers.
+                var output = player.Run("click Floor_Dorm\ntap FloorViewModel.CurrentModel.UpgradeCommand\nshow PlayerInfo.ViewGold\n" +
+                    "click AddWoodButton\nscreen\nclick SurvivorNextButton\nwait 0.5\nscreen\n");
+                Assert.Contains("\n450\nState", output);
+                Assert.Contains("Text GoldText: 10450\n", output);
                 Assert.Contains("Text SurvivorItem 0: Tom\nText SurvivorItem 1: Lily\nState", output);
                 Assert.EndsWith("Text SurvivorItem 1: Lily\nText SurvivorItem 2: ???\nPlayer stopped\n", output);
             }

@@ -73,9 +73,8 @@ namespace Dravetix.IdleZombie
         {
             get
             {
-                // ViewGold formats the raw stored gold, so reserved gold is not subtracted here,
-                // unlike Gold.
-                return GoldNumberJsonConverter.ConvertNumberToString(playerMsg.Gold, 100000d);
+                // Formats Gold, so reserved gold is not shown as spendable.
+                return GoldNumberJsonConverter.ConvertNumberToString(Gold, 100000d);
             }
         }
 
