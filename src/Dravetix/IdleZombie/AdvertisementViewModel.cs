@@ -173,7 +173,7 @@ namespace Dravetix.IdleZombie
             }
             var adData = GameDataSet.Instance.GetAdvertisementItemData(replyMsg.Category);
             // These ad kinds return here, so the timeout and rewards below are skipped for them.
-            if (adData.ItemAdsType == AdsType.SwitchView || adData.ItemAdsType == AdsType.FloatCoin || adData.ItemAdsType == AdsType.Advertise)
+            if (adData.ItemAdsType == AdsType.SwitchView || adData.ItemAdsType == AdsType.FloatCoin)
                 return;
             StopTimeout();
             // Failed requests close the reward box as a cancel before the toast is shown.
@@ -281,7 +281,8 @@ namespace Dravetix.IdleZombie
         private void ExitMessageBox(bool cancel)
         {
             MessageBoxManager.Instance.CloseCurrentMessagebox(true, MessageBoxResult.Close);
-            if(currentItem.BuyCallback != null)
+            // A success's close tells the buy callback nothing; ViewAdMissionSuccess tells it true.
+            if(cancel && currentItem.BuyCallback != null)
             {
                 currentItem.BuyCallback(false);
             }
