@@ -53,7 +53,7 @@ namespace Dravetix.IdleZombie
         }
         /// <summary>
         /// Returns false without touching the screen stack when the dialogue is unknown or has no
-        /// parts; part IDs that resolve to null are skipped silently.
+        /// parts that resolve; part IDs that resolve to null are skipped silently.
         /// </summary>
         public bool OpenNewsMenu(string dialogueID, Action onDialogueEnd, TutorialTimeline timeline = null)
         {
@@ -79,6 +79,10 @@ namespace Dravetix.IdleZombie
                     dialogueQueue.Enqueue(item);
                 }
             }
+            if (dialogueQueue.Count == 0)
+            {
+                return false;
+            }
 
             tutorialTL = timeline;
             if (tutorialTL != null)
@@ -86,9 +90,7 @@ namespace Dravetix.IdleZombie
                 tutorialTL.StartTimeline();
             }
 
-            // The first part is dequeued before the state is pushed. If every part ID was
-            // unresolvable the queue is empty here, so ContinueDialogue pops a state and runs
-            // OnNewsEnd before newsEndAction is even assigned.
+            // The first part is dequeued before the state is pushed.
             ContinueDialogue();
 
             newsEndAction = onDialogueEnd;
