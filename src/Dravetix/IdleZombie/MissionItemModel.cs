@@ -110,9 +110,9 @@ namespace Dravetix.IdleZombie
                 }
                 else
                 {
-                    // A text with "{0}" gets only the target; only a text without "{0}" but with
-                    // "{1}" gets current value then target.
-                    if (context.Contains("{0}"))
+                    // A text with "{0}" only gets the target; a text with "{1}" gets current value
+                    // then target.
+                    if (context.Contains("{0}") && !context.Contains("{1}"))
                     {
                         return string.Format(context, nestData.TargetValue);
                     }
@@ -155,8 +155,7 @@ namespace Dravetix.IdleZombie
 
 
         /// <summary>
-        /// Returns null when the mission has no rewards; MainRewardCount reads through it without a
-        /// check.
+        /// Returns null when the mission has no rewards; MainRewardCount then reads 0.
         /// </summary>
         public RewardItemModel MainReward
         {
@@ -169,7 +168,7 @@ namespace Dravetix.IdleZombie
                 return null;
             }
         }
-        public int MainRewardCount => MainReward.IntAmount;
+        public int MainRewardCount => MainReward?.IntAmount ?? 0;
 
         public ObservableList<RewardItemModel> RewardList
         {
@@ -278,13 +277,17 @@ namespace Dravetix.IdleZombie
         }
 
         /// <summary>
-        /// A null message is ignored. Each call subscribes again without unsubscribing from an
-        /// earlier message.
+        /// A null message is ignored. The earlier message is unsubscribed before the new one is
+        /// subscribed.
         /// </summary>
         public virtual void SetMessage(Dravetix.LocalServer.MissionMessage message)
         {
             if (message != null)
             {
+                if (nestMessage != null)
+                {
+                    nestMessage.PropertyChanged -= NestMessage_PropertyChanged;
+                }
                 nestMessage = message;
                 nestMessage.PropertyChanged += NestMessage_PropertyChanged;
                 NotifyAllPropertiesChanged();
