@@ -109,11 +109,12 @@ namespace Dravetix.IdleZombie
 			scenePendingEvents.Sort();
 			var ev = scenePendingEvents[0];
 			List<IPendingEventReceiver> receivers;
-			// If the first event has no receivers, the entire queue is dropped, not just that
-			// event.
+			// If the first event has no receivers, only that event is dropped and the next is
+			// triggered.
 			if (!pendingEventDictionary.TryGetValue(ev, out receivers))
 			{
-				scenePendingEvents.Clear();
+				scenePendingEvents.RemoveAt(0);
+				TriggerPendingSceneEvent();
 				return;
 			}
 			if (OnProcessEvent != null)
