@@ -40,7 +40,7 @@ namespace Dravetix.IdleZombie
 				{
 					// Images whose sprite has an alpha split texture go back to the ETC1 default
 					// material, not the plain default, so their alpha still renders.
-					if (graphic is Image && (graphic as Image).sprite.associatedAlphaSplitTexture)
+					if (graphic is Image && (graphic as Image).sprite != null && (graphic as Image).sprite.associatedAlphaSplitTexture)
 					{
 						graphic.material = UnityEngine.UI.Image.defaultETC1GraphicMaterial;
 						graphic.color = defaultColor;
