@@ -223,10 +223,11 @@ namespace Dravetix.IdleZombie
         public override void OnPointerDown(PointerEventData eventData)
         {
             base.OnPointerDown(eventData);
-            // The first click fires immediately on press; the hold timer starts only afterwards.
-            OnButtonClick();
+            // The first click fires immediately on press, after the hold starts, so a cancelled
+            // click leaves the press at None.
             holdTimer = 0f;
             interactionState = InteractionState.Hold;
+            OnButtonClick();
             pointerDown = true;
         }
 

@@ -232,9 +232,11 @@ namespace Dravetix.IdleZombie
                 }
             }
 
-            // Both cached values update on any property that passes, not only the one named.
-            this.localDiamond = playerMsg.Diamond;
-            this.localGold = playerMsg.Gold;
+            // Only the named value is cached, so a held-back rise of the other stays held back.
+            if (property == "Diamond")
+                this.localDiamond = playerMsg.Diamond;
+            if (property == "Gold")
+                this.localGold = playerMsg.Gold;
 
             NotifyPropertyChanged(property);
 

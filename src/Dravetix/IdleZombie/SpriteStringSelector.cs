@@ -39,7 +39,7 @@ namespace Dravetix.IdleZombie
 				Config config;
 				// configDictionary is built in Start, so a value arriving before Start runs cannot
 				// be looked up.
-				if (!configDictionary.TryGetValue(value, out config))
+				if (value == null || !configDictionary.TryGetValue(value, out config))
 				{
 					graphic.sprite = defaultSprite;
 					return;
