@@ -62,7 +62,7 @@ namespace Player
                     Tap(argument);
                     break;
                 case "show":
-                    Show(argument);
+                    Run(() => Show(argument));
                     break;
                 case "click":
                     Click(argument);

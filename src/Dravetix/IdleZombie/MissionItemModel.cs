@@ -138,9 +138,14 @@ namespace Dravetix.IdleZombie
                 }
                 else
                 {
-                    if (context.Contains("{0}"))
+                    // As in Description, a text with "{1}" gets current value then target.
+                    if (context.Contains("{0}") && !context.Contains("{1}"))
                     {
                         return string.Format(context, nestData.TargetValue);
+                    }
+                    else if (context.Contains("{1}"))
+                    {
+                        return string.Format(context, nestMessage?.CurrentValue ?? 0, nestData.TargetValue);
                     }
                     return context;
                 }
