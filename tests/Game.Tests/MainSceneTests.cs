@@ -147,6 +147,34 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ServerRemovalsDropTheItemsModelsAndASurvivorSentToAGoneFloorIsFreeAgain()
+        {
+            using (var player = new PlayerRun())
+            using (new InProcessGame(player.DataPath, 6))
+            {
+                // The server drops a survivor and pushes it again, drops the wood and a floor.
+                var bag = BagManager.Instance;
+                var items = bag.InventoryMsg;
+                items.CharacterItems.TryGetValue("Survivor_Anna", out var anna);
+                items.CharacterItems.Remove("Survivor_Anna");
+                items.CharacterItems.Add("Survivor_Anna", anna);
+                Assert.Same(anna, bag.CharacterItemModels["Survivor_Anna"].NestMessage);
+                items.FragmentItems.Remove("Fragment_Wood");
+                Assert.Empty(bag.RawMaterials);
+                var farm = items.FloorItems.First(f => f.Value.ItemID == "Floor_Farm").Value;
+                items.FloorItems.Remove(farm.InstanceID);
+                Assert.Null(bag.GetFloorEntity(farm.Pos));
+
+                // A survivor sent to build the gone floor is free again once there.
+                var survivor = CharacterEntityController.Instance.characters[0];
+                survivor.AddAction(CharacterActionType.UpgradeFloor, farm.Pos, null);
+                PlayerLoop.Run(20);
+                Assert.Null(survivor.curAction);
+                Assert.Empty(survivor.ActionQueue);
+            }
+        }
+
+        [Fact]
         public void CameraTurnsOnADragZoomsOnAPinchAndGlidesToAFocus()
         {
             using (var player = new PlayerRun())

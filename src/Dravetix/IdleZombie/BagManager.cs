@@ -106,6 +106,18 @@ namespace Dravetix.IdleZombie
                     }
                 }
             }
+            else if (args.Action == NotifyCollectionChangedAction.Remove)
+            {
+                FragmentItemModel model;
+                foreach (KeyValuePair<string, FragmentItem> item in args.OldItems)
+                {
+                    if (fragmentItemModels.TryGetValue(item.Key, out model))
+                    {
+                        fragmentItemModels.Remove(item.Key);
+                        RawMaterials.Remove(model);
+                    }
+                }
+            }
         }
 
         private void FloorItems_CollectionChanged(object sender, NotifyCollectionChangedEventArgs args)
@@ -141,10 +153,10 @@ namespace Dravetix.IdleZombie
                 FloorItemModel model;
                 foreach (KeyValuePair<long, FloorItem> item in args.OldItems)
                 {
-                    // Removal releases the model but leaves its entry in the dictionary.
                     if (floorItemModels.TryGetValue(item.Value.Pos, out model))
                     {
                         model.Release();
+                        floorItemModels.Remove(item.Value.Pos);
                     }
                 }
             }
@@ -171,6 +183,7 @@ namespace Dravetix.IdleZombie
                     if (characterItemModels.TryGetValue(item.Key, out model))
                     {
                         model.Release();
+                        characterItemModels.Remove(item.Key);
                     }
                 }
             }

@@ -446,11 +446,11 @@ namespace Dravetix.IdleZombie
             {
                 case CharacterActionType.UpgradeFloor:
                     var itemModel = BagManager.Instance.GetFloorEntity(action.posInt);
-                    // When the floor item is gone, the state is reset but the action stays queued,
-                    // so CheckActionQueue returns early while curAction is set.
+                    // When the floor item is gone, the action is dropped and the survivor is idle.
                     if (itemModel == null)
                     {
                         SetPathState(PathState.None);
+                        ClearCurAction();
                         break;
                     }
 
@@ -470,6 +470,7 @@ namespace Dravetix.IdleZombie
                     if (collectItem == null)
                     {
                         SetPathState(PathState.None);
+                        ClearCurAction();
                         break;
                     }
 
@@ -487,6 +488,7 @@ namespace Dravetix.IdleZombie
                     if(!SetPath(FloorEntityManager.Instance.door.OutPaths))
                     {
                         SetPathState(PathState.None);
+                        ClearCurAction();
                         break;
                     }
 
@@ -502,6 +504,7 @@ namespace Dravetix.IdleZombie
                     if (!SetPath(HelicopterController_Anim.Instance.CharacterPaths))
                     {
                         SetPathState(PathState.None);
+                        ClearCurAction();
                         break;
                     }
 
@@ -635,9 +638,9 @@ namespace Dravetix.IdleZombie
             SetSpeed(1, true);
 
             // The target is given this survivor's model before Landed; if Landed throws, the
-            // survivor is sent back. pathState is then set to Outside after the return path
-            // starts.
+            // survivor, already Outside, is sent back.
             target.ItemModel = characterModel;
+            SetPathState(PathState.Outside);
             try
             {
                 branchNpc.Landed(target);
@@ -647,8 +650,6 @@ namespace Dravetix.IdleZombie
                 Debug.LogError(ex.Message);
                 GoBackBuilding();
             }
-
-            SetPathState(PathState.Outside);
         }
 
         /// <summary>
