@@ -309,6 +309,17 @@ namespace Game.Tests
                     survivor.Evacuate();
                     PlayerLoop.Run(15);
                     Assert.False(survivor.gameObject.activeSelf);
+
+                    // From the canteen to the dorm: none while the stair's top or the workshop
+                    // between is blocked, and again once they are free.
+                    var manager = FloorEntityManager.Instance;
+                    foreach (var cell in new[] { new Vector3Int(0, 1, 0), new Vector3Int(1, 1, 0) })
+                    {
+                        manager.AddBlock(cell);
+                        Assert.Empty(manager.FindPath(new Vector3Int(1, 0, 0), new Vector3Int(2, 1, 0)));
+                        manager.RemoveBlock(cell);
+                    }
+                    Assert.NotEmpty(manager.FindPath(new Vector3Int(1, 0, 0), new Vector3Int(2, 1, 0)));
                 }
             }
         }

@@ -293,7 +293,10 @@ namespace Dravetix.IdleZombie
                 if (i == 0)
                 {
                     //初始樓層
-                    Pathfinding.FindPath(start, tempTarget.posInt, out tempPath, a => CheckPathable(a, start.y));
+                    if (!Pathfinding.FindPath(start, tempTarget.posInt, out tempPath, a => CheckPathable(a, start.y)))
+                    {
+                        return new List<PathPosInfo>();
+                    }
                     foreach (var p in tempPath)
                     {
                         var posInfo = new PathPosInfo()
@@ -313,7 +316,10 @@ namespace Dravetix.IdleZombie
                     FloorEntity tempStart = isHeighter ? pathStairList[i - 1].GetHeighter() : pathStairList[i - 1].GetLower();
 
                     //上一階終點，到這一階的起點
-                    Pathfinding.FindPath(tempStart.posInt, tempTarget.posInt, out tempPath, a => CheckPathable(a, tempStart.posInt.y));
+                    if (!Pathfinding.FindPath(tempStart.posInt, tempTarget.posInt, out tempPath, a => CheckPathable(a, tempStart.posInt.y)))
+                    {
+                        return new List<PathPosInfo>();
+                    }
                     foreach (var p in tempPath)
                     {
                         var posInfo = new PathPosInfo()
@@ -350,7 +356,10 @@ namespace Dravetix.IdleZombie
                     tempTarget = isHeighter ? tempStair.GetHeighter() : tempStair.GetLower();
 
                     //到目標位置
-                    Pathfinding.FindPath(tempTarget.posInt, target, out tempPath, a => CheckPathable(a, tempTarget.posInt.y));
+                    if (!Pathfinding.FindPath(tempTarget.posInt, target, out tempPath, a => CheckPathable(a, tempTarget.posInt.y)))
+                    {
+                        return new List<PathPosInfo>();
+                    }
                     foreach (var p in tempPath)
                     {
                         var posInfo = new PathPosInfo()
@@ -370,7 +379,6 @@ namespace Dravetix.IdleZombie
 
         List<Node> tempPath = new List<Node>();
         List<StairPath> pathStairList = new List<StairPath>();
-        List<StairPath> tempStairs = new List<StairPath>();
         List<StairPath> nextStairs = new List<StairPath>();
         List<StairPath> cacheStairs = new List<StairPath>();
         IEnumerable<StairPath> pathStairs;
@@ -387,13 +395,14 @@ namespace Dravetix.IdleZombie
                 return true;
             }
 
-            // Replaces the tempStairs field with the stored list itself, so the removals below
-            // change stageStairDictionary for good.
-            if (!stageStairDictionary.TryGetValue(Mathf.Abs(curStage), out this.tempStairs))
+            // A copy of the stored list, of this call's own, so the removals below leave
+            // stageStairDictionary as it is.
+            if (!stageStairDictionary.TryGetValue(Mathf.Abs(curStage), out var tempStairs))
             {
                 this.pathStairList.Clear();
                 return false;
             }
+            tempStairs = new List<StairPath>(tempStairs);
 
             cacheStairs.Clear();
             cacheStairs.AddRange(tempStairs);
@@ -411,14 +420,13 @@ namespace Dravetix.IdleZombie
             {
                 if (stageStairDictionary.TryGetValue(Mathf.Abs(s), out nextStairs))
                 {
+                    nextStairs = new List<StairPath>(nextStairs);
                     cacheStairs.Clear();
                     cacheStairs.AddRange(nextStairs);
                     foreach (var stair in cacheStairs)
                     {
                         if (stair.CheckBlock())
                         {
-                            // Also removes from the stored list for that floor, so a stair blocked
-                            // once stays out of routing after it is unblocked.
                             nextStairs.Remove(stair);
                         }
                     }
@@ -430,18 +438,17 @@ namespace Dravetix.IdleZombie
                     {
                         this.pathStairList.Add(this.pathStairs.First());
 
-                        // The chosen stair is not removed if this recursion fails, but the failing
-                        // branch clears the whole list anyway.
+                        // The chosen stair is taken back if this recursion fails.
                         if (GetPath(s, targetStage))
                         {
                             return true;
                         }
+                        this.pathStairList.RemoveAt(this.pathStairList.Count - 1);
                     }
                 }
             }
 
-            // Any dead end clears the full stair chain, including stairs chosen by outer calls.
-            this.pathStairList.Clear();
+            // A dead end leaves the stairs chosen by outer calls to them.
             return false;
         }
 
