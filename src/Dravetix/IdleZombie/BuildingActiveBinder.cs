@@ -69,9 +69,8 @@ namespace Dravetix.IdleZombie
                         {
                             GameObject.Destroy(obj);
                         }
-                        // Nulled after destroying so no destroyed objects are kept. A later
-                        // non-init call would then iterate null.
-                        effects = null;
+                        // Emptied after destroying so no destroyed objects are kept.
+                        effects = new GameObject[0];
                     }
                 }
                 else

@@ -261,9 +261,8 @@ namespace Dravetix.IdleZombie
                 return;
             }
 
-            // Clicks are ignored while upgrading or at max level; floorModel is assumed set
-            // outside debug mode.
-            if (UpgradeState == FloorUpgradeState.MaxLevel || UpgradeState == FloorUpgradeState.Upgrading) return;
+            // Clicks are ignored while upgrading or at max level, or on a tile with no model.
+            if (floorModel == null || UpgradeState == FloorUpgradeState.MaxLevel || UpgradeState == FloorUpgradeState.Upgrading) return;
 
             // A pending completion is collected first; the tile is only selected once the two
             // levels match.
@@ -435,9 +434,9 @@ namespace Dravetix.IdleZombie
                     return;
                 }
 
-                // While a finished upgrade waits to be collected, the upgrade hint is left as it
-                // is.
-                if (floorModel.Level < floorModel.RealLevel)
+                // While a finished upgrade waits to be collected, or with no model, the upgrade
+                // hint is left as it is.
+                if (floorModel == null || floorModel.Level < floorModel.RealLevel)
                 {
                     return;
                 }
