@@ -116,8 +116,8 @@ public class Cannon : MonoBehaviour
         }
 
         var newBullet = Instantiate(bullet, shootPoint.position, shootPoint.rotation);
-        // Pooled bullets are parented to shootPoint, so they move with the turret transform.
-        newBullet.transform.SetParent(shootPoint);
+        // Pooled bullets are parented to the turret, so they don't turn with the muzzle.
+        newBullet.transform.SetParent(transform);
         bulletList.Add(newBullet);
         return newBullet;
     }
@@ -177,13 +177,18 @@ public class Cannon : MonoBehaviour
         if (state == State.Idle)
         {
             targetNum = UnityEngine.Random.Range(0, zombies.Count);
+            if (zombies[targetNum] == null)
+            {
+                zombies.RemoveAt(targetNum);
+                return;
+            }
             targetcollider = zombies[targetNum].GetComponent<Collider>();
             timer = 0;
         }
 
         // A disabled collider marks a dead enemy; it is dropped from the list and a new target is
         // drawn next frame.
-        if (!targetcollider.enabled)
+        if (zombies[targetNum] == null || !targetcollider.enabled)
         {
             zombies.RemoveAt(targetNum);
             state = State.Idle;

@@ -81,7 +81,7 @@ public class MiniGunController : MonoBehaviour
         // Nothing runs until AnimateTime has waited aniTime seconds.
         if(!aniOver)
             return;
-        if (isAttack)
+        if (isAttack && zombies[targetNum])
         {
             // Called every frame while attacking, so the target's effect stays on as long as it is
             // being shot.
@@ -185,7 +185,7 @@ public class MiniGunController : MonoBehaviour
         }
 
         var newBullet = Instantiate(bullet, shootPoint.position, shootPoint.rotation);
-        newBullet.transform.SetParent(shootPoint);
+        newBullet.transform.SetParent(transform);
         bulletList.Add(newBullet);
         return newBullet;
     }
@@ -211,9 +211,7 @@ public class MiniGunController : MonoBehaviour
             targetcollider = zombies[targetNum].GetComponent<Collider>();
             timer = 0;
         }
-        // The collider check comes first; a destroyed target therefore fails on its cached
-        // collider rather than on the null test.
-        if (!targetcollider.enabled||zombies[targetNum]==null)
+        if (zombies[targetNum]==null||!targetcollider.enabled)
         {
             zombies.RemoveAt(targetNum);
             state = State.Idle;

@@ -60,7 +60,7 @@ public class Mortar : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (isAttack)
+        if (isAttack && zombies[targetNum])
         {
             timer += Time.deltaTime;
             if (timer >= coolingTime)
@@ -187,7 +187,7 @@ public class Mortar : MonoBehaviour
             
             timer = 0;
         }
-        if (!targetcollider.enabled||zombies[targetNum]==null)
+        if (zombies[targetNum]==null||!targetcollider.enabled)
         {
             zombies.RemoveAt(targetNum);
             state = State.Idle;

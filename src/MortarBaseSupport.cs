@@ -29,7 +29,7 @@ public class MortarBaseSupport : MonoBehaviour
     /// </summary>
     void RotateFunc()
     {
-        if (!isRotate)
+        if (!isRotate || target == null)
         {
             return;
         }

@@ -210,19 +210,40 @@ namespace Game.Tests
         {
             using (var player = new PlayerRun())
             {
-                OutdoorTests.EditSave(player, ("Floor_Landing", 0), ("Floor_Canteen", 1), ("Floor_Farm", 0));
+                OutdoorTests.EditSave(player, ("Floor_Landing", 0), ("Floor_Canteen", 1), ("Floor_Farm", 0), ("Floor_Dorm", 1));
                 using (new InProcessGame(player.DataPath, 10))
                 {
                     var cannon = UnityEngine.Object.FindObjectOfType<Cannon>();
-                    Assert.Empty(Field<List<GameObject>>(cannon, "bulletList"));
+                    var bullets = Field<List<GameObject>>(cannon, "bulletList");
+                    Assert.Empty(bullets);
                     var zombie = Zombies(false).First();
                     zombie.transform.position = cannon.transform.position + new Vector3(2, -3, -6);
                     var gold = PlayerCharacter.Instance.Gold;
-                    PlayerLoop.Run(5);
-                    Assert.NotEmpty(Field<List<GameObject>>(cannon, "bulletList"));
+                    for (int i = 0; i < 600 && bullets.Count == 0; i++)
+                    {
+                        PlayerLoop.Frame();
+                    }
+                    // The zombie steps aside: the muzzle turns after it, the bullet flies straight on.
+                    var start = bullets[0].transform.position;
+                    zombie.transform.position += new Vector3(-4, 0, 0);
+                    PlayerLoop.Run(0.1f);
+                    Assert.InRange(Vector3.Distance(bullets[0].transform.position, start + bullets[0].GetComponent<Rigidbody>().velocity * 0.1f), 0, 0.01f);
+                    PlayerLoop.Run(4);
                     Assert.False(zombie);
                     Assert.True(PlayerCharacter.Instance.Gold >= gold + 20);
                     Assert.Contains(UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>(), t => t.name == "Value" && t.text == "+20");
+
+                    // The minigun's target destroyed under fire is dropped.
+                    var gun = UnityEngine.Object.FindObjectOfType<MiniGunController>();
+                    Zombies(false).First(z => z.GetComponent<Collider>().enabled).transform.position = gun.transform.position + new Vector3(8, -6, 0);
+                    for (int i = 0; i < 600 && !Field<bool>(gun, "isAttack"); i++)
+                    {
+                        PlayerLoop.Frame();
+                    }
+                    var targets = Field<List<Transform>>(gun, "zombies");
+                    UnityEngine.Object.Destroy(targets[Field<int>(gun, "targetNum")].gameObject);
+                    PlayerLoop.Run(0.5f);
+                    Assert.DoesNotContain(targets, t => !t);
                 }
             }
         }
