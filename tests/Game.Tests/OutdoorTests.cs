@@ -249,6 +249,30 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void StandingZombieTurnedCrazyWalksToTheWall()
+        {
+            using (var player = new PlayerRun())
+            {
+                OutdoorTests.EditSave(player, ("Floor_Canteen", 0), ("Floor_Farm", 0));
+                using (new InProcessGame(player.DataPath, 4))
+                {
+                    CreateEnemy.Instance.zombie[0].type = ZombieKinds.StandingZombie;
+                    ZombieController zombie = null;
+                    for (int i = 0; i < 1200 && zombie == null; i++)
+                    {
+                        PlayerLoop.Frame();
+                        zombie = UnityEngine.Object.FindObjectsOfType<ZombieController>().FirstOrDefault(z => z.zombieKinds == ZombieKinds.StandingZombie);
+                    }
+                    PlayerLoop.Run(1);
+                    var standing = zombie.transform.position;
+                    zombie.BecomeCrazyzombie();
+                    PlayerLoop.Run(2);
+                    Assert.True(Vector3.Distance(zombie.transform.position, standing) > 1);
+                }
+            }
+        }
+
+        [Fact]
         public void MortarShellCoversItsSpeedEachSecondOfFrames()
         {
             using (var player = new PlayerRun())

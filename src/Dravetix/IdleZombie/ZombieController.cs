@@ -139,9 +139,9 @@ namespace Dravetix.IdleZombie
 
             public override void OnUpdate()
             {
-                // Standing zombies set this and then stay here for good, since they never leave
-                // IdleState on their own.
-                if (stop)
+                // Standing zombies set this and then stay here until they turn crazy, since they
+                // never leave IdleState on their own.
+                if (stop && owner.zombieKinds == ZombieKinds.StandingZombie)
                     return;
                 if (owner.alwaysStand)
                 {
@@ -298,10 +298,8 @@ namespace Dravetix.IdleZombie
                         }
                     }
 
-                    // remainingDistance can read 0 before the path is computed. That can end
-                    // patrol on the first frame and send the zombie to StandState to re-pick a
-                    // target.
-                    if (Mathf.Abs(owner.agent.remainingDistance)<0.1)
+                    // remainingDistance reads 0 until the path is computed.
+                    if (!owner.agent.pathPending && Mathf.Abs(owner.agent.remainingDistance)<0.1)
                     {
                         hsm.ChangeState(nameof(StandState));
                     }
@@ -342,7 +340,7 @@ namespace Dravetix.IdleZombie
                 }
                 else
                 {
-                    if (Mathf.Abs(owner.agent.remainingDistance) < 0.1)
+                    if (!owner.agent.pathPending && Mathf.Abs(owner.agent.remainingDistance) < 0.1)
                     {
                         hsm.ChangeState(nameof(StandState));
                     }
