@@ -282,6 +282,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AirdropFallsAroundItsCenter()
+        {
+            using (var player = new PlayerRun())
+            {
+                player.EditSaveTutorialDone(save => PlayerRun.SetLevel(save, "Floor_Canteen", 0));
+                using (new InProcessGame(player.DataPath))
+                {
+                    var center = GameObject.Find("AirdropCenter").transform;
+                    center.position += new Vector3(40, 0, 40);
+                    PlayerLoop.Run(30);
+                    var offset = GameObject.Find("GiftBag(Clone)").transform.position - center.position;
+                    Assert.InRange(new Vector2(offset.x, offset.z).magnitude, 7.9f, 14 * 1.42f);
+                }
+            }
+        }
+
+        [Fact]
         public void ClosedOfflineIncomeBoxLeavesNoAdPollRunning()
         {
             using (var player = new PlayerRun())

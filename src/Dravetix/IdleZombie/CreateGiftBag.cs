@@ -92,8 +92,7 @@ namespace Dravetix.IdleZombie
         }
 
         /// <summary>
-        /// Samples a square of half-width maxRadius around the world origin, not around
-        /// centerPoint. Only the minRadius check is measured from centerPoint.
+        /// Samples a square of half-width maxRadius around centerPoint, outside minRadius.
         /// </summary>
         Vector3 GetPostion()
         {
@@ -105,7 +104,7 @@ namespace Dravetix.IdleZombie
             {
                 float i = Random.Range(-maxRadius, maxRadius);
                 float j = Random.Range(-maxRadius, maxRadius);
-                position = new Vector3(i, groundcheckHeight, j);
+                position = new Vector3(centerPoint.position.x + i, groundcheckHeight, centerPoint.position.z + j);
                 distanceFromCenter = Vector3.Distance(centerPoint.position, position);
 
                 count++;

@@ -117,11 +117,10 @@ namespace Dravetix.IdleZombie
             Vector3 position;
             do
             {
-                // Coordinates are relative to the world origin. Only the distance test uses
-                // centerPoint, and a point is rejected when it is closer than minRadius.
+                // A point is rejected when it is closer than minRadius to centerPoint.
                 float i = Random.Range(-maxRadius, maxRadius);
                 float j = Random.Range(-maxRadius, maxRadius);
-                position = new Vector3(i, groundcheckHeight, j);
+                position = new Vector3(centerPoint.position.x + i, groundcheckHeight, centerPoint.position.z + j);
                 distanceFromCenter = Vector3.Distance(centerPoint.position, position);
 
                 count++;
