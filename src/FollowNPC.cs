@@ -47,7 +47,7 @@ public class FollowNPC : MonoBehaviour
         // stopping distance.
         if (target.GetComponent<NPCController>().isOver == true)
         {
-            if (Mathf.Abs(autoMove.remainingDistance) > autoMove.stoppingDistance)
+            if (autoMove.pathPending || Mathf.Abs(autoMove.remainingDistance) > autoMove.stoppingDistance)
             {
                 return;
             }

@@ -47,9 +47,7 @@ namespace Dravetix.IdleZombie
                     var idamagable = enemys[i].GetComponent<IDamagable>();
                     if (idamagable == null)
                     {
-                        // The first tagged collider without IDamagable stops the whole blast,
-                        // skipping the remaining enemies and the effect.
-                        return;
+                        continue;
                     }
                     idamagable.OnDamage();
                 }
