@@ -44,7 +44,7 @@ namespace Game.Tests
             using (var player = new PlayerRun())
             {
                 EditSave(player);
-                var output = player.Run("click Mushroom(Clone)\nwait 12\nclick Mushroom(Clone)\nwait 34\nscreen\nwait 11\nshow PlayerInfo.ViewGold\n");
+                var output = player.Run("click Mushroom(Clone)\nwait 12\nclick Mushroom(Clone)\nwait 36\nscreen\nwait 9\nshow PlayerInfo.ViewGold\n");
                 Assert.Contains("click Mushroom(Clone): no such object\n", output);
                 Assert.Equal(1, CountOf(output, "Analytics melravan_game_play {\"name\":\"mush\""));
                 Assert.Contains("\n550\n", output);
