@@ -11,8 +11,9 @@ namespace UnityEngine
     /// sphere's radius, half a box's largest side, scaled by the largest axis of the object's world
     /// scale): plain and rough, with no real shapes. A pair in which at least one collider is a
     /// trigger gets OnTriggerEnter(Collider other) when it starts touching, OnTriggerStay each step
-    /// after, and OnTriggerExit when it stops, also when one of the two is disabled, deactivated or
-    /// destroyed. Each message goes to every component of both objects (those still active) that has it.
+    /// after, and OnTriggerExit when it stops, also when one of the two is disabled or deactivated;
+    /// as in the engine, a destroyed one sends and gets none. Each message goes to every component of
+    /// both objects (those still active) that has it.
     /// </summary>
     internal static class PhysicsStep
     {
@@ -83,7 +84,7 @@ namespace UnityEngine
             touching = now;
             foreach (KeyValuePair<(int, int), Contact> pair in before)
             {
-                if (!now.ContainsKey(pair.Key))
+                if (!now.ContainsKey(pair.Key) && !pair.Value.first.isDestroyed && !pair.Value.second.isDestroyed)
                 {
                     Send(pair.Value, "OnTriggerExit");
                 }

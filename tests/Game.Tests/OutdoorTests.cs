@@ -210,7 +210,7 @@ namespace Game.Tests
         {
             using (var player = new PlayerRun())
             {
-                OutdoorTests.EditSave(player, ("Floor_Landing", 0), ("Floor_Canteen", 1), ("Floor_Farm", 0), ("Floor_Dorm", 1));
+                OutdoorTests.EditSave(player, ("Floor_Landing", 0), ("Floor_Canteen", 1), ("Floor_Farm", 0), ("Floor_Workshop", 1), ("Floor_Dorm", 1));
                 using (new InProcessGame(player.DataPath, 10))
                 {
                     var cannon = UnityEngine.Object.FindObjectOfType<Cannon>();
@@ -233,17 +233,19 @@ namespace Game.Tests
                     Assert.True(PlayerCharacter.Instance.Gold >= gold + 20);
                     Assert.Contains(UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>(), t => t.name == "Value" && t.text == "+20");
 
-                    // The minigun's target destroyed under fire is dropped.
-                    var gun = UnityEngine.Object.FindObjectOfType<MiniGunController>();
-                    Zombies(false).First(z => z.GetComponent<Collider>().enabled).transform.position = gun.transform.position + new Vector3(8, -6, 0);
-                    for (int i = 0; i < 600 && !Field<bool>(gun, "isAttack"); i++)
+                    // The minigun's and the mortar's target destroyed under fire is dropped.
+                    foreach (MonoBehaviour gun in new MonoBehaviour[] { UnityEngine.Object.FindObjectOfType<MiniGunController>(), UnityEngine.Object.FindObjectOfType<Mortar>() })
                     {
-                        PlayerLoop.Frame();
+                        Zombies(false).First(z => z.GetComponent<Collider>().enabled).transform.position = gun.transform.position + new Vector3(8, -6, 0);
+                        for (int i = 0; i < 600 && !Field<bool>(gun, "isAttack"); i++)
+                        {
+                            PlayerLoop.Frame();
+                        }
+                        var targets = Field<List<Transform>>(gun, "zombies");
+                        UnityEngine.Object.Destroy(targets[Field<int>(gun, "targetNum")].gameObject);
+                        PlayerLoop.Run(0.5f);
+                        Assert.DoesNotContain(targets, t => !t);
                     }
-                    var targets = Field<List<Transform>>(gun, "zombies");
-                    UnityEngine.Object.Destroy(targets[Field<int>(gun, "targetNum")].gameObject);
-                    PlayerLoop.Run(0.5f);
-                    Assert.DoesNotContain(targets, t => !t);
                 }
             }
         }
